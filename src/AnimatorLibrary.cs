@@ -1,0 +1,14 @@
+namespace XnaAnimationCreator
+{
+    /// <summary>
+    /// Holds only an empty constructor.
+    /// </summary>
+    class AnimatorLibrary
+    {
+        #region constructor
+        public AnimatorLibrary()
+        {
+        }
+        #endregion
+    }
+}

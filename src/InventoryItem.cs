@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+
+namespace XnaAnimationCreator
+{
+  public class InventoryItem : IGalveviaObject
+  {
+    //====================================
+    //VARIABLES PRIVADAS
+    //====================================
+    private string _name    = "" ;
+    private string _nota    = "";
+    private bool _playerStartsWithItem = false;
+    private bool _playerHasIt = false;
+    private string _textoADecir = "";
+    private string _paleta = "";
+    private string _nombreSprite = "";
+    //====================================
+    //DECLARACIONES
+    //====================================
+    public InventoryItem() { }
+    //====================================
+    //PROPIEDADES
+    //====================================
+    public bool PlayerStartsWithItem
+    {
+      get { return _playerStartsWithItem; }
+      set { _playerStartsWithItem = value; }
+    }
+    public string TextoADecir
+    { 
+        get { return _textoADecir; } 
+        set { _textoADecir = value; } 
+    }
+    public string Nota
+    {
+      get { return _nota; }
+      set { _nota = value; }
+    }
+    public string Paleta
+    {
+      get { return _paleta; }
+      set { _paleta = value; }
+    }
+    public string NombreSprite
+    {
+      get { return _nombreSprite; }
+      set { _nombreSprite = value; }
+    }
+    public bool PlayerHasIt
+    {
+      get { return _playerHasIt; }
+      set { _playerHasIt = value; }
+    }
+    //====================================
+    //CONSTRUCTORES
+    //====================================
+    public InventoryItem(string Nombre, string nota, string paleta, string nombreSprite, bool playerStartsWith, string textoADecir)
+    {
+      // Names are stored upper-cased so they match the upper-cased names that mixes compare
+      // against.
+      _name = Nombre.ToUpper();
+      _nota = nota;
+      _paleta = paleta;
+      _nombreSprite = nombreSprite;
+      _playerStartsWithItem = playerStartsWith;
+      _textoADecir = textoADecir;
+
+    }
+    //====================================
+    //SERIALIZACION
+    //====================================
+    public void WriteInfoInFile(TextWriter w)
+    {
+      w.WriteLine("<InventoryItem>");
+      w.WriteLine("name=" + _name);
+      w.WriteLine("nota=" + _nota);
+      w.WriteLine("paleta=" + _paleta);
+      w.WriteLine("nombreSprite=" + _nombreSprite);
+      w.WriteLine("playerStartsWithItem=" + _playerStartsWithItem);
+      w.WriteLine("textoADecir=" + TextoADecir);
+      w.WriteLine("</InventoryItem>");
+
+    }
+    /// <summary>
+    /// Reads key=value lines until the closing tag. The whole line is upper-cased first, so every
+    /// value read back, names included, is in upper case.
+    /// </summary>
+    public void ReadInfoFromFile(TextReader r)
+    {
+      string line = "";
+      string[] arr;
+      char[] sep = new char[] { '=' };
+      while ((line = r.ReadLine()) != null)
+      {
+        line = line.Trim().ToUpper();
+        if (line == "</INVENTORYITEM>")
+            return;
+
+        // A value containing '=' is cut at the first one, and a line without '=' and with a known
+        // key throws on arr[1].
+        arr = line.Split(sep);
+        switch (arr[0])
+        {
+           case "NAME":
+            _name = arr[1];
+            break;
+           case "NOTA":
+            _nota = arr[1];
+            break;
+           case "PALETA":
+            _paleta = arr[1];
+            break;
+           case "NOMBRESPRITE":
+            _nombreSprite = arr[1];
+            break;
+           case "PLAYERSTARTSWITHITEM":
+            _playerStartsWithItem = Boolean.Parse(arr[1].ToLower());
+            break;
+           case "TEXTOADECIR":
+            // Text to say is stored lower-cased on load, losing the case that was written.
+            _textoADecir = arr[1].ToLower();
+            break;
+        }
+      }
+    }
+    public string Name { get { return _name; } }
+    public bool ShouldBeDeleted { get; set; }
+    public string FileTag { get { return "INVENTORYITEM"; } }
+  }
+}

@@ -1,0 +1,9 @@
+namespace XnaAnimationCreator
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class MapLibrary
+    {
+    }
+}
