@@ -356,7 +356,7 @@ namespace XnaAnimationCreator
             set { _description = value; }
         }
 
-        private Microsoft.Xna.Framework.Graphics.Color _talkColor = Color.Blue;
+        private Microsoft.Xna.Framework.Color _talkColor = Color.Blue;
         public Color TalkColor
         {
             get { return _talkColor; }

@@ -144,7 +144,7 @@ namespace XnaAnimationCreator
                 // to one.
                 mainTarget = new RenderTarget2D(this.GraphicsDevice,
                     graphics.PreferredBackBufferWidth,
-                    graphics.PreferredBackBufferHeight, 1, SurfaceFormat.Color);
+                    graphics.PreferredBackBufferHeight, false, SurfaceFormat.Color, DepthFormat.None);
 
                 XnaDisplay.IsFullScreen = false;
 
@@ -235,18 +235,17 @@ namespace XnaAnimationCreator
             if (!_showError)
             {
 
-                graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.Color.Black);
+                graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
 
                 // Everything the game draws goes into mainTarget. The back buffer is only written
                 // later, by the shader pass.
-                graphics.GraphicsDevice.SetRenderTarget(0, mainTarget);
-                graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.Color.Black);
+                graphics.GraphicsDevice.SetRenderTarget(mainTarget);
+                graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
 
                 // Immediate sorting with no saved state means sprites are drawn in the order the
                 // game submits them.
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend,
-                Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate,
-                Microsoft.Xna.Framework.Graphics.SaveStateMode.None);
+                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate,
+                Microsoft.Xna.Framework.Graphics.BlendState.NonPremultiplied);
 
 
                 _miJuego.Draw(spriteBatch);
@@ -258,7 +257,7 @@ namespace XnaAnimationCreator
                 // released.
                 base.Draw(gameTime);
 
-                graphics.GraphicsDevice.SetRenderTarget(0, null);
+                graphics.GraphicsDevice.SetRenderTarget(null);
 
                 // angle starts at -1 and grows by 0.07 each drawn frame, for example -0.93 after
                 // the first frame. The value has no upper bound, and the shader receives it as it
@@ -274,37 +273,31 @@ namespace XnaAnimationCreator
 
                 Effect effect = _reflect;
 
-                effect.Begin();
-
                 // The effect pass is begun inside the sprite batch, so the reflect pixel shader
                 // replaces the batch's own shading. Blending is off, so the shader output
                 // overwrites the back buffer completely.
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.None,
-                Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred,
-                Microsoft.Xna.Framework.Graphics.SaveStateMode.SaveState);
+                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Immediate,
+                Microsoft.Xna.Framework.Graphics.BlendState.Opaque);
 
 
                 EffectPass pass = effect.CurrentTechnique.Passes[0];
 
-                pass.Begin();
+                pass.Apply();
 
                 
                 // The tint is black. Whatever reaches the screen here depends on how the reflect
                 // shader uses its inputs.
-                spriteBatch.Draw(mainTarget.GetTexture(), Vector2.Zero, Microsoft.Xna.Framework.Graphics.Color.Black);
+                spriteBatch.Draw(mainTarget, Vector2.Zero, Microsoft.Xna.Framework.Color.Black);
                                 
-                
-                pass.End();
                 
                 spriteBatch.End();
 
-                effect.End();
 
             }
             else
             {
-                graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.Color.Red);
-                spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteBlendMode.AlphaBlend);
+                graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Red);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 // The message is split into chunks of up to 100 characters. Each chunk is drawn 20
                 // pixels below the previous one, so a very long message runs off the bottom of the
                 // screen.
@@ -312,7 +305,7 @@ namespace XnaAnimationCreator
 
                 for (int i = 0; i < lines.Count; i++)
                 {
-                    spriteBatch.DrawString(_errorFont, lines[i], new Vector2(10, 20 * i), Microsoft.Xna.Framework.Graphics.Color.White);
+                    spriteBatch.DrawString(_errorFont, lines[i], new Vector2(10, 20 * i), Microsoft.Xna.Framework.Color.White);
                 }
                 
 

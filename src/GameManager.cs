@@ -73,7 +73,7 @@ namespace XnaAnimationCreator {
                                 Rectangle enemyrec = enemigo1.SecuenciaPlayer.Frame.GetBoundBox(enemigo1.Invertido);
 
                                 if (enemyrec.Intersects(player.SecuenciaPlayer.Frame.GetBoundBox(player.Invertido))) {
-                                    foreach (var attack in enemigo1.Attacks) {
+                                    foreach (AttackInfoClass attack in enemigo1.Attacks) {
                                         if (attack.Active) {
                                             foreach (var hitpointName in attack.HitpointNames) {
                                                 if (enemigo1.HitPoints.HitPoints.ContainsKey(hitpointName)) {
@@ -126,7 +126,7 @@ namespace XnaAnimationCreator {
                                 enemigo2.SecuenciaPlayer.Frame.Position = enemigo2.Position;
 
                                 if (enemigo1.SecuenciaPlayer.Frame.BoundBox.Intersects(enemigo2.SecuenciaPlayer.Frame.BoundBox)) {
-                                    foreach (var attack in enemigo1.Attacks) {
+                                    foreach (AttackInfoClass attack in enemigo1.Attacks) {
                                         if (attack.Active) {
                                             foreach (var hitpointName in attack.HitpointNames) {
                                                 var enemyH = enemigo1.HitPoints.HitPoints[hitpointName];

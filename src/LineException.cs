@@ -32,6 +32,10 @@ namespace XnaAnimationCreator
         {
             get { return _name; }
         }
+        public bool ShouldBeDeleted { get; set; }
+        public void WriteInfoInFile(System.IO.TextWriter w) { }
+        public void ReadInfoFromFile(System.IO.TextReader r) { }
+        public string FileTag { get { return ""; } }
 
         #endregion
     }

@@ -970,7 +970,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER(ThisGame, this, parentChr);
+                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentChr);
 
                     if (c1 != null)
                     {
@@ -978,7 +978,7 @@ namespace XnaAnimationCreator
                     }
                     break;
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY(ThisGame, this, parentChr);
+                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentChr);
 
                     if (c1 != null)
                     {
@@ -987,7 +987,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET(ThisGame, this, parentChr);
+                    c1 = new ChrBASKET((Game1)ThisGame, this, parentChr);
 
                     if (c1 != null)
                     {
@@ -1016,7 +1016,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER(ThisGame, this, parentCharacter);
+                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
 
                     if (c1 != null)
                     {
@@ -1024,7 +1024,7 @@ namespace XnaAnimationCreator
                     }
                     break;
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY(ThisGame, this, parentCharacter);
+                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
 
                     if (c1 != null)
                     {
@@ -1033,7 +1033,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET(ThisGame, this, parentCharacter);
+                    c1 = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
 
                     if (c1 != null)
                     {
@@ -1069,7 +1069,7 @@ namespace XnaAnimationCreator
 
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER(ThisGame, this, parentChr);
+                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentChr);
 
                     if (c1 != null)
                     {
@@ -1078,7 +1078,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY(ThisGame, this, parentChr);
+                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentChr);
 
                     if (c1 != null)
                     {
@@ -1087,7 +1087,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET(ThisGame, this, parentChr);
+                    c1 = new ChrBASKET((Game1)ThisGame, this, parentChr);
 
                     if (c1 != null)
                     {
@@ -1118,7 +1118,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER(ThisGame, this, parentCharacter);
+                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
 
                     if (c1 != null)
                     {
@@ -1127,7 +1127,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY(ThisGame, this, parentCharacter);
+                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
 
                     if (c1 != null)
                     {
@@ -1136,7 +1136,7 @@ namespace XnaAnimationCreator
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET(ThisGame, this, parentCharacter);
+                    c1 = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
 
                     if (c1 != null)
                     {

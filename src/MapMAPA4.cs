@@ -90,7 +90,7 @@ namespace XnaAnimationCreator
             
             // Two-player mode needs both players to have chosen a ball. Otherwise one ball is used
             // for whichever player chose.
-            if (_juego.BP1 != BallEnum.Any && _juego.BP2 != BallEnum.Any)
+            if (_juego.BP1 != BallEnum.None && _juego.BP2 != BallEnum.None)
             {
                 _2Player = true;
                 Zoom = 1;
@@ -139,7 +139,7 @@ namespace XnaAnimationCreator
             {
                 _2Player = false;
                 // is P1
-                if (_juego.BP1 != BallEnum.Any)
+                if (_juego.BP1 != BallEnum.None)
                 {
                     switch (_juego.BP1)
                     {

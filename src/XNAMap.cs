@@ -388,13 +388,13 @@ namespace XnaAnimationCreator {
             Texts.Add(new TextToDraw(name, text, new Vector2((float)x, (float)y), totalSeconds, color));
         }
 
-        public void DrawText(string name,string text,double x, double y, double totalSeconds, Microsoft.Xna.Framework.Graphics.Color color,String fontName) {
+        public void DrawText(string name,string text,double x, double y, double totalSeconds, Microsoft.Xna.Framework.Color color,String fontName) {
             TextToDraw ttd=new TextToDraw(name, text, new Vector2((float)x, (float)y), totalSeconds, color);
             ttd.FontName = fontName;
             Texts.Add(ttd);
         }
 
-        public void DrawText(string name,List<string> text, double x, double y, double totalSeconds, Microsoft.Xna.Framework.Graphics.Color color, String fontName,TextToDraw.DeletingDelegate onTimeExpired) {
+        public void DrawText(string name,List<string> text, double x, double y, double totalSeconds, Microsoft.Xna.Framework.Color color, String fontName,TextToDraw.DeletingDelegate onTimeExpired) {
             TextToDraw ttd = new TextToDraw(name, text, new Vector2((float)x, (float)y), totalSeconds, color,onTimeExpired);
             ttd.FontName = fontName;
             Texts.Add(ttd);
@@ -1035,7 +1035,7 @@ namespace XnaAnimationCreator {
                 // state.
                 spriteBatch.End();
                 Particles.Draw(Scroll, Zoom, mapCapa.ZOrder, ultZOrder);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 ultZOrder = mapCapa.ZOrder;
             }
 
@@ -1055,7 +1055,7 @@ namespace XnaAnimationCreator {
             
             spriteBatch.End();
             Particles.Draw(Scroll, Zoom, 0, ultZOrder);
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             }
 
 
@@ -1091,7 +1091,7 @@ namespace XnaAnimationCreator {
                 Zoom *= Parallax;
             }
             SpriteClass spriteaDibujar=null;
-            if (element.TipoDeContenido==MapElement.TipoDeContenidoEnum.ImagenSimple) {
+            if (element.TipoDeContenido==MapElement.TipoDeContenidoEnum.Sprite) {
                 spriteaDibujar = element.Sprite;
             }
             else if (element.TipoDeContenido == MapElement.TipoDeContenidoEnum.AnimacionSprite) {
@@ -1119,7 +1119,7 @@ namespace XnaAnimationCreator {
                     // AlphaBlend, which costs one batch flush per such element.
                     if (element.DrawInAdditive) {
                         spriteBatch.End();
-                        spriteBatch.Begin(SpriteBlendMode.Additive);
+                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                     }
                     var screenDraw = XNAMap.ConvertirCoordenadasVirtualesAReales(element.Position, ScreenCenter, Scroll, Zoom * Parallax);
                     float scale = (float)Zoom;
@@ -1145,7 +1145,7 @@ namespace XnaAnimationCreator {
                         );
                     if (element.DrawInAdditive) {
                         spriteBatch.End();
-                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     }
                 }
             }
@@ -1765,7 +1765,7 @@ namespace XnaAnimationCreator {
             int[,] resultado = new int[tileGrid.CantTilesX, tileGrid.CantTilesY];
             for (int y = 0; y < tileGrid.CantTilesX - 1; y++) {
                 for (int x = 0; x < tileGrid.CantTilesY - 1; x++) {
-                    if (tileGrid.TileMap[y, x].Dureza == TileGrid.DurezaEnum.Traspasable) {
+                    if (tileGrid.TileMap[y, x].Dureza == TileGrid.EnumDureza.Empty) {
                         resultado[y, x] = 0;
                     }
                     else {

@@ -103,9 +103,9 @@ namespace XnaAnimationCreator
                     Textura tex = _map.PaletaSprites.Imagenes.GetTextura(attempt.NombreDeImagen);
                     if (tex != null)
                     {
-                        spriteBatch.Draw(tex.Textura2D, new Microsoft.Xna.Framework.Vector2(100, 100), attempt.SourceRect, new Microsoft.Xna.Framework.Graphics.Color(new Microsoft.Xna.Framework.Vector4(255, 255, 255, (float)alpha)));
+                        spriteBatch.Draw(tex.Textura2D, new Microsoft.Xna.Framework.Vector2(100, 100), attempt.SourceRect, new Microsoft.Xna.Framework.Color(new Microsoft.Xna.Framework.Vector4(255, 255, 255, (float)alpha)));
                         spriteBatch.DrawString(XnaGeneral.Fonts["ARIAL"], _attempt.ToString(),
-                            new Microsoft.Xna.Framework.Vector2(260, 95), new Microsoft.Xna.Framework.Graphics.Color(new Microsoft.Xna.Framework.Vector4(255, 255, 255, (float)alpha)));
+                            new Microsoft.Xna.Framework.Vector2(260, 95), new Microsoft.Xna.Framework.Color(new Microsoft.Xna.Framework.Vector4(255, 255, 255, (float)alpha)));
                     }
                 }
                 if (_mostrarLeavePractice)
@@ -114,7 +114,7 @@ namespace XnaAnimationCreator
                     Textura textura = _map.PaletaSprites.Imagenes.GetTextura(press.NombreDeImagen);
                     if (textura != null)
                     {
-                        spriteBatch.Draw(textura.Textura2D, new Microsoft.Xna.Framework.Vector2(899, 100), press.SourceRect, new Microsoft.Xna.Framework.Graphics.Color(new Microsoft.Xna.Framework.Vector3(255, 255, 255)));
+                        spriteBatch.Draw(textura.Textura2D, new Microsoft.Xna.Framework.Vector2(899, 100), press.SourceRect, new Microsoft.Xna.Framework.Color(new Microsoft.Xna.Framework.Vector3(255, 255, 255)));
                     }
                 }
             }
@@ -129,7 +129,7 @@ namespace XnaAnimationCreator
                     spriteBatch.Draw(tex.Textura2D,
                         _drawPos,
                         _sprite.SourceRect, 
-                        new Microsoft.Xna.Framework.Graphics.Color(new Microsoft.Xna.Framework.Vector3(255,255,255)));
+                        new Microsoft.Xna.Framework.Color(new Microsoft.Xna.Framework.Vector3(255,255,255)));
                 }
             }
         }

@@ -466,7 +466,7 @@ namespace XnaAnimationCreator
                 {
                     chr.GrabbedCharacter.Draw(spriteBatch);                    
                 }
-                if (Ln.Contenido != Linea.TipoDeContenido.Nada)
+                if (Ln.Contenido != Linea.TipoDeContenido.Ninguno)
                 {
                     //aca dibujamos todas las imagenes
                     //aca primero le pedimos las esquinas rotadas de la imagen, además le mandamos el point de referencia, para que las rota respecto a este giro(point)
@@ -509,7 +509,7 @@ namespace XnaAnimationCreator
                             Sprite = Ln.Animacion.GetKeyFrameNumber((int)Ln.CurrentFrame);
                         }
 
-                        if (Ln.Contenido != Linea.TipoDeContenido.Nada)
+                        if (Ln.Contenido != Linea.TipoDeContenido.Ninguno)
                         {
                             if (Ln.nombreDeEstaLinea.Contains("#I_"))
                             {
@@ -557,7 +557,7 @@ namespace XnaAnimationCreator
                                 if (!DrawingInAdditve)
                                 {
                                     spriteBatch.End();
-                                    spriteBatch.Begin(SpriteBlendMode.Additive);
+                                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                                     DrawingInAdditve = true;
                                 }
                             }
@@ -566,7 +566,7 @@ namespace XnaAnimationCreator
                                 if (DrawingInAdditve)
                                 {
                                     spriteBatch.End();
-                                    spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                                     DrawingInAdditve = false;
                                 }
                             }
@@ -585,7 +585,7 @@ namespace XnaAnimationCreator
                             // scale.
                             spriteBatch.Draw(Textura, new Vector2((float)VirtualPoint.X, (float)VirtualPoint.Y),
                                                   Rec,
-                                                  new Color(new Vector4(chr.TintRed, chr.TintGreen, chr.TintBlue, (float)Ln.Opacity)), TotalAngulo, new Vector2(ImageOffset, Ln.imagenOffsetXY.Y),
+                                                  new Color(new Vector4((float)chr.TintRed, (float)chr.TintGreen, (float)chr.TintBlue, (float)Ln.Opacity)), TotalAngulo, new Vector2(ImageOffset, Ln.imagenOffsetXY.Y),
                             new Vector2((float)( CharacterScale*Zoom * (double)Ln.ScaleXImagen), (float)(CharacterScale*Zoom * (double)Ln.ScaleYImagen)), Efecto, (float)Ln.zOrder);
                          }
                     }
@@ -597,7 +597,7 @@ namespace XnaAnimationCreator
             if (DrawingInAdditve)
             {
                 spriteBatch.End();
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             }
 
             // DrawFrame begins by zeroing m_refAngle, so after this line it holds −AngleOffset
@@ -632,7 +632,7 @@ namespace XnaAnimationCreator
             Lineas = Frame.m_Lineas.Values.Cast<Linea>().OrderByDescending(lin => lin.zOrder);
             foreach (Linea Ln in Lineas)
             {
-                if (Ln.Contenido != Linea.TipoDeContenido.Nada)
+                if (Ln.Contenido != Linea.TipoDeContenido.Ninguno)
                 {
                     //aca dibujamos todas las imagenes
                     //aca primero le pedimos las esquinas rotadas de la imagen, además le mandamos el point de referencia, para que las rota respecto a este giro(point)
