@@ -177,6 +177,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public string Abrir( string FileName )
         {
+            FileName = FileName.Replace( '\\', Path.DirectorySeparatorChar );
             StreamReader r = null;
             if ( File.Exists( FileName ) )
                 r = new StreamReader( FileName );

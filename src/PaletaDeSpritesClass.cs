@@ -141,9 +141,9 @@ namespace XnaAnimationCreator
         public void CargarPaletaDeSprites(String FileName, String spriteFolder )
         {
             Boolean FileExist = false;
-            if (System.IO.File.Exists(@"PALETAS\" + System.IO.Path.GetFileName(FileName)))
+            if (System.IO.File.Exists((@"PALETAS\" + System.IO.Path.GetFileName(FileName)).Replace('\\', Path.DirectorySeparatorChar)))
             {
-                PaletaFileName = @"PALETAS\" + System.IO.Path.GetFileName(FileName);
+                PaletaFileName = (@"PALETAS\" + System.IO.Path.GetFileName(FileName)).Replace('\\', Path.DirectorySeparatorChar);
                 FileName = PaletaFileName;
                 FileExist = true;
             }

@@ -622,6 +622,7 @@ namespace XnaAnimationCreator {
         /// is skipped.
         /// </summary>
         public String OpenMap(String FileName) {
+            FileName = FileName.Replace('\\', Path.DirectorySeparatorChar);
 
             if (!File.Exists(FileName)) {
                 throw new Exception("El mapa " + FileName + " no existe");

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using XnaAnimationCreator;
+using XnaAnimationCreator.Stubs;
 using Xunit;
 
 namespace XnaAnimationCreator.Tests
@@ -21,6 +23,9 @@ namespace XnaAnimationCreator.Tests
         static Exception _error;
 
         public static Game1 Game { get; private set; }
+        public static VirtualPads Pads { get; private set; }
+        /// <summary>How often the game asked to exit; the host keeps it running.</summary>
+        public static int Exits { get; private set; }
 
         /// <summary>Medals are saved under a folder of the test run's own, not the user's.</summary>
         public static void UseTestStorage()
@@ -39,7 +44,10 @@ namespace XnaAnimationCreator.Tests
                 {
                     Directory.SetCurrentDirectory(AppContext.BaseDirectory);
                     Game = new Game1();
+                    Pads = new VirtualPads(Game);
+                    Game.Components.Add(Pads);
                     Game.Components.Add(new Driver(Game));
+                    Game.Exiting += (sender, e) => { Exits++; e.Cancel = true; };
                     Game.Run();
                 }
                 catch (Exception e)
@@ -74,6 +82,20 @@ namespace XnaAnimationCreator.Tests
                 _go.Set();
                 Wait();
             }
+        }
+
+        /// <summary>Presses a button of a stand-in pad and lets it go, a few frames each.</summary>
+        public static void Press(PlayerIndex pad, Buttons button)
+        {
+            Hold(pad, button, true);
+            Hold(pad, button, false);
+        }
+
+        public static void Hold(PlayerIndex pad, Buttons button, bool down)
+        {
+            Start();
+            Pads.Set(pad, button, down);
+            Frames(3);
         }
 
         /// <summary>Runs the action on the game's thread, between two frames.</summary>
