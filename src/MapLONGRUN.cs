@@ -243,7 +243,7 @@ namespace XnaAnimationCreator
             if (Markers.Count == 0)
             {
                 SoundManager.Instance.StopAll();
-                SoundManager.Instance.Play("nivel1");
+                SoundManager.Instance.Play("nivel2");
             }
 
             Point pos = Flag("INICIO").Position;

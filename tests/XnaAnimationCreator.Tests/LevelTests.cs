@@ -144,6 +144,36 @@ namespace XnaAnimationCreator.Tests
             Assert.False(map.PauseCharacters);
         }
 
+        [Fact]
+        public void PausingBasketballStopsTheBallAndItsMusicStartResumesAndBLeavesForTheMenu()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                XNAMap map = Enter("LONGRUN", Buttons.X);
+                Character ball = map.Char("BASKET_1");
+
+                GameHost.Press(PlayerIndex.One, Buttons.Start);
+                double x = ball.PositionX;
+                GameHost.Frames(5);
+                Assert.Equal("MENU", map.Hud.Sprite.NombreDeSprite);
+                Assert.Equal(x, ball.PositionX);
+                Assert.False(SoundManager.Instance.IsPlaying("nivel1") || SoundManager.Instance.IsPlaying("nivel2"));
+
+                GameHost.Press(PlayerIndex.One, Buttons.Start);
+                Assert.Null(map.Hud.Sprite);
+                Assert.True(ball.PositionX > x && SoundManager.Instance.IsPlaying("nivel2"));
+
+                GameHost.Press(PlayerIndex.One, Buttons.Start);
+                GameHost.Press(PlayerIndex.One, Buttons.B);
+                Assert.IsType<MapMAINMENU>(Juego.Get.MapaCargado);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
         [Theory]
         [InlineData("MAPA3", Buttons.A, "SOCCER_1", false, "FINISH_EASY", "1G1", 1)]
         [InlineData("MAPA4", Buttons.Y, "VOLLEY_1", false, "FINISH_MEDIUM", "2G1", 5)]
