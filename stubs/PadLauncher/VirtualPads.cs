@@ -98,26 +98,16 @@ namespace XnaAnimationCreator.Stubs
                 (name, assembly, path) => name == Sdl ? LoadSdlAsMonoGameDoes() : IntPtr.Zero);
         }
 
-        // Same file names and search order as MonoGame 3.8.3 (Sdl.GetNativeLibrary and
+        // Same file names and search order as MonoGame 3.8.3 on Linux (Sdl.GetNativeLibrary and
         // FuncLoader.LoadLibraryExt); loading an already loaded library returns its handle.
         static IntPtr LoadSdlAsMonoGameDoes()
         {
-            string file, rid;
-            if (OperatingSystem.IsWindows()) { file = "SDL2.dll"; rid = Environment.Is64BitProcess ? "win-x64" : "win-x86"; }
-            else if (OperatingSystem.IsMacOS()) { file = "libSDL2-2.0.0.dylib"; rid = "osx"; }
-            else { file = "libSDL2-2.0.so.0"; rid = "linux-x64"; }
-
-            string dir = Path.GetDirectoryName(AppContext.BaseDirectory) ?? "./";
-            string[] candidates = OperatingSystem.IsMacOS()
-                ? new[] { Path.Combine(dir, file), Path.Combine(dir, "..", "Frameworks", file) }
-                : new[] { Path.Combine(dir, Environment.Is64BitProcess ? "x64" : "x86", file) };
-            foreach (string candidate in candidates)
-                if (NativeLibrary.TryLoad(candidate, out IntPtr handle))
-                    return handle;
+            const string file = "libSDL2-2.0.so.0";
+            string dir = AppContext.BaseDirectory;
             foreach (string candidate in new[] {
-                Path.Combine(dir, "runtimes", rid, "native", file),
+                Path.Combine(dir, Environment.Is64BitProcess ? "x64" : "x86", file),
+                Path.Combine(dir, "runtimes", "linux-x64", "native", file),
                 Path.Combine(dir, file),
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file),
                 file })
                 if (NativeLibrary.TryLoad(candidate, out IntPtr handle))
                     return handle;
