@@ -197,8 +197,7 @@ namespace XnaAnimationCreator.Tests
                 GameHost.Press(PlayerIndex.One, Buttons.A);
                 Assert.IsType<MapMEDALSROOM>(Juego.Get.MapaCargado);
                 Assert.True(Juego.Get.MapaCargado.Element(medal).Visible);
-                string save = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StorageDemo", "socce.sav");
-                Assert.Equal(1, File.ReadAllBytes(save)[saveIndex]);
+                Assert.Equal(1, File.ReadAllBytes(MedalsTests.SaveFile)[saveIndex]);
                 field.SetValue(null, false);
                 Medals.OpenGame(PlayerIndex.One);
                 Medals.Update();

@@ -9,7 +9,7 @@ namespace XnaAnimationCreator.Tests
     [Collection("Game")]
     public class MedalsTests
     {
-        static string SaveFile
+        internal static string SaveFile
         {
             get
             {

@@ -33,6 +33,18 @@ namespace XnaAnimationCreator.Tests
         }
 
         [Fact]
+        public void PadOneDownMovesTheSelectorAndUpFromSoccerWrapsToExit()
+        {
+            MapMAINMENU menu = MenuAt(0);
+
+            GameHost.Press(PlayerIndex.One, Buttons.DPadDown);
+            Assert.Equal(210, menu.Element("SELECTOR").PositionY);
+            GameHost.Press(PlayerIndex.One, Buttons.DPadUp);
+            GameHost.Press(PlayerIndex.One, Buttons.DPadUp);
+            Assert.Equal(507, menu.Element("SELECTOR").PositionY);
+        }
+
+        [Fact]
         public void ChallengeControlsAndCreditsShowAndBReturnsToTheMenu()
         {
             foreach (var (entry, screen) in new[] { (3, typeof(MapBEATMENU)), (5, typeof(MapCONTROLSMENU)), (6, typeof(MapCREDITSMENU)) })

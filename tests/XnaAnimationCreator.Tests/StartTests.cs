@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using XnaAnimationCreator;
 using Xunit;
 
@@ -73,21 +71,6 @@ namespace XnaAnimationCreator.Tests
                 sound.Resume("practica");
                 Assert.False(sound.IsPlaying("practica"));
             });
-        }
-
-        [Fact]
-        public void PadOneDownMovesTheSelectorAndUpFromSoccerWrapsToExit()
-        {
-            GameHost.Do(() => Juego.Get.LoadMap("MAINMENU"));
-            MapMAINMENU menu = (MapMAINMENU)Juego.Get.MapaCargado;
-            while (menu.Element("SELECTOR").PositionY != 162)
-                GameHost.Press(PlayerIndex.One, Buttons.DPadDown);
-
-            GameHost.Press(PlayerIndex.One, Buttons.DPadDown);
-            Assert.Equal(210, menu.Element("SELECTOR").PositionY);
-            GameHost.Press(PlayerIndex.One, Buttons.DPadUp);
-            GameHost.Press(PlayerIndex.One, Buttons.DPadUp);
-            Assert.Equal(507, menu.Element("SELECTOR").PositionY);
         }
     }
 }
