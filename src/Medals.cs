@@ -132,6 +132,7 @@ namespace XnaAnimationCreator
         static bool doOpenGame(StorageDevice device)
         {
             StorageContainer container = null;
+            FileStream stream = null;
             try
             {
                 container = device.OpenContainer("StorageDemo");
@@ -147,7 +148,7 @@ namespace XnaAnimationCreator
                 }
 
                 // Open the file.
-                FileStream stream = File.Open(filename, FileMode.Open);
+                stream = File.Open(filename, FileMode.Open);
 
                 // Read the data from the file.
                 BinaryReader r = new BinaryReader(stream);
@@ -162,6 +163,8 @@ namespace XnaAnimationCreator
             }
             catch (Exception)
             {
+                if (stream != null)
+                    stream.Close();
                 if (container != null && !container.IsDisposed)
                     container.Dispose();
 
@@ -292,9 +295,8 @@ namespace XnaAnimationCreator
 
                     if (_openRequest)
                     {
-                        doOpenGame(_device);
+                        _opened = doOpenGame(_device);
                         _openRequest = false;
-                        _opened = true;
                     }
                     _saveRequest = false;
                     _openRequest = false;

@@ -340,11 +340,11 @@ namespace XnaAnimationCreator
         //================================================
         public void Update()
         {
-            // Does nothing only when neither player is active; with limits enabled the code below
-            // still reads Character, so that path needs the first player set.
+            // Does nothing when neither player is active, or when limits are enabled and there is
+            // no first player: the limited path below follows only Character.
             if (Character == null || !Character.Active)
             {
-                if (Character2 == null || !Character2.Active)
+                if (Character2 == null || !Character2.Active || (_enableLimit && Character == null))
                 {
                     return;
                 }

@@ -145,6 +145,23 @@ namespace XnaAnimationCreator.Tests
         }
 
         [Fact]
+        public void ALimitedScrollWithOnlyTheSecondBallLeavesTheScrollAsItWas()
+        {
+            GameHost.Do(() =>
+            {
+                Character ball = XnaGeneral.GetMap("MAPA4").Char("BASKET_1");
+                var scroll = new ScrollManagerClass(XnaGeneral.GetMap("MAPA4"), null, 1f);
+                scroll.SetLimits(Point.Zero, new Point(2000, 1000));
+                scroll.Character2 = ball;
+                bool active = ball.Active;
+                ball.Active = true;
+                scroll.Update();
+                ball.Active = active;
+                Assert.Equal(Vector2.Zero, scroll.CurrentScroll);
+            });
+        }
+
+        [Fact]
         public void PausingBasketballStopsTheBallAndItsMusicStartResumesAndBLeavesForTheMenu()
         {
             Guide.SimulateTrialMode = false;

@@ -62,5 +62,20 @@ namespace XnaAnimationCreator.Tests
             Assert.True(Medals.Medal1G1 && Medals.Medal3S2);
             Assert.False(Medals.Medal1S1 || Medals.Medal2G2 || Medals.Medal3G2);
         }
+
+        [Fact]
+        public void AShortSaveFileOnTheRememberedDeviceLeavesMedalsUnopened()
+        {
+            GameHost.UseTestStorage();
+            Medals.OpenGame(PlayerIndex.One);
+            Medals.Update();
+            File.WriteAllBytes(SaveFile, new byte[] { 1, 0, 1 });
+            Medals.Opened = false;
+
+            Medals.OpenGame(PlayerIndex.One);
+            Medals.Update();
+            Assert.False(Medals.Opened);
+            File.Delete(SaveFile);
+        }
     }
 }
