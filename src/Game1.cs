@@ -133,11 +133,10 @@ namespace XnaAnimationCreator
              _miJuego.GameManager = m_gameManager;
 
             
-             // Fonts are registered under fixed keys. Adding the same key twice throws, so this
-             // must run only once.
-             XnaGeneral.Fonts.Add("ARIAL", Content.Load<SpriteFont>(@"Fonts\Arial"));
-             XnaGeneral.Fonts.Add("DIALOG", Content.Load<SpriteFont>(@"Fonts\Distress"));
-             XnaGeneral.Fonts.Add("TAHOMA", Content.Load<SpriteFont>(@"Fonts\Tahoma"));
+             // Fonts are registered under fixed keys, set again when the content is reloaded.
+             XnaGeneral.Fonts["ARIAL"] = Content.Load<SpriteFont>(@"Fonts\Arial");
+             XnaGeneral.Fonts["DIALOG"] = Content.Load<SpriteFont>(@"Fonts\Distress");
+             XnaGeneral.Fonts["TAHOMA"] = Content.Load<SpriteFont>(@"Fonts\Tahoma");
              
                 // The whole scene is drawn off-screen into this target and then passed through the
                 // reflect shader. Its size must match the back buffer so the scene is copied one
@@ -253,8 +252,7 @@ namespace XnaAnimationCreator
                 spriteBatch.End();
 
                 // base.Draw runs while mainTarget is still bound, so drawable components also end
-                // up in the shader input. A second base.Draw below runs after the target is
-                // released.
+                // up in the shader input. The error screen below draws them on its own.
                 base.Draw(gameTime);
 
                 graphics.GraphicsDevice.SetRenderTarget(null);
@@ -311,12 +309,10 @@ namespace XnaAnimationCreator
 
                 spriteBatch.End();
 
-                                
+                base.Draw(gameTime);
 
 
             }
-
-            base.Draw(gameTime);
         }
 
         /// <summary>

@@ -292,9 +292,8 @@ namespace XnaAnimationCreator
                 }
                 Juego.Get.LoadMap(Juego.Get.SelectedMap);
             }
-            // Y picks competitive mode. If B and Y are both down on the same frame, both blocks
-            // run in order: ModoCooperativo ends up false, and LoadMap is called twice.
-            if (XNAInput.VP1.Y || XNAInput.VP2.Y)
+            // Y picks competitive mode. If B and Y are both down on the same frame, B wins.
+            else if (XNAInput.VP1.Y || XNAInput.VP2.Y)
             {
                 Juego.Get.ModoCooperativo = false;
                 if (Juego.Get.SelectedMap == "MAPA3TRIAL" && !Guide.IsTrialMode)

@@ -141,9 +141,15 @@ namespace XnaAnimationCreator
         {
             // Both collections are read in order from one stream, items section first.
             System.IO.StreamReader pr = new System.IO.StreamReader(filename);
-            _inventoryItems.ReadInfoFromFile(pr, "INVENTORYITEMSCOLLECTION"); 
-            _inventoryMescla.ReadInfoFromFile(pr, "INVENTORYMESCLACOLLECTION");
-            pr.Close();
+            try
+            {
+                _inventoryItems.ReadInfoFromFile(pr, "INVENTORYITEMSCOLLECTION"); 
+                _inventoryMescla.ReadInfoFromFile(pr, "INVENTORYMESCLACOLLECTION");
+            }
+            finally
+            {
+                pr.Close();
+            }
 
             // Preloads the palette of every item that names one.
             foreach (InventoryItem ii in _inventoryItems)
