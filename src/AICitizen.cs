@@ -73,6 +73,7 @@ namespace XnaAnimationCreator
                             // idle character sometimes jumps.
                             if (Rnd.GetInt(1, 2) == 1)
                                 Character.KeyJump = true;
+                            _timeOut = Rnd.GetInt(1, 4);
 
                             // With fewer than two flags there is no patrol route, so the character
                             // stays idle and only jumps now and then.

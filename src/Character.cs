@@ -2110,16 +2110,16 @@ namespace XnaAnimationCreator
             m_SecPlayer.GoToNextFrame(true, frameSpeed);
             _hitPointsRecalculados = false;
 
-            // The grabbed character follows the named line of the current frame. X is mirrored
-            // with facing, and the grabbed character faces the other way and takes the line's
-            // angle, negated.
+            // The grabbed character follows the start of the named line of the current frame. X is
+            // mirrored with facing, and the grabbed character faces the other way and takes the
+            // line's angle, negated.
             if (GrabbingSomeone && m_SecPlayer.Frame.m_Lineas.ContainsKey(GrabLineToFollow))
             {
                 Linea linea = m_SecPlayer.Frame.m_Lineas[GrabLineToFollow];
                 int signo = 1;
                 if (Invertido)
                     signo = -1;
-                GrabbedCharacter.Position = new Point(Position.X + signo * linea.Inicio.X, linea.Fin.Y + Position.Y);
+                GrabbedCharacter.Position = new Point(Position.X + signo * linea.Inicio.X, linea.Inicio.Y + Position.Y);
                 GrabbedCharacter.FaceLeft = !FaceLeft;
                 GrabbedCharacter.AngleOffset = -(double)linea.Angulo;
             }
@@ -2814,7 +2814,7 @@ namespace XnaAnimationCreator
                                         {
                                             // The side of the intersection decides the push. A
                                             // wall to the left pushes right, and a wall to the
-                                            // right pushes left.
+                                            // right or right at PositionX pushes left.
                                             if (X < PositionX)
                                             {
                                                 PisoX = 1;
@@ -2823,7 +2823,7 @@ namespace XnaAnimationCreator
                                                 // % of it. A speed of 10 becomes -3.
                                                 DireccionX = -0.3 * DireccionX;
                                             }
-                                            if (X > PositionX)
+                                            if (X >= PositionX)
                                             {
                                                 PisoX = -1;
                                                 PositionX -= 1;
@@ -2960,7 +2960,7 @@ namespace XnaAnimationCreator
                                             PositionX += 1;
                                             DireccionX = -0.3 * DireccionX;
                                         }
-                                        if (X > PositionX)
+                                        if (X >= PositionX)
                                         {
                                             PisoX = -1;
                                             PositionX -= 1;
@@ -3724,7 +3724,7 @@ namespace XnaAnimationCreator
         public HitPoint GetHitpoint(string name)
         {
             HitPoint hitpoint = null;
-            if (_hitpointsAntes.HitPoints.ContainsKey(name))
+            if (_hitpointsAntes != null && _hitpointsAntes.HitPoints.ContainsKey(name))
                 hitpoint = _hitpointsAntes.HitPoints[name];
             return hitpoint;
         }
@@ -3924,22 +3924,22 @@ namespace XnaAnimationCreator
         }
 
         /// <summary>
-        /// PlayerMotionSpeed is mapped linearly from |DireccionY| / maxspeed onto the range min to
-        /// max. With maxspeed 10, |DireccionY| 5, min 1 and max 2, it gives 1.5.
+        /// PlayerMotionSpeed is mapped linearly from |DireccionX| / maxspeed onto the range min to
+        /// max. With maxspeed 10, |DireccionX| 5, min 1 and max 2, it gives 1.5.
         /// </summary>
         public void Run(double aceleration, double maxspeed, double minPlayerMotionSpeed, double maxPlayerMontionSpeed)
         {
             if (Face == CharDir.Right)
             {
-                if (DireccionY < maxspeed)
-                    DireccionY += (float)aceleration;
+                if (DireccionX < maxspeed)
+                    DireccionX += (float)aceleration;
             }
             else if (Face == CharDir.Left)
             {
-                if (DireccionY > -maxspeed)
-                    DireccionY -= (float)aceleration;
+                if (DireccionX > -maxspeed)
+                    DireccionX -= (float)aceleration;
             }
-            PlayerMotionSpeed = System.Math.Abs(DireccionY) / maxspeed *
+            PlayerMotionSpeed = System.Math.Abs(DireccionX) / maxspeed *
                 (maxPlayerMontionSpeed - minPlayerMotionSpeed) + minPlayerMotionSpeed;
         }
         public void Walk()

@@ -30,8 +30,7 @@ namespace XnaAnimationCreator {
 
         /// <summary>
         /// Treats hitpoints as circles at their Fin points. It compares the squared distance with
-        /// the sum of squared radii, not the squared sum of radii: two radius-5 circles collide
-        /// within about 7.07 rather than 10.
+        /// the squared sum of radii: two radius-5 circles collide within 10.
         /// </summary>
         public bool DoesHitpointCollide(HitPoint h1, HitPoint h2) {
             double dx = h1.Fin.X - h2.Fin.X;
@@ -41,7 +40,7 @@ namespace XnaAnimationCreator {
             double dre = (double)h1.Diameter / 2;
             double drr = (double)h2.Diameter / 2;
 
-            return dc <= ((dre * dre) + (drr * drr));
+            return dc <= ((dre + drr) * (dre + drr));
         }
 
         public void VerificarTodasLasColisiones() {
@@ -112,6 +111,7 @@ namespace XnaAnimationCreator {
                             }
                         }
                     }
+                }
 
                     //##############################################
                     //Verificar si el character hiere a otros enemigos
@@ -119,9 +119,9 @@ namespace XnaAnimationCreator {
                     //ver cuales son los hitpoints tiene el objeto
                     if (enemigo1.CanHitEnemies && enemigo1.Attacking) {
                         enemigo1.SecuenciaPlayer.Frame.Position = enemigo1.Position;
-                        // This loop walks the live list, not a copy, and it looks up hitpoints
-                        // without a ContainsKey check.
-                        foreach (var enemigo2 in _characters) {
+                        // This loop walks a copy too, so a die event that removes a character
+                        // does not break it.
+                        foreach (var enemigo2 in _copyCharacters2) {
                             if ( (object)enemigo2!=(object)enemigo1 && !enemigo2.IsAPlayer) {
                                 enemigo2.SecuenciaPlayer.Frame.Position = enemigo2.Position;
 
@@ -129,10 +129,13 @@ namespace XnaAnimationCreator {
                                     foreach (AttackInfoClass attack in enemigo1.Attacks) {
                                         if (attack.Active) {
                                             foreach (var hitpointName in attack.HitpointNames) {
+                                                if (!enemigo1.HitPoints.HitPoints.ContainsKey(hitpointName)) continue;
                                                 var enemyH = enemigo1.HitPoints.HitPoints[hitpointName];
 
-
-                                                foreach (var enemy2Hitpoint in enemigo2.HitPoints.HitPoints.Values) {
+                                                // A copy again, as the hit callbacks may change the dictionary.
+                                                _hitpointC2.Clear();
+                                                _hitpointC2.AddRange(enemigo2.HitPoints.HitPoints.Values);
+                                                foreach (var enemy2Hitpoint in _hitpointC2) {
                                                     if (DoesHitpointCollide(enemyH, enemy2Hitpoint)) {
                                                         enemigo2.YouGotHit(enemigo1, enemyH, enemy2Hitpoint,attack);
                                                         enemigo1.YouHitSomeone(enemigo2, enemy2Hitpoint, enemyH,attack);
@@ -146,7 +149,6 @@ namespace XnaAnimationCreator {
                             }
                         }
                     }
-                }
             }
             #endregion
         }

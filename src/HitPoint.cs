@@ -269,6 +269,7 @@ namespace XnaAnimationCreator
             fin.Y = h.fin.Y;
             angulo = h.angulo;
             distancia = h.distancia;
+            m_AnguloDeLineaQueLinkea = h.m_AnguloDeLineaQueLinkea;
             OffSetAngulo = h.OffSetAngulo;
             Diameter = h.Diameter;
             ZOrder = h.ZOrder;

@@ -660,6 +660,10 @@ namespace XnaAnimationCreator
             w.WriteLine("CurrentFrame=" + CurrentFrame);
             w.WriteLine("AnimLoopPlay=" + AnimLoopPlay);
             w.WriteLine("AnimPlaySpeed=" + AnimPlaySpeed);
+            w.WriteLine("UsarAnguloDelPadre=" + UsarAnguloDelPadre);
+            w.WriteLine("DrawInAdditive=" + DrawInAdditive);
+            w.WriteLine("Atenuacion=" + Atenuacion);
+            w.WriteLine("AtenuacionInversa=" + AtenuacionInversa);
 
             w.WriteLine("</LINEA>");
        
@@ -1283,7 +1287,7 @@ namespace XnaAnimationCreator
 
             double a = (l2.Y - l1.Y) / (double)(l2.X - l1.X);
 
-            double c = l1.X * a + l1.Y;
+            double c = l1.Y - (a * l1.X);
 
             if ((p.Y - c) / (double)a > p.X)
             {
@@ -1310,7 +1314,7 @@ namespace XnaAnimationCreator
 
             double a = (l2.Y - l1.Y) / (double)(l2.X - l1.X);
 
-            double c = l1.X * a + l1.Y;
+            double c = l1.Y - (a * l1.X);
 
             if ((a * p.X + c) >= p.Y)
             {
@@ -1447,10 +1451,14 @@ namespace XnaAnimationCreator
                     return false;
             }
 
+            // Two horizontal segments on the same row meet where their X ranges overlap.
             if (p1.Y == p2.Y && q1.Y == q2.Y)
             {
                 if (p1.Y != q1.Y)
                     return false;
+                X = Math.Max(Math.Min(p1.X, p2.X), Math.Min(q1.X, q2.X));
+                Y = p1.Y;
+                return X <= Math.Min(Math.Max(p1.X, p2.X), Math.Max(q1.X, q2.X));
             }
 
             

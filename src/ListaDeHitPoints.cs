@@ -244,9 +244,8 @@ namespace XnaAnimationCreator
             if (viejoNom == nuevoNom)
                 return "";
 
-            // An empty old name passes this check, but the lookup below throws unless a point with
-            // an empty name exists; an unknown old name also throws.
-            if (viejoNom == "" || !HitPoints.ContainsKey(nuevoNom))
+            // An unknown old name makes the lookup below throw.
+            if (!HitPoints.ContainsKey(nuevoNom))
             {
                 // cambiar el nombre. es válido.
                 var h = HitPoints[viejoNom];

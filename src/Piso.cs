@@ -312,8 +312,7 @@ namespace XnaAnimationCreator
                 _boundBox.Width = Math.Abs(P1.X - P2.X);
 
                 // For a vertical segment the slope is undefined, so A and C keep whatever values
-                // they had before. Perpendicular is never set back to false here, so a segment
-                // that was vertical once stays marked as perpendicular.
+                // they had before. Perpendicular is set back to false once it is no longer vertical.
                 if (P1.X == P2.X)
                 {
                     _perpendicular = true;
@@ -321,6 +320,7 @@ namespace XnaAnimationCreator
                 }
                 else
                 {
+                    _perpendicular = false;
                     Linea.GetLineFunction(P1, P2, out _a, out _c);
                 }
             }
