@@ -275,22 +275,24 @@ namespace XnaAnimationCreator
 
             for (int i = 0; i < Scripts.Count; i++)
             {
-                if (Scripts[i].ToUpper().Contains("@LABEL") && Scripts[i].ToUpper().Contains(oldLabel))
+                // Only the line whose whole name is oldLabel matches, and only that name is
+                // replaced, so the keyword and other labels' names are left alone.
+                if (Scripts[i].ToUpper().Contains("@LABEL") && Scripts[i].ToUpper().Replace("@LABEL", "").Trim() == oldLabel)
                 {
                     // An empty new name blanks the whole label line; the Replace below then leaves
                     // it empty.
                     if (newLabel == "")
                         Scripts[i] = "";
 
-                    Scripts[i] = Scripts[i].ToUpper().Replace(oldLabel, newLabel);
+                    Scripts[i] = Scripts[i].ToUpper().Replace("@LABEL " + oldLabel, "@LABEL " + newLabel);
                 }
 
                 // @GOTO lines are updated only when renaming; after a deletion they keep the old
                 // name.
-                if (Scripts[i].ToUpper().Contains("@GOTO") && Scripts[i].ToUpper().Contains(oldLabel)
+                if (Scripts[i].ToUpper().Contains("@GOTO") && Scripts[i].ToUpper().Replace("@GOTO", "").Trim() == oldLabel
                      && newLabel !="")
                 {
-                    Scripts[i] = Scripts[i].ToUpper().Replace(oldLabel, newLabel).Trim();
+                    Scripts[i] = Scripts[i].ToUpper().Replace("@GOTO " + oldLabel, "@GOTO " + newLabel).Trim();
                 }
             }
             return "";

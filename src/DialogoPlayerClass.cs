@@ -342,6 +342,10 @@ namespace XnaAnimationCreator
                 {
                     m_state = DialogoState.Nada;
                 }
+                else
+                {
+                    return;
+                }
             }
 
             
@@ -380,8 +384,7 @@ namespace XnaAnimationCreator
         		    // that line so the next call starts the new speaker from it.
         		    if (m_state == DialogoState.LineaDeDialogo)
         		    {
-		                // m_curPersonaje is used as one-based here, while IndexOf below yields a
-		                // zero-based value; the speaker at index 0 is therefore never reported.
+		                // m_curPersonaje is one-based, so 0 means no speaker yet.
 		                if (m_curPersonaje > 0 && ActualizarDialogo != null)
 		                {
 		                    ActualizarDialogo(m_curPersonaje, Dialogo.Personajes[m_curPersonaje - 1], Lineas);
@@ -397,7 +400,7 @@ namespace XnaAnimationCreator
 
 		                if (Dialogo.Personajes.Contains(tempStr.ToUpper()))
 		                {
-		                    m_curPersonaje = Dialogo.Personajes.IndexOf(tempStr.ToUpper());
+		                    m_curPersonaje = Dialogo.Personajes.IndexOf(tempStr.ToUpper()) + 1;
 		                }
 		                else
 		                {
@@ -865,9 +868,8 @@ namespace XnaAnimationCreator
             char[] space = { ' ' };
 
             m_state = DialogoState.Nada;
-            // Steps past the @EndQuestion line; a @Goto below overrides this, and the commands
-            // after the first @Goto are skipped.
-            Position++;
+            // Position is already past the @EndQuestion line; a @Goto below overrides it, and the
+            // commands after the first @Goto are skipped.
 
             foreach (string command in commands)
             {

@@ -26,7 +26,9 @@ namespace XnaAnimationCreator
                 // A different instance with the same name replaces the old one in place, keeping
                 // its index; adding the same instance again does nothing; removal and addition
                 // events both fire.
-                if (arg.Name == _items[i].Name && (object)_items[i] != (object)arg)
+                if ((object)_items[i] == (object)arg)
+                    return;
+                if (arg.Name == _items[i].Name)
                 {
                     if (OnItemRemoved != null)
                         OnItemRemoved(_items[i]);
@@ -40,6 +42,8 @@ namespace XnaAnimationCreator
                 }
             }
             _items.Add(arg);
+            if (OnItemAdded != null)
+                OnItemAdded(arg);
         }
         public void Remove(string name)
         {
@@ -47,6 +51,9 @@ namespace XnaAnimationCreator
             {
                 if (String.Compare(_items[i].Name, name, true) == 0)
                 {
+                    if (OnItemRemoved != null)
+                        OnItemRemoved(_items[i]);
+
                     _items.RemoveAt(i);
                 }
             }

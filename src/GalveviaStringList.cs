@@ -13,9 +13,8 @@ namespace XnaAnimationCreator
 
         public void Add(string nombre) //SI NO EXISTE 
         {
-            // Duplicate check here is case-sensitive, while Exists, Contains and Remove ignore
-            // case, so "Key" and "KEY" can both be stored.
-            if (_lista.Contains(nombre) == false)
+            // Duplicates are checked ignoring case, like Exists, Contains and Remove.
+            if (Contains(nombre) == false)
             {
                 _lista.Add(nombre);
             }

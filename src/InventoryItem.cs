@@ -83,8 +83,8 @@ namespace XnaAnimationCreator
 
     }
     /// <summary>
-    /// Reads key=value lines until the closing tag. The whole line is upper-cased first, so every
-    /// value read back, names included, is in upper case.
+    /// Reads key=value lines until the closing tag. Keys are matched in any case; values keep
+    /// their case, except the name, which is upper-cased as in the constructor.
     /// </summary>
     public void ReadInfoFromFile(TextReader r)
     {
@@ -93,17 +93,17 @@ namespace XnaAnimationCreator
       char[] sep = new char[] { '=' };
       while ((line = r.ReadLine()) != null)
       {
-        line = line.Trim().ToUpper();
-        if (line == "</INVENTORYITEM>")
+        line = line.Trim();
+        if (line.ToUpper() == "</INVENTORYITEM>")
             return;
 
-        // A value containing '=' is cut at the first one, and a line without '=' and with a known
-        // key throws on arr[1].
-        arr = line.Split(sep);
-        switch (arr[0])
+        // Only the first '=' separates, so a value may contain '='; a line without '=' and with a
+        // known key throws on arr[1].
+        arr = line.Split(sep, 2);
+        switch (arr[0].ToUpper())
         {
            case "NAME":
-            _name = arr[1];
+            _name = arr[1].ToUpper();
             break;
            case "NOTA":
             _nota = arr[1];
@@ -118,8 +118,7 @@ namespace XnaAnimationCreator
             _playerStartsWithItem = Boolean.Parse(arr[1].ToLower());
             break;
            case "TEXTOADECIR":
-            // Text to say is stored lower-cased on load, losing the case that was written.
-            _textoADecir = arr[1].ToLower();
+            _textoADecir = arr[1];
             break;
         }
       }

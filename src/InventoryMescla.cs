@@ -51,12 +51,11 @@ namespace XnaAnimationCreator
             if (_nombreItem1 == _nombreItemOut || _nombreItem2 == _nombreItemOut)
                 throw new Exception("EL ITEM GENERADO DEBE SER DISTINTO QUE CULQUIERA DE LOS ITEM PADRES");
             // The name uses the order-independent pair, so A+B and B+A get the same key and a
-            // collection keeps one mix per pair; it uses the untrimmed, original-case arguments,
-            // and Name upper-cases and trims it when read.
-            if (String.Compare(nombreI1, nombreI2) < 0)
-                _name = nombreI1 + "+" + nombreI2;
+            // collection keeps one mix per pair; it uses the trimmed, upper-cased names.
+            if (String.Compare(_nombreItem1, _nombreItem2) < 0)
+                _name = _nombreItem1 + "+" + _nombreItem2;
             else
-                _name = nombreI2 + "+" + nombreI1;
+                _name = _nombreItem2 + "+" + _nombreItem1;
             _item1SePierde = sePierde1;
             _item2SePierde = sePierde2;
             _textoADecir = textoADecir;
@@ -102,7 +101,7 @@ namespace XnaAnimationCreator
 
                 // Only the key is trimmed and upper-cased, so values keep their case apart from
                 // the item names, which the setters upper-case.
-                arr = line.Split(sep);
+                arr = line.Split(sep, 2);
                 switch (arr[0].Trim().ToUpper())
                 {
                     case "NAME":

@@ -409,9 +409,10 @@ namespace XnaAnimationCreator
                         num = _refPreguntas.Y + (i * _sepPreguntas);
                         if ((_mouse.Y >= num) && (_mouse.Y < (num + _sepPreguntas)))
                         {
+                            // Cleared first, so a reply list the next node asks for stays open.
+                            _haciendoPreguntas = false;
                             _dialogoPlayer.EligioRespuestaNumero(i + 1);
                             _dialogoPlayer.IrAProximaLinea(false);
-                            _haciendoPreguntas = false;
                             break;
                         }
                     }

@@ -36,10 +36,9 @@ namespace XnaAnimatorCreator
         {
             for (int i = 0; i < _items.Count; i++)
             {
-                // This match is case-sensitive, while Remove(string), Exist and GetByName ignore
-                // case. So "Door" and "DOOR" can both be added, and a lookup returns whichever
-                // comes first.
-                if (arg.Name == _items[i].Name)
+                // Case is ignored here, as in Remove(string), Exist and GetByName, so "Door"
+                // replaces "DOOR".
+                if (string.Compare(arg.Name, _items[i].Name, true) == 0)
                 {
                     // Both events fire before the slot is overwritten, so handlers still find the
                     // old item in the collection.
@@ -50,6 +49,7 @@ namespace XnaAnimatorCreator
                 }
             }
             _items.Add(arg);
+            if (OnItemAdded != null) OnItemAdded(arg);
         }
         /// <summary>
         /// elimina los objetos que tengan este nombre
@@ -60,7 +60,10 @@ namespace XnaAnimatorCreator
             for (int i = _items.Count - 1; i >= 0; i--)
             {
                 if (string.Compare(_items[i].Name, name, true) == 0)
+                {
+                    if (OnItemRemoved != null) OnItemRemoved(_items[i]);
                     _items.RemoveAt(i);
+                }
             }
         }
         /// <summary>

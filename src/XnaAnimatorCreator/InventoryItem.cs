@@ -83,21 +83,18 @@ namespace XnaAnimatorCreator
 
             while ((linea = r.ReadLine()) != null)
             {
-                // The whole line is upper-cased, so values come back upper case. "name=Key" reads
-                // back as "KEY". Case-insensitive lookups still find it, but Add's exact-name
-                // match does not.
-                linea = linea.Trim().ToUpper();
-                if (linea == "</INVENTORYITEM>")
+                // Only the key is matched in any case; values come back as they were written.
+                linea = linea.Trim();
+                if (linea.ToUpper() == "</INVENTORYITEM>")
                 {
                     return;
                 }
                 else
                 {
-                    // Splitting happens at every '=', so a value containing '=' keeps only the
-                    // text before it. A known key with no '=' throws when s[1] is read. Unknown
-                    // keys are ignored.
-                    s = linea.Split(c);
-                    switch (s[0])
+                    // Only the first '=' separates, so a value may contain '='. A known key with no
+                    // '=' throws when s[1] is read. Unknown keys are ignored.
+                    s = linea.Split(c, 2);
+                    switch (s[0].ToUpper())
                     {
                         case "NAME":
                             _name = s[1];
