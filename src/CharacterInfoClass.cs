@@ -184,9 +184,8 @@ namespace XnaAnimationCreator
             else
                 return "Archivo no se pudo abrir";
 
-            ReadInfoFromFile( r );
-
-            r.Close();
+            using ( r )
+                ReadInfoFromFile( r );
 
             PrecalcularFrames();
 

@@ -439,7 +439,7 @@ namespace XnaAnimationCreator
             w.WriteLine("NumeroFrameEmpieza=" + NumeroFrameEmpieza);
             w.WriteLine("NewPosReferencePointY=" + NewPosReferencePoint.Y);
             w.WriteLine("NewPosReferencePointX=" + NewPosReferencePoint.X);
-            w.WriteLine("ReferencePointAngle=" + this.ReferencePointAngle);
+            w.WriteLine("ReferencePointAngle=" + this.ReferencePointAngle.ToString(Culture.Get));
 
             // This line writes the ScriptInfoClass object itself with string concatenation, not
             // its fields. The full script data is written by the WriteInfoInFile calls below.
@@ -450,6 +450,10 @@ namespace XnaAnimationCreator
             w.WriteLine("KeyFrameLabel=" + this.KeyFrameLabel);
             w.WriteLine("GotoKeyFrameLabel=" + GotoKeyFrameLabel);
             w.WriteLine("GotoKeyframeVeces=" + GotoKeyframeVeces);
+            w.WriteLine("SaltoBruscoEntreCuadros=" + SaltoBruscoEntreCuadros);
+            // Written before the lines, so the reader has the imported palette when it reaches them.
+            if (PaletaDeSpritesImportada != null)
+                w.WriteLine("PaletaDeSpritesImportada=" + PaletaDeSpritesImportada.PaletaFileName);
             this.ScriptOnEnterKeyframe.WriteInfoInFile(w);
             this.ScriptOnEachFrameOfKeyframe.WriteInfoInFile(w);
             this.ScriptOnExitKeyFrame.WriteInfoInFile(w);

@@ -174,6 +174,7 @@ namespace XnaAnimationCreator
                 FileReadingState State= FileReadingState.None;
                 String line = "";
                 r = new StreamReader(FileName);
+                using (r)
                 while ((line = r.ReadLine()) != null)
                 {
                     // Each line is key=value. Keys are lowercased and values uppercased, so stored
@@ -321,8 +322,6 @@ namespace XnaAnimationCreator
                             break;
                     }
                 }
-
-                r.Close();
             }
             else throw new Exception("No se pudo encontrar el archivo de la paleta");
         }

@@ -165,6 +165,7 @@ namespace XnaAnimationCreator
             if (m_ListaDeSprites.Count == 0) return null;
             // Keeps the search inside the total span so the loop normally breaks on a keyframe.
             if (frameNumber > m_TotalFrames-1) frameNumber = m_TotalFrames-1;
+            if (frameNumber < 0) frameNumber = 0;
 
             double TotalFrames = 0;
             Int32 recorreFotogramas = 0;
@@ -187,9 +188,9 @@ namespace XnaAnimationCreator
         {
             if (m_ListaDeSprites.Count == 0) return null;
             if (m_ListaDeSprites.Count == 0) return null;
-            // Indexes past the end are clamped to the last keyframe; negative indexes are not
-            // clamped.
+            // Indexes past the end are clamped to the last keyframe, negative ones to the first.
             if (keyNumber >= m_ListaDeSprites.Count - 1) keyNumber = m_ListaDeSprites.Count - 1;
+            if (keyNumber < 0) keyNumber = 0;
 
             // Returns a copy, so edits to the result do not touch the stored keyframe.
             return m_ListaDeSprites[keyNumber].GetCopy();
@@ -215,9 +216,8 @@ namespace XnaAnimationCreator
 
         public void ReplaceSprite(SpriteClass sprite, int position)
         {
-            // Clamping to Count is still out of range for the indexer, which only accepts
-            // 0..Count-1.
-            if (position > m_ListaDeSprites.Count) position = m_ListaDeSprites.Count;
+            // Clamped to the last keyframe, as the indexer only accepts 0..Count-1.
+            if (position > m_ListaDeSprites.Count - 1) position = m_ListaDeSprites.Count - 1;
             if (position < 0) position = 0;
             m_ListaDeSprites[position] = sprite;
             CountTotalFrames();

@@ -22,8 +22,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public SpriteClass GetCopy()
         {
-            // Categoria, OffsetPosition and PaletaDeSprites are not copied. Until a palette is set
-            // on the copy, Draw throws and HitTest returns false.
+            // The palette is shared, not copied.
             SpriteClass s = new SpriteClass();
             s.NombreDeImagen = m_nombreDeImagen;
             s.NombreDeSprite = NombreDeSprite;
@@ -35,6 +34,9 @@ namespace XnaAnimationCreator
             s.ScaleY = ScaleY;
             s.Opacity = Opacity;
             s.HowManyFramesToTheNext = HowManyFramesToTheNext;
+            s.Categoria = m_categoria;
+            s.OffsetPosition = OffsetPosition;
+            s.PaletaDeSprites = PaletaDeSprites;
             return s;
         }
 

@@ -345,8 +345,10 @@ namespace XnaAnimationCreator
 
             // This is the progress within the segment. For example, a segment starting at frame 10
             // with 4 frames gives dFrame 12 a dFrac of 0.5. The division assumes
-            // FramesEntreKeyFrames is not zero.
+            // FramesEntreKeyFrames is not zero. Frames in the last keyframe's span hold its pose
+            // instead of running past it.
             dFrac = (double)((double)(dFrame - m_CuadrosAnimacion[cont].NumeroFrameEmpieza) / (double)m_CuadrosAnimacion[cont].FramesEntreKeyFrames);
+            if (dFrac > 1) dFrac = 1;
             double newFrac = 0;
             foreach (Linea li in cuadroActual.m_Lineas.Values)
             {
@@ -867,7 +869,8 @@ namespace XnaAnimationCreator
             w.WriteLine("TotalSecuencias=" + this.TotalKeyFrames);
             w.WriteLine("ScrollVarsX=" + this.ScrollVars.X);
             w.WriteLine("ScrollVarsY=" + this.ScrollVars.Y);
-            w.WriteLine("Zoom=" + this.Zoom);
+            w.WriteLine("Zoom=" + this.Zoom.ToString(Culture.Get));
+            w.WriteLine("CrearEsqueletoDeFisica=" + this.CrearEsqueletoDeFisica);
             
             this.ScriptOnEnterSecDeAnim.WriteInfoInFile(w);
             this.ScriptOnEveryFrameOfSecDeAnim.WriteInfoInFile(w);

@@ -352,8 +352,7 @@ namespace XnaAnimationCreator
                 if (!m_isInTransition)
                 {
                     // Resets to the first precalculated frame instead of indexing past the array,
-                    // which can happen when the counter was left at TotalFrames by a non-looping
-                    // sequence.
+                    // which can happen when GoToFrameNumber was given TotalFrames.
                     if (m_currentFrame >= m_Secuencia._cuadrosPreCalculados.Length)
                     {
                         m_currentFrame = 0;
@@ -756,7 +755,7 @@ namespace XnaAnimationCreator
                 //avisar a los que corresponda que se ah enviado el evento de ultimo cuadro
                 if (this.LastFrameReached != null)
                 {
-                    this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_LastKeyFrame.KeyFrameLabel, m_Secuencia.TotalKeyFrames - 1);
+                    this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames - 1].KeyFrameLabel, m_Secuencia.TotalKeyFrames - 1);
                 }
                 if (Loop)
                 {
@@ -769,9 +768,8 @@ namespace XnaAnimationCreator
                 }
                 else
                 {
-                    // Non-looping sequences stay at TotalFrames, one past the last frame;
-                    // GetCurrentFrame then wraps the displayed frame to 0.
-                    m_currentFrame = m_Secuencia.TotalFrames;
+                    // Non-looping sequences hold the last frame.
+                    m_currentFrame = m_Secuencia.TotalFrames - 1;
                 }
             }
             
@@ -859,7 +857,7 @@ namespace XnaAnimationCreator
                     //avisar a los que corresponda que se ah enviado el evento de ultimo cuadro
                     if (this.LastFrameReached != null)
                     {
-                        this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_LastKeyFrame.KeyFrameLabel, m_Secuencia.TotalKeyFrames-1);
+                        this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames-1].KeyFrameLabel, m_Secuencia.TotalKeyFrames-1);
                     }
                     if (Loop)
                     {
@@ -872,7 +870,7 @@ namespace XnaAnimationCreator
                     }
                     else
                     {
-                        m_currentFrame = m_Secuencia.TotalFrames;
+                        m_currentFrame = m_Secuencia.TotalFrames - 1;
                     }
                 }
 
@@ -925,9 +923,8 @@ namespace XnaAnimationCreator
             {
                 if (Loop)
                 {
-                    // Wrapping backwards lands on TotalFrames, one past the last frame, which
-                    // GetCurrentFrame then shows as frame 0.
-                    m_currentFrame = m_Secuencia.TotalFrames;
+                    // Wrapping backwards lands on the last frame.
+                    m_currentFrame = m_Secuencia.TotalFrames - 1;
                 }
                 else
                 {
@@ -1011,9 +1008,8 @@ namespace XnaAnimationCreator
             NombreDeSecActual = DestinationAnim;
             //cargamos el frame final
             GoToFrameNumber(DestinationNumber);
-            // Unlike the label overloads, this copies the working Frame, which already has the
-            // angle offset and line exceptions applied.
-            m_endTransitionFrame.CopyFrom(Frame);
+            // The destination is the unrotated frame; the blend applies the angle once.
+            m_endTransitionFrame.CopyFrom(m_Secuencia._cuadrosPreCalculados[(int)m_currentFrame]);
             m_isInTransition = true;
             GetCurrentFrame();
         }
