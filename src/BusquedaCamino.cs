@@ -220,7 +220,7 @@ namespace XnaAnimationCreator
                 if (_whatStep >= _camino.Count)
                     return  false; 
                
-                cam = new Point(
+                cam = _whatStep == _camino.Count - 1 ? _end : new Point(
                     (int)((double)_camino[_whatStep].X * _dx + (double)_box.X), 
                     (int)((double)_camino[_whatStep].Y * _dy + (double)_box.Y));
                 

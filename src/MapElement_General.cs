@@ -447,8 +447,7 @@ namespace XnaAnimationCreator
 
 
         /// <summary>
-        /// Scale multiplies each element's size and then the final width and height again, while
-        /// the corner stays unscaled.
+        /// The box of all elements, corner and size both multiplied once by scale.
         /// </summary>
         public static Rectangle GetBigRectFromElements(List<MapElement> elements, double scale)
         {
@@ -463,7 +462,7 @@ namespace XnaAnimationCreator
                 x1 = el.PositionX;
                 y1 = el.PositionY;
 
-                Linea l = new Linea(el.Position, new Point((int)(el.PositionX + el.Width *scale * el.ScaleX), (int)(el.PositionY + el.Height *scale* el.ScaleY)));
+                Linea l = new Linea(el.Position, new Point((int)(el.PositionX + el.Width * el.ScaleX), (int)(el.PositionY + el.Height * el.ScaleY)));
 
                 l.AnguloGrad += el.AngleGrad;
 
@@ -513,7 +512,7 @@ namespace XnaAnimationCreator
                 }
             }
 
-            return new Rectangle(minX, minY, (int)((maxX - minX) * scale), (int)((maxY - minY) * scale));
+            return new Rectangle((int)(minX * scale), (int)(minY * scale), (int)((maxX - minX) * scale), (int)((maxY - minY) * scale));
         }
 
 

@@ -256,10 +256,10 @@ namespace XnaAnimationCreator
 
             public void WriteInfoInFile(System.IO.StreamWriter w)
             {
-                // Tiles with no sprite and Empty solidity are not written, so a saved map lists
-                // only the used cells; on load every cell starts as a fresh Empty tile, so the
-                // skipped cells come back the same.
-                if (_sprite == null && _dureza == EnumDureza.Empty)
+                // Tiles with no sprite on either layer and Empty solidity are not written, so a
+                // saved map lists only the used cells; on load every cell starts as a fresh Empty
+                // tile, so the skipped cells come back the same.
+                if (_sprite == null && _spriteLayer2 == null && _dureza == EnumDureza.Empty)
                     return;
                 w.WriteLine("<Tile>");
                 w.WriteLine("<NombreDeLaImagen>" + this.NombreDeImagen + "</NombreDeLaImagen>");
@@ -436,11 +436,10 @@ namespace XnaAnimationCreator
         public bool IsPointCollidingWithTile(Point point, out Tile tile)
         {
             tile = default(Tile);
-            // Integer division truncates toward zero, so a point up to one tile left of or above
-            // the origin still maps to index 0; for example with 32-pixel tiles, an offset of -10
-            // gives 0, not -1.
-            int x = (point.X - Origin.X) / _tileSize.X;
-            int y = (point.Y - Origin.Y) / _tileSize.Y;
+            // The division rounds down, so a point left of or above the origin gets a negative
+            // index; for example with 32-pixel tiles, an offset of -10 gives -1, not 0.
+            int x = (int)Math.Floor((double)(point.X - Origin.X) / _tileSize.X);
+            int y = (int)Math.Floor((double)(point.Y - Origin.Y) / _tileSize.Y);
             if (x >= 0 && x < _cantTiles.X && y >= 0 && y < _cantTiles.Y && _tileMap[x, y].Dureza != EnumDureza.Empty)
             {
                 tile = _tileMap[x, y];
@@ -740,10 +739,9 @@ namespace XnaAnimationCreator
                     float realZoom = (float)Zoom;
                     if (ZoomByParallax)
                         realZoom *= (float)Parallax;
-                    // The Color is built from a Vector4 with components near 255; XNA clamps
-                    // Vector4 colors to the 0 to 1 range, so any opacity above about 1/255 ends up
-                    // fully opaque.
-                    spriteBatch.Draw(tex.Textura2D, new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y), (int)Math.Ceiling(se.SourceRect.Width * realZoom), (int)Math.Ceiling(se.SourceRect.Height * realZoom)), se.SourceRect, new Color(new Vector4(255, 255, 255, (float)Opacity * 255)));
+                    // The Color is built from a Vector4 in the 0 to 1 range, white with the grid's
+                    // opacity as alpha.
+                    spriteBatch.Draw(tex.Textura2D, new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y), (int)Math.Ceiling(se.SourceRect.Width * realZoom), (int)Math.Ceiling(se.SourceRect.Height * realZoom)), se.SourceRect, new Color(new Vector4(1, 1, 1, (float)Opacity)));
                 }
             }
 

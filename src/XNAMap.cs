@@ -220,11 +220,11 @@ namespace XnaAnimationCreator {
         }
 
         /// <summary>
-        /// Flags are tested in map coordinates made by adding the scroll only, so zoom is ignored
-        /// here. The same holds for the character and element hit tests below.
+        /// Flags are tested in map coordinates, converted from the screen with the zoom, centre and
+        /// scroll. The same holds for the character and element hit tests below.
         /// </summary>
         public MapaFlag GetFlagAtScreenPoint(Point punto) {
-            Point virtualPoint = new Point(m_scroll.X + punto.X, m_scroll.Y + punto.Y);
+            Point virtualPoint = GetMapPointAtScreenPoint(punto);
             foreach (MapaFlag flag in MapFlags.Values) {
                 if (flag.Visible && Linea.GetDistance(flag.Position, virtualPoint) < flag.Radio && flag.Visible) {
                     return flag;
@@ -234,7 +234,7 @@ namespace XnaAnimationCreator {
         }
 
         public Character GetCharacterAtScreenPoint(Point punto) {
-            Point virtualPoint = new Point(m_scroll.X + punto.X, m_scroll.Y + punto.Y);
+            Point virtualPoint = GetMapPointAtScreenPoint(punto);
 
             // Candidates are taken from the lowest ZOrder upward, and the first box hit wins.
             var elems = Characters.Values.OrderBy(x => x.ZOrder);
@@ -248,7 +248,7 @@ namespace XnaAnimationCreator {
         }
 
         public MapElement GetElementAtScreenPoint(Point punto) {
-            Point virtualPoint = new Point(m_scroll.X + punto.X, m_scroll.Y + punto.Y);
+            Point virtualPoint = GetMapPointAtScreenPoint(punto);
 
             // Layers are checked from the lowest ZOrder upward. Within a layer, elements are
             // checked the same way. Elements without a name are never picked.
@@ -454,8 +454,8 @@ namespace XnaAnimationCreator {
 
         public XNAMap(Game game, String spriteFolder) {
             this.CargarPisosEnCollisiones = false;
-            this.MapFlags = new Dictionary<string, MapaFlag>();
-            this.Capas = new Dictionary<string, MapCapa>();
+            this.MapFlags = new Dictionary<string, MapaFlag>(StringComparer.OrdinalIgnoreCase);
+            this.Capas = new Dictionary<string, MapCapa>(StringComparer.OrdinalIgnoreCase);
             this.MapElements = new List<MapElement>();
             this.DetectionDistance = 10;
             this.Zoom = 1;
@@ -652,15 +652,14 @@ namespace XnaAnimationCreator {
 
 
             // These dictionaries already exist from the constructor, so they are only cleared and
-            // keep the default case-sensitive comparer. The ignore-case comparer is used only if
-            // they were null.
+            // keep its ignore-case comparer, the same one used here if they were null.
             if (Capas != null) { Capas.Clear(); }
             else { Capas = new Dictionary<String, MapCapa>(StringComparer.OrdinalIgnoreCase); }
 
             if (MapFlags != null) { MapFlags.Clear(); }
             else { MapFlags = new Dictionary<String, MapaFlag>(StringComparer.OrdinalIgnoreCase); }
 
-            TextReader tr = new StreamReader(FileName);
+            using TextReader tr = new StreamReader(FileName);
             tr.ReadLine();
             var sp=new Char[]{'='};
             CargandoMapa cargandose = CargandoMapa.SinEstado;
@@ -1096,12 +1095,12 @@ namespace XnaAnimationCreator {
                 spriteaDibujar = element.Sprite;
             }
             else if (element.TipoDeContenido == MapElement.TipoDeContenidoEnum.AnimacionSprite) {
+                    // The frame is restored from the element before it is read and advanced, so
+                    // several elements can share one animation object and each keep its own frame.
+                    element.SpriteAnimation.CurrentFrame = element.AnimFrame;
                     spriteaDibujar = element.SpriteAnimation.GetCurrentFrameSprite();
                     if (element.PlayAnim) {
                         element.SpriteAnimation.Loop = !element.StopAnimInTheLastFrame;
-                        // The frame is restored from the element before advancing, so several
-                        // elements can share one animation object and each keep its own frame.
-                        element.SpriteAnimation.CurrentFrame = element.AnimFrame;
                         if (!element.SpriteAnimation.GotoNext(element.AnimSpeed)) {
                             if (element.StopAnimInTheLastFrame) {
                                 element.PlayAnim = false;
@@ -1367,6 +1366,7 @@ namespace XnaAnimationCreator {
             this.MapElements.Clear();
             this.MapFlags.Clear();
             this.m_Pisos.Segmentos.Clear();
+            this.TileGrids = new TileGridCollection();
             this.DetectionDistance = 10;
             this.Zoom = 1;
             this.m_scroll = new Point(0, 0);
@@ -1755,8 +1755,8 @@ namespace XnaAnimationCreator {
         /// <summary>
         /// Builds the path grid straight from a tile grid, one cell per tile: a passable tile
         /// becomes 0 and any other becomes 88, then zones are labelled as for floors. The loops
-        /// stop one short on both axes, so the last column and row stay 0. The loop names y and x
-        /// are swapped relative to the array dimensions.
+        /// cover every tile. The loop names y and x are swapped relative to the array
+        /// dimensions.
         /// </summary>
         public int[,] GetMapMatrix(TileGrid tileGrid) {
 
@@ -1764,8 +1764,8 @@ namespace XnaAnimationCreator {
 
 
             int[,] resultado = new int[tileGrid.CantTilesX, tileGrid.CantTilesY];
-            for (int y = 0; y < tileGrid.CantTilesX - 1; y++) {
-                for (int x = 0; x < tileGrid.CantTilesY - 1; x++) {
+            for (int y = 0; y < tileGrid.CantTilesX; y++) {
+                for (int x = 0; x < tileGrid.CantTilesY; x++) {
                     if (tileGrid.TileMap[y, x].Dureza == TileGrid.EnumDureza.Empty) {
                         resultado[y, x] = 0;
                     }
@@ -1874,10 +1874,9 @@ namespace XnaAnimationCreator {
             //compresion
             int New = 65;
             for (int i = 0; i < vals.Count; i++) {
-                // This renumbering happens in place. If a later old id equals a value already
-                // assigned, cells can merge. For example, old ids [66, 65] map 66 to 65 first, and
-                // then every 65 (both the old and the new cells) maps to 66.
-                reemplazarValEnMatrix(map, vals[i], New);
+                // New ids are written negated, so a later old id equal to one already assigned
+                // does not merge with it; they are turned positive after the loop.
+                reemplazarValEnMatrix(map, vals[i], -New);
                 New++;
                 if (New == 88)
                     New++;
@@ -1885,6 +1884,8 @@ namespace XnaAnimationCreator {
             // This runs last, so walls read as 0 from here on, the same value the grid used for a
             // free cell before zoning.
             reemplazarValEnMatrix(map, 88, 0);
+            for (int n = 65; n < New; n++)
+                reemplazarValEnMatrix(map, -n, n);
         }
 
         /// <summary>
@@ -2002,8 +2003,8 @@ namespace XnaAnimationCreator {
             foreach (var pi in Pisos.Segmentos) {
                 if(Linea.DoesLinesIntersectAndReturnIntersection(new Point((int)V1.X,(int)V1.Y),new Point((int)V2.X,(int)V2.Y),pi.P1,pi.P2,
                     out X, out Y)){
-                    // X and Y are overwritten by each segment tested, so after the loop they hold
-                    // the last intersection tested, not the nearest one.
+                    // X and Y are overwritten by each segment tested; the nearest one's point is
+                    // taken again below.
                     pisosGolpeados.Add(new PisoGolpeado(pi, Linea.CuadraticDistance(V1, new Vector2((float)X, (float)Y))));
                 };
             }
@@ -2016,6 +2017,7 @@ namespace XnaAnimationCreator {
                     elmejorPiso = itemColeccionPisosGolpeados;
                     break;//ordenado por distancia, no hay que hacer un buscado de minimo
                 }
+                Linea.DoesLinesIntersectAndReturnIntersection(new Point((int)V1.X,(int)V1.Y),new Point((int)V2.X,(int)V2.Y),elmejorPiso.Segmento.P1,elmejorPiso.Segmento.P2,out X,out Y);
                 golpeoPiso = true;
             }
 
@@ -2026,9 +2028,9 @@ namespace XnaAnimationCreator {
                 return EnumGolpeoRayo.Piso;
             }
             if (golpeoCharacter && golpeoPiso) {
-                // When both kinds are hit, a character exactly as far as the floor, or farther, is
+                // When both kinds are hit, a character exactly as far as the floor, or nearer, is
                 // reported as the hit.
-                if (elmejor.CuadraticDistance >= elmejorPiso.CuadraticDistance) {
+                if (elmejor.CuadraticDistance <= elmejorPiso.CuadraticDistance) {
                     return EnumGolpeoRayo.Character;
                 }
                 return EnumGolpeoRayo.Piso;
