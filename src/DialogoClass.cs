@@ -124,6 +124,8 @@ namespace XnaAnimationCreator
             string lineaActual = "";
             tr = new StreamReader(FileName);
 
+            // Closed even when a malformed line makes parsing throw.
+            using (tr)
             while ((lineaActual = tr.ReadLine()) != null)
             {
                 // The key is lower-cased and the value upper-cased. A value that itself holds '='
