@@ -22,6 +22,17 @@ namespace XnaAnimationCreator.Tests
             return new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)));
         }
 
+        /// <summary>What write saves, to be read back.</summary>
+        internal static StreamReader Saved(Action<StreamWriter> write)
+        {
+            MemoryStream stream = new MemoryStream();
+            StreamWriter w = new StreamWriter(stream);
+            write(w);
+            w.Flush();
+            stream.Position = 0;
+            return new StreamReader(stream);
+        }
+
         [Fact]
         public void FramesInTheLastKeyframesSpanHoldItsPose()
         {
@@ -40,14 +51,8 @@ namespace XnaAnimationCreator.Tests
         {
             SecuenciaDeAnimacion sec = new SecuenciaDeAnimacion();
             sec.CrearEsqueletoDeFisica = true;
-            MemoryStream stream = new MemoryStream();
-            StreamWriter w = new StreamWriter(stream);
-            sec.WriteInfoInFile(w);
-            w.Flush();
-            stream.Position = 0;
-
             SecuenciaDeAnimacion read = new SecuenciaDeAnimacion();
-            read.ReadInfoFromFile(new StreamReader(stream));
+            read.ReadInfoFromFile(Saved(sec.WriteInfoInFile));
             Assert.True(read.CrearEsqueletoDeFisica);
         }
 
@@ -147,14 +152,8 @@ namespace XnaAnimationCreator.Tests
                     frame.SaltoBruscoEntreCuadros = true;
                     frame.PaletaDeSpritesImportada = XnaGeneral.Paletas["BALLS"];
                     frame.AddLinea(new Linea(new Point(0, 0), new Point(10, 0)) { nombreDeEstaLinea = "BALL#I_1" });
-                    MemoryStream stream = new MemoryStream();
-                    StreamWriter w = new StreamWriter(stream);
-                    frame.WriteInfoInFile(w);
-                    w.Flush();
-                    stream.Position = 0;
-
                     KeyFrameClass read = new KeyFrameClass();
-                    read.ReadInfoFromFile(new StreamReader(stream));
+                    read.ReadInfoFromFile(AnimationTests.Saved(frame.WriteInfoInFile));
                     Assert.Equal(0.5, read.ReferencePointAngle);
                     Assert.True(read.SaltoBruscoEntreCuadros);
                     Assert.Same(XnaGeneral.Paletas["BALLS"], read.m_Lineas["BALL#I_1"].PaletaSprites);

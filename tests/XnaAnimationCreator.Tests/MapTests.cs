@@ -31,13 +31,8 @@ namespace XnaAnimationCreator.Tests
             XNAMap map = Mapa4();
             TileGrid grid = new TileGrid("G", 2, 1, 64, 64, Point.Zero, map);
             grid.TileMap[1, 0].SpriteLayer2 = map.PaletaSprites.BuscarSpritePorNombre("BLOQUE2");
-            MemoryStream file = new MemoryStream();
-            using (StreamWriter w = new StreamWriter(file, leaveOpen: true))
-                grid.WriteInfoInFile(w);
-            file.Position = 0;
-
             TileGrid read = new TileGrid(map);
-            read.ReadInfoFromFile(new StreamReader(file));
+            read.ReadInfoFromFile(AnimationTests.Saved(grid.WriteInfoInFile));
             Assert.Equal("BLOQUE2", read.TileMap[1, 0].NombreDeImagenLayer2);
         }
 

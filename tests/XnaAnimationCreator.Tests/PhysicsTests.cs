@@ -217,13 +217,8 @@ namespace XnaAnimationCreator.Tests
             {
                 nombreDeEstaLinea = "L", UsarAnguloDelPadre = false, DrawInAdditive = true, Atenuacion = 3, AtenuacionInversa = true
             };
-            MemoryStream m = new MemoryStream();
-            StreamWriter w = new StreamWriter(m);
-            saved.WriteInfoInFile(w);
-            w.Flush();
-            m.Position = 0;
             Linea loaded = new Linea(new Point(0, 0), new Point(0, 0));
-            loaded.ReadInfoFromFile(new StreamReader(m));
+            loaded.ReadInfoFromFile(AnimationTests.Saved(saved.WriteInfoInFile));
             Assert.False(loaded.UsarAnguloDelPadre);
             Assert.True(loaded.DrawInAdditive);
             Assert.Equal(3, loaded.Atenuacion);
