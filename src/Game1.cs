@@ -299,7 +299,7 @@ namespace XnaAnimationCreator
                 // The message is split into chunks of up to 100 characters. Each chunk is drawn 20
                 // pixels below the previous one, so a very long message runs off the bottom of the
                 // screen.
-                List<string> lines = GlobalFunctions.GetSubsString(_errorMessage, 100);
+                List<string> lines = GlobalFunctions.GetSubstrings(_errorMessage, 100);
 
                 for (int i = 0; i < lines.Count; i++)
                 {

@@ -132,10 +132,10 @@ namespace XnaAnimationCreator
         }
 
         /// <summary>
-        /// Splits into chunks of maxlengh characters; a final, possibly empty, chunk is always
+        /// Splits into chunks of maxLength characters; a final, possibly empty, chunk is always
         /// added, so "abcd" with 2 yields "ab", "cd", "".
         /// </summary>
-        public static List<string> GetSubsString(string message, int maxlengh)
+        public static List<string> GetSubstrings(string message, int maxLength)
         {
             List<string> lstRet = new List<string>();
 
@@ -147,7 +147,7 @@ namespace XnaAnimationCreator
                 s += message[i];
                 counter++;
 
-                if (counter >= maxlengh)
+                if (counter >= maxLength)
                 {
                     counter = 0;
                     lstRet.Add(s);
