@@ -177,7 +177,7 @@ namespace XnaAnimationCreator
         /// Unlike the other readers, this one zeroes value even when the tag is absent; int.Parse
         /// throws if the text between tags is not a number.
         /// </summary>
-        public static bool ReadIntAtribute(string line, string attributeString, ref int value)
+        public static bool ReadIntAttribute(string line, string attributeString, ref int value)
         {
             value = 0;
             if (line.Contains("<" + attributeString + ">"))
@@ -190,7 +190,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadDoubleAtribute(string line, string attributeString, ref double value)
+        public static bool ReadDoubleAttribute(string line, string attributeString, ref double value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -204,7 +204,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadBoolAtribute(string line, string attributeString, ref bool value)
+        public static bool ReadBoolAttribute(string line, string attributeString, ref bool value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -216,7 +216,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadStringAtribute(string line, string attributeString, ref string value)
+        public static bool ReadStringAttribute(string line, string attributeString, ref string value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -228,7 +228,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadEnumDurezaAtribute(string line, string attributeString, ref TileGrid.EnumDureza value)
+        public static bool ReadEnumDurezaAttribute(string line, string attributeString, ref TileGrid.EnumDureza value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -255,9 +255,9 @@ namespace XnaAnimationCreator
         /// <summary>
         /// To write with <value></value>
         /// </summary>
-        public static void WriteAtributteInFile(StreamWriter w, string attributeString, object value)
+        public static void WriteAttributeInFile(StreamWriter w, string attributeString, object value)
         {
-            // Writes in the same <tag>value</tag> shape the Read*Atribute helpers expect, one per
+            // Writes in the same <tag>value</tag> shape the Read*Attribute helpers expect, one per
             // line.
             w.WriteLine("<" + attributeString + ">" + value.ToString() + "</" + attributeString + ">");
         }

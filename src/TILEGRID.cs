@@ -283,18 +283,18 @@ namespace XnaAnimationCreator
                     s = r.ReadLine().ToUpper();
                     int a = 0;
                     string b = "";
-                    if (GlobalFunctions.ReadIntAtribute(s, "POSITIONX", ref a))
+                    if (GlobalFunctions.ReadIntAttribute(s, "POSITIONX", ref a))
                         _position.X = a;
-                    else if (GlobalFunctions.ReadIntAtribute(s, "POSITIONY", ref a))
+                    else if (GlobalFunctions.ReadIntAttribute(s, "POSITIONY", ref a))
                         _position.Y = a;
-                    else if (GlobalFunctions.ReadEnumDurezaAtribute(s, "DUREZA", ref _dureza))
+                    else if (GlobalFunctions.ReadEnumDurezaAttribute(s, "DUREZA", ref _dureza))
                     {
                     }
-                    else if (GlobalFunctions.ReadStringAtribute(s, "DUREZASPECIALCOMMAND", ref _durezaSpecialCommand))
+                    else if (GlobalFunctions.ReadStringAttribute(s, "DUREZASPECIALCOMMAND", ref _durezaSpecialCommand))
                     { }
-                    else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDELAIMAGEN", ref b))
+                    else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDELAIMAGEN", ref b))
                         this.NombreDeImagen = b;
-                    else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDEIMAGENLAYER2", ref b))
+                    else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDEIMAGENLAYER2", ref b))
                         this.NombreDeImagenLayer2 = b;
                 }
                 while (s != "</TILE>");
@@ -560,16 +560,16 @@ namespace XnaAnimationCreator
         {
             w.WriteLine("<TileGrid>");
 
-            GlobalFunctions.WriteAtributteInFile(w, "Name", this.Name);
-            GlobalFunctions.WriteAtributteInFile(w, "OriginX", this.Origin.X);
-            GlobalFunctions.WriteAtributteInFile(w, "OriginY", this.Origin.Y);
-            GlobalFunctions.WriteAtributteInFile(w, "CantTilesX", this.CantTilesX);
-            GlobalFunctions.WriteAtributteInFile(w, "CantTilesY", this.CantTilesY);
-            GlobalFunctions.WriteAtributteInFile(w, "TileSizeX", this.TileSizeX);
-            GlobalFunctions.WriteAtributteInFile(w, "TileSizeY", this.TileSizeY);
-            GlobalFunctions.WriteAtributteInFile(w, "Opacity", this._opacity);
-            GlobalFunctions.WriteAtributteInFile(w, "ZOrder", this._zOrder);
-            GlobalFunctions.WriteAtributteInFile(w, "NombreDeCapa", this._nombreDeCapa);
+            GlobalFunctions.WriteAttributeInFile(w, "Name", this.Name);
+            GlobalFunctions.WriteAttributeInFile(w, "OriginX", this.Origin.X);
+            GlobalFunctions.WriteAttributeInFile(w, "OriginY", this.Origin.Y);
+            GlobalFunctions.WriteAttributeInFile(w, "CantTilesX", this.CantTilesX);
+            GlobalFunctions.WriteAttributeInFile(w, "CantTilesY", this.CantTilesY);
+            GlobalFunctions.WriteAttributeInFile(w, "TileSizeX", this.TileSizeX);
+            GlobalFunctions.WriteAttributeInFile(w, "TileSizeY", this.TileSizeY);
+            GlobalFunctions.WriteAttributeInFile(w, "Opacity", this._opacity);
+            GlobalFunctions.WriteAttributeInFile(w, "ZOrder", this._zOrder);
+            GlobalFunctions.WriteAttributeInFile(w, "NombreDeCapa", this._nombreDeCapa);
             w.WriteLine("<TileMap>");
             for (int y = 0; y < CantTilesY; y++)
             {
@@ -588,25 +588,25 @@ namespace XnaAnimationCreator
             {
                 s = r.ReadLine().ToUpper();
                 int a = 0;
-                if (GlobalFunctions.ReadStringAtribute(s, "NAME", ref this._name))
+                if (GlobalFunctions.ReadStringAttribute(s, "NAME", ref this._name))
                 { }
-                else if (GlobalFunctions.ReadIntAtribute(s, "ORIGINX", ref a))
+                else if (GlobalFunctions.ReadIntAttribute(s, "ORIGINX", ref a))
                     this._origin.X = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "ORIGINY", ref a))
+                else if (GlobalFunctions.ReadIntAttribute(s, "ORIGINY", ref a))
                     this._origin.Y = a;
-                else if (GlobalFunctions.ReadDoubleAtribute(s, "OPACITY", ref this._opacity))
+                else if (GlobalFunctions.ReadDoubleAttribute(s, "OPACITY", ref this._opacity))
                 { }
-                else if (GlobalFunctions.ReadIntAtribute(s, "TILESIZEX", ref a))
+                else if (GlobalFunctions.ReadIntAttribute(s, "TILESIZEX", ref a))
                     this.TileSizeX = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "TILESIZEY", ref a))
+                else if (GlobalFunctions.ReadIntAttribute(s, "TILESIZEY", ref a))
                     this.TileSizeY = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "CANTTILESX", ref a))
+                else if (GlobalFunctions.ReadIntAttribute(s, "CANTTILESX", ref a))
                     this._cantTiles.X = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "CANTTILESY", ref a))
+                else if (GlobalFunctions.ReadIntAttribute(s, "CANTTILESY", ref a))
                     this._cantTiles.Y = a;
-                else if (GlobalFunctions.ReadDoubleAtribute(s, "ZORDER", ref this._zOrder))
+                else if (GlobalFunctions.ReadDoubleAttribute(s, "ZORDER", ref this._zOrder))
                 { }
-                else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDECAPA", ref this._nombreDeCapa))
+                else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDECAPA", ref this._nombreDeCapa))
                 { }
                 else if (s.Contains("<TILEMAP>"))
                 {
