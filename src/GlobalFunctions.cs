@@ -127,8 +127,7 @@ namespace XnaAnimationCreator
         {
             // Integer division happens before conversion, so odd spans round toward p1, e.g.
             // (0,0)-(3,3) gives (1,1).
-            Vector2 vRet = new Vector2(p1.X + (p2.X - p1.X) / 2, p1.Y + (p2.Y - p1.Y) / 2);
-            return vRet;
+            return new Vector2(p1.X + (p2.X - p1.X) / 2, p1.Y + (p2.Y - p1.Y) / 2);
         }
 
         /// <summary>
