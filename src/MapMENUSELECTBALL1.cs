@@ -263,8 +263,8 @@ namespace XnaAnimationCreator
             // sprites match BP1 and BP2.
             ChangeSelBall(BallEnum.None, 1);
             ChangeSelBall(BallEnum.None, 2);
-            XNAInput.VP1Asigned = false;
-            XNAInput.VP2Asigned = false;
+            XNAInput.VP1Assigned = false;
+            XNAInput.VP2Assigned = false;
         }
 
         //Menu Functions
@@ -280,7 +280,7 @@ namespace XnaAnimationCreator
 					
                     // B goes back to the main menu only while neither virtual pad is assigned;
                     // after that, B is handled per player below as "clear my choice".
-                    bool anyVPAssigned = XNAInput.VP1Asigned || XNAInput.VP2Asigned;
+                    bool anyVPAssigned = XNAInput.VP1Assigned || XNAInput.VP2Assigned;
                     // All four physical pads are checked, because before assignment it is not
                     // known which pad belongs to which player.
                     if (!anyVPAssigned && (XNAInput.P1.B || XNAInput.P2.B || XNAInput.P3.B || XNAInput.P4.B))
@@ -292,12 +292,12 @@ namespace XnaAnimationCreator
                         ChangeSelBall(BallEnum.None, 1);
                         // Clearing the choice also releases the pad assignment, so once both
                         // players are released a B press leaves the menu again.
-                        XNAInput.VP1Asigned = false;
+                        XNAInput.VP1Assigned = false;
                     }
                     if (XNAInput.VP2.B)
                     {
                         ChangeSelBall(BallEnum.None, 2);
-                        XNAInput.VP2Asigned = false;
+                        XNAInput.VP2Assigned = false;
                     }
 					
                     // BALLOON SELECTION - PLAYER 2

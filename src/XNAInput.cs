@@ -35,8 +35,8 @@ namespace XnaAnimationCreator
         public static PadInfo P1, P2, P3, P4;
         public static PadInfo VP1, VP2;
 
-        public static bool VP1Asigned = false;
-        public static bool VP2Asigned = false;
+        public static bool VP1Assigned = false;
+        public static bool VP2Assigned = false;
         public static PlayerIndex PIndexOfVP1 = PlayerIndex.One;
         public static PlayerIndex PIndexOfVP2 = PlayerIndex.Two;
 
@@ -98,8 +98,8 @@ namespace XnaAnimationCreator
             FillP(PlayerIndex.Four, ref _lastP4, ref P4);
 
             // Once claimed, a virtual slot keeps following its pad; nothing in this class clears
-            // VP1Asigned or VP2Asigned.
-            if(VP1Asigned)
+            // VP1Assigned or VP2Assigned.
+            if(VP1Assigned)
             {
                 VP1 = GetPadInfoOfPlayer(PIndexOfVP1);
             }
@@ -111,7 +111,7 @@ namespace XnaAnimationCreator
                 for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                 {
                     // A pad already holding VP2 cannot claim VP1 too.
-                    if (!VP2Asigned || i != PIndexOfVP2)
+                    if (!VP2Assigned || i != PIndexOfVP2)
                     {
                         PadInfo tpad = GetPadInfoOfPlayer(i);
                         // Only a fresh press of A, X or Y claims a slot; a button held since
@@ -120,7 +120,7 @@ namespace XnaAnimationCreator
                         {
                             PIndexOfVP1 = i;
                             VP1 = tpad;
-                            VP1Asigned = true;
+                            VP1Assigned = true;
                         }
                     }
                 }
@@ -128,7 +128,7 @@ namespace XnaAnimationCreator
 
             // VP2 is resolved after VP1, so within one frame the pad that just claimed VP1 is
             // excluded here, and a single press cannot fill both slots.
-            if (VP2Asigned)
+            if (VP2Assigned)
             {
                 VP2 = GetPadInfoOfPlayer(PIndexOfVP2);
             }
@@ -137,13 +137,13 @@ namespace XnaAnimationCreator
                 ClearPadInfo(ref VP2);
                 for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                 {
-                    if (!VP1Asigned || i != PIndexOfVP1)
+                    if (!VP1Assigned || i != PIndexOfVP1)
                     {
                         PadInfo tpad = GetPadInfoOfPlayer(i);
                         if (tpad.A || tpad.X || tpad.Y)
                         {
                             PIndexOfVP2 = i;
-                            VP2Asigned = true;
+                            VP2Assigned = true;
                             VP2 = tpad;
                         }
                     }
