@@ -43,7 +43,7 @@ namespace XnaAnimationCreator
     public class AttackInfoClass
     {
         public List<string> HitpointNames { get; set; }
-        public double Strenght { get; set; }
+        public double Strength { get; set; }
         public double Damage { get; set; }
         public bool HitAll { get; set; }
 
@@ -61,14 +61,14 @@ namespace XnaAnimationCreator
 
         public bool Active { get; set; }
 
-        public void AddHitpoint(string hipointName)
+        public void AddHitpoint(string hitpointName)
         {
-            HitpointNames.Add(hipointName);
+            HitpointNames.Add(hitpointName);
         }
 
         public AttackInfoClass(string name)
         {
-            Strenght = 0;
+            Strength = 0;
             Damage = 0;
             HitpointNames = new List<string>();
             Name = name;
@@ -141,7 +141,7 @@ namespace XnaAnimationCreator
         /// <summary>
         /// Returns null when the name already exists.
         /// </summary>
-        public AttackInfoClass Create(string name, Vector2 Direction, float strenght, float damage)
+        public AttackInfoClass Create(string name, Vector2 Direction, float strength, float damage)
         {
             if (_dict.ContainsKey(name))
                 XnaGeneral.DisplayError("El nombre del ataque '" + name + "' ya existe");
@@ -150,7 +150,7 @@ namespace XnaAnimationCreator
                 AttackInfoClass aic = new AttackInfoClass(name);
                 aic.Active = false;
                 aic.Direction = Direction;
-                aic.Strenght = strenght;
+                aic.Strength = strength;
                 aic.Damage = damage;
                 _dict.Add(aic.Name, aic);
                 return aic;
@@ -206,13 +206,13 @@ namespace XnaAnimationCreator
 
     public class GrabInfoClass
     {
-        public bool CanBeGrabed { get; set; }
+        public bool CanBeGrabbed { get; set; }
 
         
         /// <summary>
         /// TRUE = Esta siendo tomado
         /// </summary>
-        public bool IsBeingGrabed { get; set; }
+        public bool IsBeingGrabbed { get; set; }
 
 
         /// <summary>
@@ -224,17 +224,17 @@ namespace XnaAnimationCreator
         /// <summary>
         /// TRUE = Esta tomando a alguien
         /// </summary>
-        public bool IsGrabingSomething { get; set; }
+        public bool IsGrabbingSomething { get; set; }
         
         /// <summary>
         /// Tiene el personaje que lo esta tomando
         /// </summary>
-        public Character WhoIsGrabingMe { get; set; }
+        public Character WhoIsGrabbingMe { get; set; }
         
         /// <summary>
         /// tiene el personaje que esta agarrando
         /// </summary>
-        public Character WhoAmIGrabing { get; set; }
+        public Character WhoAmIGrabbing { get; set; }
        
         /// <summary>
         /// Los HitpointNames en los que puedo ser tomado
@@ -244,26 +244,26 @@ namespace XnaAnimationCreator
         /// <summary>
         /// El hitpointName donde estoy tomando
         /// </summary>
-        public string HitPointNameImGrabing { get; set; }
+        public string HitPointNameImGrabbing { get; set; }
 
         /// <summary>
         /// El HitpointName donde estoy tomado
         /// </summary>
-        public string HitPointNameImBeingGrabed { get; set; }
+        public string HitPointNameImBeingGrabbed { get; set; }
         /// <summary>
         /// El Constructor de esta clase
         /// </summary>
         public  GrabInfoClass ()
         {
-            CanBeGrabed = false ;
-            IsBeingGrabed = false ;
+            CanBeGrabbed = false ;
+            IsBeingGrabbed = false ;
             IsTryingToGrab =false ;
-            IsGrabingSomething =false ;
-            WhoAmIGrabing = null;
-            WhoIsGrabingMe = null;
+            IsGrabbingSomething =false ;
+            WhoAmIGrabbing = null;
+            WhoIsGrabbingMe = null;
             HitpointNamesCanGrab = new List <string> (); 
-            HitPointNameImGrabing = ""; 
-            HitPointNameImBeingGrabed =""; ;
+            HitPointNameImGrabbing = ""; 
+            HitPointNameImBeingGrabbed =""; ;
 
         }
 
@@ -274,18 +274,18 @@ namespace XnaAnimationCreator
 
     public class BeingHitInfoClass
     {
-        public float Strenght { get; set; }
+        public float Strength { get; set; }
         public float Damage { get; set; }
 
         /// <summary>
         /// Return the character that hit you
         /// </summary>
-        public Character CharacterThatHityou { get; set; }
+        public Character CharacterThatHitYou { get; set; }
 
         /// <summary>
         /// Return the hitpoint of the char that hit you
         /// </summary>
-        public HitPoint HitpointThatHityou { get; set; }
+        public HitPoint HitpointThatHitYou { get; set; }
 
         /// <summary>
         /// Return your hitpoint that got hit 
@@ -300,7 +300,7 @@ namespace XnaAnimationCreator
         /// <summary>
         /// the triggername coming over the hitpoint
         /// </summary>
-        public string TrigerName { get; set; }
+        public string TriggerName { get; set; }
 
         
         /// <summary>
@@ -308,13 +308,13 @@ namespace XnaAnimationCreator
         /// </summary>
         public BeingHitInfoClass()
         {
-            Strenght = 0;
+            Strength = 0;
             Damage = 0;
-            CharacterThatHityou = null;
-            HitpointThatHityou = null;
+            CharacterThatHitYou = null;
+            HitpointThatHitYou = null;
             HitpointBeingHit = null;
             Direction =new Vector2 (0,0);
-            TrigerName = "";
+            TriggerName = "";
         }
 
 
