@@ -19,7 +19,7 @@ namespace XnaAnimationCreator
             KeyboardAssignation.Down = Keys.Down;
             KeyboardAssignation.Left = Keys.Left;
             KeyboardAssignation.Right = Keys.Right;
-            KeyboardAssignation.Atack = Keys.W;
+            KeyboardAssignation.Attack = Keys.W;
             KeyboardAssignation.Jump = Keys.Q;
             KeyboardAssignation.Secondary = Keys.E;
             
@@ -132,7 +132,7 @@ namespace XnaAnimationCreator
             KeyboardAssignation.Down = Keys.Down;
             KeyboardAssignation.Left = Keys.Left;
             KeyboardAssignation.Right = Keys.Right;
-            KeyboardAssignation.Atack = Keys.W;
+            KeyboardAssignation.Attack = Keys.W;
             KeyboardAssignation.Jump = Keys.Q;
             KeyboardAssignation.Secondary = Keys.E;
             
@@ -428,7 +428,7 @@ namespace XnaAnimationCreator
             KeyboardAssignation.Down = Keys.Down;
             KeyboardAssignation.Left = Keys.Left;
             KeyboardAssignation.Right = Keys.Right;
-            KeyboardAssignation.Atack = Keys.W;
+            KeyboardAssignation.Attack = Keys.W;
             KeyboardAssignation.Jump = Keys.Q;
             KeyboardAssignation.Secondary = Keys.E;
             
@@ -686,7 +686,7 @@ namespace XnaAnimationCreator
             KeyboardAssignation.Down = Keys.Down;
             KeyboardAssignation.Left = Keys.Left;
             KeyboardAssignation.Right = Keys.Right;
-            KeyboardAssignation.Atack = Keys.W;
+            KeyboardAssignation.Attack = Keys.W;
             KeyboardAssignation.Jump = Keys.Q;
             KeyboardAssignation.Secondary = Keys.E;
             

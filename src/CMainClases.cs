@@ -327,7 +327,7 @@ namespace XnaAnimationCreator
         public Keys Left;
         public Keys Right;
         public Keys Jump;
-        public Keys Atack;
+        public Keys Attack;
         public Keys Secondary;
         public Keys Button1;
         public Keys Button2;
@@ -344,7 +344,7 @@ namespace XnaAnimationCreator
             Left = Keys.Left;
             Right = Keys.Right;
 
-            Atack = Keys.W;
+            Attack = Keys.W;
             Jump = Keys.Q;
             Secondary = Keys.E;
             Button1 = Keys.A;

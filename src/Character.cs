@@ -2312,7 +2312,7 @@ namespace XnaAnimationCreator
                 || (gamePad.Buttons.A == ButtonState.Pressed && m_previoGamePadState.Buttons.A == ButtonState.Released))
                 KeyJump = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Atack) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Atack))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Attack) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Attack))
                 || (gamePad.Buttons.X == ButtonState.Pressed && m_previoGamePadState.Buttons.X == ButtonState.Released))
                 KeyAttack = true;
 
@@ -2335,7 +2335,7 @@ namespace XnaAnimationCreator
             if (keyboard.IsKeyDown(KeyboardAssignation.Jump) || gamePad.Buttons.A == ButtonState.Pressed)
                 KeyJumpHold = true;
 
-            if (keyboard.IsKeyDown(KeyboardAssignation.Atack) || gamePad.Buttons.X == ButtonState.Pressed)
+            if (keyboard.IsKeyDown(KeyboardAssignation.Attack) || gamePad.Buttons.X == ButtonState.Pressed)
                 KeyAttackHold = true;
 
             if (keyboard.IsKeyDown(KeyboardAssignation.Secondary) || gamePad.Buttons.LeftShoulder == ButtonState.Pressed)
