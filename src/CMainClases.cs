@@ -263,7 +263,7 @@ namespace XnaAnimationCreator
             WhoIsGrabbingMe = null;
             HitpointNamesCanGrab = new List <string> (); 
             HitPointNameImGrabbing = ""; 
-            HitPointNameImBeingGrabbed =""; ;
+            HitPointNameImBeingGrabbed ="";
 
         }
 
