@@ -1,4 +1,3 @@
-using Microsoft.Xna.Framework;
 #region Using Statements
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
