@@ -20,7 +20,7 @@ namespace XnaAnimationCreator
     /// </summary>
     public class Game1 : Microsoft.Xna.Framework.Game
     {
-        KeyboardState m_lastKeyboarState = new KeyboardState();
+        KeyboardState m_lastKeyboardState = new KeyboardState();
         GraphicsDeviceManager graphics;
         SpriteBatch spriteBatch;
         Character m_character;
@@ -29,7 +29,7 @@ namespace XnaAnimationCreator
 
         XNAMap m_Map;
         ScrollManagerClass m_followScroll;
-        CharacterManagerClass m_CollionManager;
+        CharacterManagerClass m_CollisionManager;
         Microsoft.Xna.Framework.Graphics.Texture2D m_parText;
         int i;
 
