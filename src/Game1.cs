@@ -268,8 +268,6 @@ namespace XnaAnimationCreator
                 
 
 
-                Effect effect = _reflect;
-
                 // The effect pass is begun inside the sprite batch, so the reflect pixel shader
                 // replaces the batch's own shading. Blending is off, so the shader output
                 // overwrites the back buffer completely.
@@ -277,7 +275,7 @@ namespace XnaAnimationCreator
                 Microsoft.Xna.Framework.Graphics.BlendState.Opaque);
 
 
-                EffectPass pass = effect.CurrentTechnique.Passes[0];
+                EffectPass pass = _reflect.CurrentTechnique.Passes[0];
 
                 pass.Apply();
 
