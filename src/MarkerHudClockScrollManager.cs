@@ -312,14 +312,14 @@ namespace XnaAnimationCreator
         //================================================
         //PAN IN/OUT
         //================================================
-        public void PanIn(Microsoft.Xna.Framework.Point point, double TargetZoom, double speed, bool _linear)
+        public void PanIn(Microsoft.Xna.Framework.Point point, double TargetZoom, double speed, bool linear)
         {
             _panIn = true;
             _panTargetZoom = TargetZoom;
             _panSpeed = speed;
-            _panLinear = _linear;
+            _panLinear = linear;
             _panPoint = point;
-            if (_linear)
+            if (linear)
             {
                 // Step sizes are fixed here from the current scroll, so with speed 10 the point is
                 // reached in about 10 updates.
