@@ -384,22 +384,22 @@ namespace XnaAnimationCreator
                     // 1.3.
                     if (Mapa.Zoom < 1.3)
                         Mapa.Zoom += 0.01;
-                    Character c2;
+                    Character followed;
                     if (_character != null && _character.Active)
-                        c2 = _character;
+                        followed = _character;
                     else
-                        c2 = _character2;
+                        followed = _character2;
                         
-                    m_currentScroll.X = (int)c2.PositionX - ScreenCenter.X + 200;
+                    m_currentScroll.X = (int)followed.PositionX - ScreenCenter.X + 200;
                     // Vertical dead zone: the camera moves only when the player rises within 200
                     // above the top of the view or falls below the 700 high band.
-                    if (c2.Position.Y - 200 < m_currentScroll.Y)
-                        m_currentScroll.Y = c2.Position.Y - 200;
-                    if (c2.Position.Y + 250 > m_currentScroll.Y + 700.0f)
-                        m_currentScroll.Y = c2.Position.Y - 450;
+                    if (followed.Position.Y - 200 < m_currentScroll.Y)
+                        m_currentScroll.Y = followed.Position.Y - 200;
+                    if (followed.Position.Y + 250 > m_currentScroll.Y + 700.0f)
+                        m_currentScroll.Y = followed.Position.Y - 450;
 
-                    c2.Scroll = new Microsoft.Xna.Framework.Point((int)m_currentScroll.X, (int)m_currentScroll.Y);
-                    Mapa.Scroll = c2.Scroll;
+                    followed.Scroll = new Microsoft.Xna.Framework.Point((int)m_currentScroll.X, (int)m_currentScroll.Y);
+                    Mapa.Scroll = followed.Scroll;
                 }
             }
             else //SCROLL RESTRINGIDO A LOS LIMITES DE LA PANTALLA
