@@ -371,7 +371,7 @@ namespace XnaAnimationCreator
                     {
                         m_currentScroll.Y = (Character.Position.Y-Character2.Position.Y)/2 + Character2.Position.Y - XnaDisplay.ScreenCenter.Y;
                     }
-                    double zoom = (double)System.Math.Abs((double)Character.Position.Y-Character2.Position.Y)/4000.0;
+                    double zoom = System.Math.Abs((double)Character.Position.Y-Character2.Position.Y)/4000.0;
                     Mapa.Zoom = 1.0 - zoom;
 
                     Character.Scroll = new Microsoft.Xna.Framework.Point((int)m_currentScroll.X, (int)m_currentScroll.Y);
