@@ -310,12 +310,10 @@ namespace XnaAnimationCreator
                     }
                     else if (HittingWall)
                     {
-                        TileGrid.Tile t2 = TileHit;
-
                         // Only a wall ahead of the runner kills it. The runner always moves right
                         // (DireccionX = 6), so a tile at a larger X is one it has run into. A wall
                         // tile behind it is let through to the solidity check below.
-                        if (t2.AbsolutePosition.X > this.Position.X)
+                        if (t.AbsolutePosition.X > this.Position.X)
                         {
                             this.GotoAnim("DIE", "START");
 
@@ -588,9 +586,7 @@ namespace XnaAnimationCreator
                     }
                     else if (HittingWall)
                     {
-                        TileGrid.Tile t2 = TileHit;
-
-                        if (t2.AbsolutePosition.X > this.Position.X)
+                        if (t.AbsolutePosition.X > this.Position.X)
                         {
                             this.GotoAnim("DIE", "START");
 
@@ -846,9 +842,7 @@ namespace XnaAnimationCreator
                     }
                     else if (HittingWall)
                     {
-                        TileGrid.Tile t2 = TileHit;
-
-                        if (t2.AbsolutePosition.X > this.Position.X)
+                        if (t.AbsolutePosition.X > this.Position.X)
                         {
                             this.GotoAnim("DIE", "START");
 
