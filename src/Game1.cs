@@ -1,4 +1,3 @@
-using Microsoft.Xna.Framework;
 #region Using Statements
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -21,7 +20,7 @@ namespace XnaAnimationCreator
     /// </summary>
     public class Game1 : Microsoft.Xna.Framework.Game
     {
-        KeyboardState m_lastKeyboarState = new KeyboardState();
+        KeyboardState m_lastKeyboardState = new KeyboardState();
         GraphicsDeviceManager graphics;
         SpriteBatch spriteBatch;
         Character m_character;
@@ -30,7 +29,7 @@ namespace XnaAnimationCreator
 
         XNAMap m_Map;
         ScrollManagerClass m_followScroll;
-        CharacterManagerClass m_CollionManager;
+        CharacterManagerClass m_CollisionManager;
         Microsoft.Xna.Framework.Graphics.Texture2D m_parText;
         int i;
 
@@ -269,8 +268,6 @@ namespace XnaAnimationCreator
                 
 
 
-                Effect effect = _reflect;
-
                 // The effect pass is begun inside the sprite batch, so the reflect pixel shader
                 // replaces the batch's own shading. Blending is off, so the shader output
                 // overwrites the back buffer completely.
@@ -278,7 +275,7 @@ namespace XnaAnimationCreator
                 Microsoft.Xna.Framework.Graphics.BlendState.Opaque);
 
 
-                EffectPass pass = effect.CurrentTechnique.Passes[0];
+                EffectPass pass = _reflect.CurrentTechnique.Passes[0];
 
                 pass.Apply();
 
@@ -299,7 +296,7 @@ namespace XnaAnimationCreator
                 // The message is split into chunks of up to 100 characters. Each chunk is drawn 20
                 // pixels below the previous one, so a very long message runs off the bottom of the
                 // screen.
-                List<string> lines = GlobalFunctions.GetSubsString(_errorMessage, 100);
+                List<string> lines = GlobalFunctions.GetSubstrings(_errorMessage, 100);
 
                 for (int i = 0; i < lines.Count; i++)
                 {

@@ -127,15 +127,14 @@ namespace XnaAnimationCreator
         {
             // Integer division happens before conversion, so odd spans round toward p1, e.g.
             // (0,0)-(3,3) gives (1,1).
-            Vector2 vRet = new Vector2(p1.X + (p2.X - p1.X) / 2, p1.Y + (p2.Y - p1.Y) / 2);
-            return vRet;
+            return new Vector2(p1.X + (p2.X - p1.X) / 2, p1.Y + (p2.Y - p1.Y) / 2);
         }
 
         /// <summary>
-        /// Splits into chunks of maxlengh characters; a final, possibly empty, chunk is always
+        /// Splits into chunks of maxLength characters; a final, possibly empty, chunk is always
         /// added, so "abcd" with 2 yields "ab", "cd", "".
         /// </summary>
-        public static List<string> GetSubsString(string message, int maxlengh)
+        public static List<string> GetSubstrings(string message, int maxLength)
         {
             List<string> lstRet = new List<string>();
 
@@ -147,7 +146,7 @@ namespace XnaAnimationCreator
                 s += message[i];
                 counter++;
 
-                if (counter >= maxlengh)
+                if (counter >= maxLength)
                 {
                     counter = 0;
                     lstRet.Add(s);
@@ -177,7 +176,7 @@ namespace XnaAnimationCreator
         /// Unlike the other readers, this one zeroes value even when the tag is absent; int.Parse
         /// throws if the text between tags is not a number.
         /// </summary>
-        public static bool ReadIntAtribute(string line, string attributeString, ref int value)
+        public static bool ReadIntAttribute(string line, string attributeString, ref int value)
         {
             value = 0;
             if (line.Contains("<" + attributeString + ">"))
@@ -190,7 +189,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadDoubleAtribute(string line, string attributeString, ref double value)
+        public static bool ReadDoubleAttribute(string line, string attributeString, ref double value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -204,7 +203,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadBoolAtribute(string line, string attributeString, ref bool value)
+        public static bool ReadBoolAttribute(string line, string attributeString, ref bool value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -216,7 +215,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadStringAtribute(string line, string attributeString, ref string value)
+        public static bool ReadStringAttribute(string line, string attributeString, ref string value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -228,7 +227,7 @@ namespace XnaAnimationCreator
             return false;
         }
 
-        public static bool ReadEnumDurezaAtribute(string line, string attributeString, ref TileGrid.EnumDureza value)
+        public static bool ReadEnumDurezaAttribute(string line, string attributeString, ref TileGrid.EnumDureza value)
         {
             if (line.Contains("<" + attributeString + ">"))
             {
@@ -255,9 +254,9 @@ namespace XnaAnimationCreator
         /// <summary>
         /// To write with <value></value>
         /// </summary>
-        public static void WriteAtributteInFile(StreamWriter w, string attributeString, object value)
+        public static void WriteAttributeInFile(StreamWriter w, string attributeString, object value)
         {
-            // Writes in the same <tag>value</tag> shape the Read*Atribute helpers expect, one per
+            // Writes in the same <tag>value</tag> shape the Read*Attribute helpers expect, one per
             // line.
             w.WriteLine("<" + attributeString + ">" + value.ToString() + "</" + attributeString + ">");
         }
