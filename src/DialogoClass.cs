@@ -210,19 +210,19 @@ namespace XnaAnimationCreator
         }
         
         /// <summary>
-        /// Overwrites lenght lines from startPos with lines. Extra old lines are removed at the
+        /// Overwrites length lines from startPos with lines. Extra old lines are removed at the
         /// fixed index startPos+lines.Count, and extra new lines are inserted after the ones
         /// already written.
         /// </summary>
-        public void ReplaceLines(int startPos, int lenght, List<string> lines)
+        public void ReplaceLines(int startPos, int length, List<string> lines)
         {
-            for (int i = 0; i < lenght || i < lines.Count; i++)
+            for (int i = 0; i < length || i < lines.Count; i++)
             {
-                if (i < lines.Count && i < lenght)
+                if (i < lines.Count && i < length)
                     Scripts[startPos + i] = lines[i];
                 else if(i>=lines.Count)
                     Scripts.RemoveAt(startPos + lines.Count);
-                else if(i>=lenght)
+                else if(i>=length)
                     Scripts.Insert(startPos+i,lines[i]);
             }
         }
@@ -236,7 +236,7 @@ namespace XnaAnimationCreator
             }
         }
 
-        public void AddLinedToTheEnd(List<string> lines)
+        public void AddLinesToTheEnd(List<string> lines)
         {
             for (int i = 0; i < lines.Count; i++)
             {
@@ -245,10 +245,10 @@ namespace XnaAnimationCreator
         }
 
 
-        public void RemoveLines(int startPos, int lenght)
+        public void RemoveLines(int startPos, int length)
         {
             // Stops early when the list runs out past startPos instead of throwing.
-            for (int i = 0; i < lenght && (Scripts.Count-startPos>0); i++)
+            for (int i = 0; i < length && (Scripts.Count-startPos>0); i++)
             {
                 Scripts.RemoveAt(startPos);
             }

@@ -747,7 +747,7 @@ namespace XnaAnimationCreator
 
         public void AddLineToTheEnd(List<string> lines)
         {
-            m_Dialogo.AddLinedToTheEnd(lines);
+            m_Dialogo.AddLinesToTheEnd(lines);
             
             // Moves to the last statement, which now holds the added lines, and replays it.
             GotoStatement(GetTotalStatements()); 
