@@ -86,9 +86,9 @@ namespace XnaAnimationCreator
             if (Personajes.Count > 0)
             {
                 tr.WriteLine("#LISTA_DE_PERSONAJES");
-                foreach (string x in this.Personajes)
+                foreach (string personaje in this.Personajes)
                 {
-                    tr.WriteLine("NOMBRE=" + x);
+                    tr.WriteLine("NOMBRE=" + personaje);
                     // Each character name is followed by ADD, which the loader reads and ignores.
                     tr.WriteLine("ADD");
                 }
@@ -98,10 +98,10 @@ namespace XnaAnimationCreator
             if (Scripts.Count > 0)
             {
                 tr.WriteLine("#JPCDIALOG_SCRIPTS");
-                foreach (string x in this.Scripts)
+                foreach (string linea in this.Scripts)
                 {
                     // Lines are trimmed on save, so leading indentation in scripts is lost.
-                    tr.WriteLine(x.Trim());
+                    tr.WriteLine(linea.Trim());
                 }
             }
 
