@@ -756,12 +756,12 @@ namespace XnaAnimationCreator
             IrAProximaLinea(true);
         }
 
-        public void PutStatemenInZero()
+        public void PutStatementInZero()
         {
             GotoStatement(0);
         }
 
-        public void IrACurrentStatemPosition()
+        public void IrACurrentStatementPosition()
         {
             GotoStatement(m_curStatement);
         }
@@ -770,7 +770,7 @@ namespace XnaAnimationCreator
         /// Finds the statement whose start is at or before m_StartEditingPosition, after a replay
         /// has moved through the script, and sets m_curStatement to it.
         /// </summary>
-        public void PutCurrentStatemnInCurrerPreviePosition()
+        public void PutCurrentStatementInCurrentPreviewPosition()
         {
             int TotalStatements = GetTotalStatements();
 
