@@ -355,7 +355,7 @@ namespace XnaAnimationCreator
                 Position = m_StartEditingPosition;
             }
 
-            string tempStr;
+            string scriptLine;
             string[] val;
             char[] space = { ' ' };
             int curQuestion = 0;
@@ -369,16 +369,16 @@ namespace XnaAnimationCreator
 
             do
             {
-                tempStr = Dialogo.Scripts[Position];
-                tempStr = tempStr.Trim();
+                scriptLine = Dialogo.Scripts[Position];
+                scriptLine = scriptLine.Trim();
                 mustContinue = false;
 
-                if (tempStr == "")
+                if (scriptLine == "")
                 {
                     mustContinue = true;
                     Position++;
                 }
-                else if (tempStr.Contains("@>"))  // este caso indica un character speech
+                else if (scriptLine.Contains("@>"))  // este caso indica un character speech
 	            {
         		    // A second speaker line closes the speech that is open. Position is left on
         		    // that line so the next call starts the new speaker from it.
@@ -396,15 +396,15 @@ namespace XnaAnimationCreator
        		        }
        		        else if (m_state == DialogoState.Nada)
        		        {
-		                tempStr = tempStr.Replace("@>", "").Trim();
+		                scriptLine = scriptLine.Replace("@>", "").Trim();
 
-		                if (Dialogo.Personajes.Contains(tempStr.ToUpper()))
+		                if (Dialogo.Personajes.Contains(scriptLine.ToUpper()))
 		                {
-		                    m_curPersonaje = Dialogo.Personajes.IndexOf(tempStr.ToUpper()) + 1;
+		                    m_curPersonaje = Dialogo.Personajes.IndexOf(scriptLine.ToUpper()) + 1;
 		                }
 		                else
 		                {
-		                    XnaGeneral.DisplayError("Error en linea " + Position + " esta tratando de acceder al personaje '" + tempStr + "' el cual no existe");
+		                    XnaGeneral.DisplayError("Error en linea " + Position + " esta tratando de acceder al personaje '" + scriptLine + "' el cual no existe");
 		                    return;
 		                }
 
@@ -413,7 +413,7 @@ namespace XnaAnimationCreator
 		                mustContinue = true;
 		            }
 		        }
-                else if (tempStr.ToUpper().Contains("@LABEL"))
+                else if (scriptLine.ToUpper().Contains("@LABEL"))
                 {
                     // A label met at the start of a step is skipped. In edit mode a label met
                     // later marks the next statement, so the loop stops there and shows what it
@@ -428,7 +428,7 @@ namespace XnaAnimationCreator
                         ActualizarDialogo(m_curPersonaje, Dialogo.Personajes[m_curPersonaje - 1], Lineas);
                     }
                 }
-                else if (tempStr.ToUpper().Contains("@GOTO"))
+                else if (scriptLine.ToUpper().Contains("@GOTO"))
                 {
                     if (m_state == DialogoState.LineaDeDialogo)
                     {
@@ -450,7 +450,7 @@ namespace XnaAnimationCreator
                     {
                         // The label name is the second space-separated word, upper-cased to match
                         // the Labels keys.
-                        val = tempStr.ToUpper().Split(space);
+                        val = scriptLine.ToUpper().Split(space);
                         if (val.Length < 2)
                         {
                             XnaGeneral.DisplayError("Error en linea " + Position + ", el comando @Goto debe contener un label al cual saltar");
@@ -478,7 +478,7 @@ namespace XnaAnimationCreator
                                     m_ComandosDePreguntas[curQuestion] += ";";
                                 }
 
-                                m_ComandosDePreguntas[curQuestion] += tempStr;
+                                m_ComandosDePreguntas[curQuestion] += scriptLine;
                                 
                                 Position++;
                                 mustContinue = true;
@@ -504,7 +504,7 @@ namespace XnaAnimationCreator
                         }
                     }
        	        }
-                else if (tempStr.ToUpper().Contains("@OUT"))
+                else if (scriptLine.ToUpper().Contains("@OUT"))
                 {
                     if (m_state == DialogoState.Nada)
                     {
@@ -512,7 +512,7 @@ namespace XnaAnimationCreator
                         {
                             // The trigger receives the text after @OUT upper-cased, unlike in
                             // EligioRespuestaNumero, where the original case is passed.
-                            CallTrigger(m_Dialogo.Nombre, tempStr.ToUpper().Replace("@OUT", "").Trim());
+                            CallTrigger(m_Dialogo.Nombre, scriptLine.ToUpper().Replace("@OUT", "").Trim());
                         }
 
                         Position++;
@@ -541,13 +541,13 @@ namespace XnaAnimationCreator
                             m_ComandosDePreguntas[curQuestion] += ";";
                         }
 
-                        m_ComandosDePreguntas[curQuestion] += tempStr;
+                        m_ComandosDePreguntas[curQuestion] += scriptLine;
 
                         Position++;
                         mustContinue = true;
                     }
                 }
-                else if (tempStr.ToUpper().Contains("@QUESTION"))
+                else if (scriptLine.ToUpper().Contains("@QUESTION"))
                 {
                     
                     if (m_state == DialogoState.LineaDeDialogo)
@@ -585,7 +585,7 @@ namespace XnaAnimationCreator
                 		mustContinue = true;
 		            }
                 }
-                else if (tempStr.ToUpper().Contains("@ENDQUESTION")) 
+                else if (scriptLine.ToUpper().Contains("@ENDQUESTION")) 
                 {
         		    if (m_state == DialogoState.CargandoPreguntas)
 		            {
@@ -605,7 +605,7 @@ namespace XnaAnimationCreator
 		                return;
 		            }
        	        }
-                else if (tempStr.Contains("@?"))
+                else if (scriptLine.Contains("@?"))
                 {
                     curQuestion++;
                     // At most 4 answers; curQuestion holds the zero-based index of the answer
@@ -616,7 +616,7 @@ namespace XnaAnimationCreator
                         return;
                     }
 
-                    m_preguntas.Add(tempStr.Replace("@?", "").Trim());
+                    m_preguntas.Add(scriptLine.Replace("@?", "").Trim());
                     m_ComandosDePreguntas.Add("");
 
                     Position++;
@@ -631,13 +631,13 @@ namespace XnaAnimationCreator
                     }
 
                     // A plain line inside a question block adds to the text of the last answer.
-                    m_preguntas[curQuestion] += " " + tempStr;
+                    m_preguntas[curQuestion] += " " + scriptLine;
                     Position++; 
                     mustContinue = true;
                 }
                 else if (m_state == DialogoState.LineaDeDialogo)
                 {
-                    Lineas.Add(tempStr);
+                    Lineas.Add(scriptLine);
 
                     Position++;
                     mustContinue = true;
