@@ -356,7 +356,7 @@ namespace XnaAnimationCreator
             }
 
             string scriptLine;
-            string[] val;
+            string[] words;
             char[] space = { ' ' };
             int curQuestion = 0;
 
@@ -450,14 +450,14 @@ namespace XnaAnimationCreator
                     {
                         // The label name is the second space-separated word, upper-cased to match
                         // the Labels keys.
-                        val = scriptLine.ToUpper().Split(space);
-                        if (val.Length < 2)
+                        words = scriptLine.ToUpper().Split(space);
+                        if (words.Length < 2)
                         {
                             XnaGeneral.DisplayError("Error en linea " + Position + ", el comando @Goto debe contener un label al cual saltar");
                             return;
                         }
 
-                        if (Dialogo.Labels.ContainsKey(val[1]))
+                        if (Dialogo.Labels.ContainsKey(words[1]))
                         {
                             // si estamos cargando un question continuamos
                             if (m_state == DialogoState.CargandoPreguntas)
@@ -487,7 +487,7 @@ namespace XnaAnimationCreator
                             {
                                 if (!ModoEdicion)
                                 {
-                                    Position = Dialogo.Labels[val[1]];
+                                    Position = Dialogo.Labels[words[1]];
                                 }
                                 else
                                 {
@@ -499,7 +499,7 @@ namespace XnaAnimationCreator
                         }
                         else
                         {
-                            XnaGeneral.DisplayError("Error en linea " + Position + ", el Label '" + val[1] + "' no se ha definido");
+                            XnaGeneral.DisplayError("Error en linea " + Position + ", el Label '" + words[1] + "' no se ha definido");
                             return;
                         }
                     }
@@ -875,21 +875,21 @@ namespace XnaAnimationCreator
             {
                 if (command.ToUpper().Contains("@GOTO"))
                 {
-                    string[] val = command.ToUpper().Split(space);
-                    if (val.Length < 2)
+                    string[] words = command.ToUpper().Split(space);
+                    if (words.Length < 2)
                     {
                         XnaGeneral.DisplayError("Error en linea " + Position + ", el comando @Goto debe contener un label al cual saltar");
                         break;
                     }
 
-                    if (Dialogo.Labels.ContainsKey(val[1]))
+                    if (Dialogo.Labels.ContainsKey(words[1]))
                     {
-                        Position = Dialogo.Labels[val[1]];
+                        Position = Dialogo.Labels[words[1]];
                         break;
                     }
                     else
                     {
-                        XnaGeneral.DisplayError("Error en linea " + Position + ", el Label '" + val[1] + "' no se ha definido");
+                        XnaGeneral.DisplayError("Error en linea " + Position + ", el Label '" + words[1] + "' no se ha definido");
                         break;
                     }
 
