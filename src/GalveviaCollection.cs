@@ -87,9 +87,9 @@ namespace XnaAnimationCreator
         public void WriteInfoInFile(TextWriter w, String headerTag)
         {
             w.WriteLine("<" + headerTag + ">");
-            foreach (T s in _items)
+            foreach (T item in _items)
             {
-                s.WriteInfoInFile(w);
+                item.WriteInfoInFile(w);
             }
             w.WriteLine("</" + headerTag + ">");
         }
@@ -98,7 +98,7 @@ namespace XnaAnimationCreator
             // Reading replaces the whole contents and raises no added or removed events.
             _items.Clear();
             String line;
-            T o = new T();
+            T item = new T();
 
             while ((line = r.ReadLine()) != null)
             {
@@ -107,31 +107,31 @@ namespace XnaAnimationCreator
                     return;
                 // Lines are upper-cased before comparing, so the header tag passed in must already
                 // be upper case or reading runs to the end of the stream.
-                if (line == "<" + o.FileTag.ToUpper() + ">")
+                if (line == "<" + item.FileTag.ToUpper() + ">")
                 {
-                    o.ReadInfoFromFile(r);
-                    _items.Add(o);
-                    o = new T();
+                    item.ReadInfoFromFile(r);
+                    _items.Add(item);
+                    item = new T();
                 }
             }
         }
         public bool Exist(String name)
         {
-            foreach (T s in _items)
+            foreach (T item in _items)
             {
-                if (String.Compare(s.Name, name, true) == 0)
+                if (String.Compare(item.Name, name, true) == 0)
                     return true;
             }
             return false;
         }
         public T GetByName(String name)
         {
-            foreach (T s in _items)
+            foreach (T item in _items)
             {
                 // Unlike Exist and Remove this match is case-sensitive, so Exist can be true while
                 // GetByName returns the default.
-                if (String.Compare(s.Name, name) == 0)
-                    return s;
+                if (String.Compare(item.Name, name) == 0)
+                    return item;
             }
             return default(T);
         }
