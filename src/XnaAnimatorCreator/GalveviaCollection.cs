@@ -102,8 +102,8 @@ namespace XnaAnimatorCreator
         public void WriteInfoInFile(TextWriter w, string headerTag)
         {
             w.WriteLine("<" + headerTag + ">");
-            foreach (T obj in _items)
-                obj.WriteInfoInFile(w);
+            foreach (T item in _items)
+                item.WriteInfoInFile(w);
             w.WriteLine("</" + headerTag + ">");
         }
         /// <summary>
@@ -139,9 +139,9 @@ namespace XnaAnimatorCreator
         /// </summary>
         public bool Exist(string name)
         {
-            foreach (T obj in _items)
+            foreach (T item in _items)
             {
-                if (string.Compare(obj.Name, name, true) == 0)
+                if (string.Compare(item.Name, name, true) == 0)
                     return true;
             }
             return false;
@@ -151,10 +151,10 @@ namespace XnaAnimatorCreator
         /// </summary>
         public T GetByName(string name)
         {
-            foreach (T obj in _items)
+            foreach (T item in _items)
             {
-                if (string.Compare(obj.Name, name, true) == 0)
-                    return obj;
+                if (string.Compare(item.Name, name, true) == 0)
+                    return item;
             }
             // For reference types this is null.
             return default(T);
