@@ -78,8 +78,8 @@ namespace XnaAnimatorCreator
         public void ReadInfoFromFile(TextReader r)
         {
             string linea = "";
-            string[] s;
-            char[] c = new char[] { '=' };
+            string[] keyValue;
+            char[] sep = new char[] { '=' };
 
             while ((linea = r.ReadLine()) != null)
             {
@@ -92,25 +92,25 @@ namespace XnaAnimatorCreator
                 else
                 {
                     // Only the first '=' separates, so a value may contain '='. A known key with no
-                    // '=' throws when s[1] is read. Unknown keys are ignored.
-                    s = linea.Split(c, 2);
-                    switch (s[0].ToUpper())
+                    // '=' throws when keyValue[1] is read. Unknown keys are ignored.
+                    keyValue = linea.Split(sep, 2);
+                    switch (keyValue[0].ToUpper())
                     {
                         case "NAME":
-                            _name = s[1];
+                            _name = keyValue[1];
                             break;
                         case "NOTA":
-                            _nota = s[1];
+                            _nota = keyValue[1];
                             break;
                         case "PALETA":
-                            _paleta = s[1];
+                            _paleta = keyValue[1];
                             break;
                         case "NOMBRESPRITE":
-                            _nombreSprite = s[1];
+                            _nombreSprite = keyValue[1];
                             break;
                         case "PLAYERSTARTSWITHITEM":
                             // Any text other than true or false throws FormatException.
-                            _playerStartsWithItem = bool.Parse(s[1].ToLower());
+                            _playerStartsWithItem = bool.Parse(keyValue[1].ToLower());
                             break;
                     }
                 }
