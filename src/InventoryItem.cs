@@ -89,7 +89,7 @@ namespace XnaAnimationCreator
     public void ReadInfoFromFile(TextReader r)
     {
       string line = "";
-      string[] arr;
+      string[] keyValue;
       char[] sep = new char[] { '=' };
       while ((line = r.ReadLine()) != null)
       {
@@ -98,27 +98,27 @@ namespace XnaAnimationCreator
             return;
 
         // Only the first '=' separates, so a value may contain '='; a line without '=' and with a
-        // known key throws on arr[1].
-        arr = line.Split(sep, 2);
-        switch (arr[0].ToUpper())
+        // known key throws on keyValue[1].
+        keyValue = line.Split(sep, 2);
+        switch (keyValue[0].ToUpper())
         {
            case "NAME":
-            _name = arr[1].ToUpper();
+            _name = keyValue[1].ToUpper();
             break;
            case "NOTA":
-            _nota = arr[1];
+            _nota = keyValue[1];
             break;
            case "PALETA":
-            _paleta = arr[1];
+            _paleta = keyValue[1];
             break;
            case "NOMBRESPRITE":
-            _nombreSprite = arr[1];
+            _nombreSprite = keyValue[1];
             break;
            case "PLAYERSTARTSWITHITEM":
-            _playerStartsWithItem = Boolean.Parse(arr[1].ToLower());
+            _playerStartsWithItem = Boolean.Parse(keyValue[1].ToLower());
             break;
            case "TEXTOADECIR":
-            _textoADecir = arr[1];
+            _textoADecir = keyValue[1];
             break;
         }
       }

@@ -92,7 +92,7 @@ namespace XnaAnimationCreator
         public void ReadInfoFromFile(TextReader r)
         {
             string line = "";
-            string[] arr;
+            string[] keyValue;
             char[] sep = new char[] { '=' };
             while ((line = r.ReadLine()) != null)  
             {
@@ -101,29 +101,29 @@ namespace XnaAnimationCreator
 
                 // Only the key is trimmed and upper-cased, so values keep their case apart from
                 // the item names, which the setters upper-case.
-                arr = line.Split(sep, 2);
-                switch (arr[0].Trim().ToUpper())
+                keyValue = line.Split(sep, 2);
+                switch (keyValue[0].Trim().ToUpper())
                 {
                     case "NAME":
-                        _name = arr[1].ToUpper();
+                        _name = keyValue[1].ToUpper();
                         break;
                     case "TEXTOADECIR":
-                        TextoADecir = arr[1];
+                        TextoADecir = keyValue[1];
                         break;
                     case "NOMBREITEM1":
-                        NombreItem1 = arr[1];
+                        NombreItem1 = keyValue[1];
                         break;
                     case "ITEM1SEPIERDE":
-                        Item1SePierde = Boolean.Parse(arr[1]);
+                        Item1SePierde = Boolean.Parse(keyValue[1]);
                         break;
                     case "NOMBREITEM2":
-                        NombreItem2 = arr[1];
+                        NombreItem2 = keyValue[1];
                         break;
                     case "ITEM2SEPIERDE":
-                        Item2SePierde = Boolean.Parse(arr[1]);
+                        Item2SePierde = Boolean.Parse(keyValue[1]);
                         break;
                     case "NOMBREITEMOUT":
-                        NombreItemOut = arr[1];
+                        NombreItemOut = keyValue[1];
                         break;
                 }
             }
