@@ -18,7 +18,7 @@ namespace XnaAnimationCreator
         /// </summary>
         /// <param name="name"></param>
         public delegate void DeletingDelegate(string name);
-        DeletingDelegate dl;
+        DeletingDelegate _onTimeExpired;
 
         public Vector2 Position { get; set; }
         public Color Color { get; set; }
@@ -33,9 +33,9 @@ namespace XnaAnimationCreator
         /// </summary>
         public event DeletingDelegate OnTimeExpired {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { dl += value; }
+            add { _onTimeExpired += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { dl -= value; }        
+            remove { _onTimeExpired -= value; }        
         }
 
         string _name="";
@@ -120,15 +120,15 @@ namespace XnaAnimationCreator
             TotalSeconds = totalSeconds;
             Name = name;
             FontName = "ARIAL";
-            dl = onTimeExpired;
+            _onTimeExpired = onTimeExpired;
             _startTime = XnaGeneral.GameTime.TotalGameTime;
             SepInRows=30;
         }
 
         public void CallTimeExpired()
         {
-            if (dl != null)
-                dl(_name);
+            if (_onTimeExpired != null)
+                _onTimeExpired(_name);
         }
 
         public void Draw(SpriteBatch spriteBatch)
@@ -146,8 +146,8 @@ namespace XnaAnimationCreator
             {
                 // Drawing an expired text raises the handler again on every call, so this should
                 // be called only while the text is still held.
-                if (dl != null)
-                    dl(_name);
+                if (_onTimeExpired != null)
+                    _onTimeExpired(_name);
             }
         }
     }
