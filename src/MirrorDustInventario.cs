@@ -257,7 +257,7 @@ namespace XnaAnimationCreator
                     // Each centre sits a little inside where the icon is drawn. For example, the
                     // hand icon is drawn at (75,25). These tests are checked in order, so a click
                     // is handled by the first circle it falls in.
-                    if (Linea.GetDistance(new Point(((int)_ref.X) + 0x62, ((int)_ref.Y) + 0x36), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    if (Linea.GetDistance(new Point(((int)_ref.X) + 98, ((int)_ref.Y) + 54), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         // Hand, eye and mouth are mutually exclusive. Choosing one clears the
                         // others, and clicking the active one again goes back to the arrow (walk)
@@ -276,7 +276,7 @@ namespace XnaAnimationCreator
                             _cursor = CursorTypeEnum.arrow;
                         }
                     }
-                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 0x8e, ((int)_ref.Y) + 0x59), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 142, ((int)_ref.Y) + 89), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         if (!_eyesSelected)
                         {
@@ -292,7 +292,7 @@ namespace XnaAnimationCreator
                             _cursor = CursorTypeEnum.arrow;
                         }
                     }
-                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 100, ((int)_ref.Y) + 0x86), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 100, ((int)_ref.Y) + 134), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         if (!_mouthSelected)
                         {
@@ -308,7 +308,7 @@ namespace XnaAnimationCreator
                             _mouthSelected = false;
                         }
                     }
-                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 0x36, ((int)_ref.Y) + 0x61), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 54, ((int)_ref.Y) + 97), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         // The bag only opens or closes the inventory ring. It does not change the
                         // cursor or the other selections.
