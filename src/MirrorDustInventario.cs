@@ -53,7 +53,7 @@ namespace XnaAnimationCreator
         private static string _textoObjeto = "Hombre Deformado";
 
         private static MouseState _mouseLastState;
-        private static InventoryItem _draggingInventary = null;
+        private static InventoryItem _draggingInventory = null;
         private static InventoryItem _itemEstaSobre = null;
         private static DialogoPlayerClass _dialogoPlayer = new DialogoPlayerClass();
         private static bool _modoDialogo = false;
@@ -188,12 +188,12 @@ namespace XnaAnimationCreator
                 // Dropping happens on release. _itemEstaSobre is filled by DrawInventario during
                 // the previous Draw, so it reflects the slot under the cursor in the last drawn
                 // frame.
-                if ((_mouse.LeftButton == ButtonState.Released) && (_draggingInventary != null))
+                if ((_mouse.LeftButton == ButtonState.Released) && (_draggingInventory != null))
                 {
                     Character charPrincipal;
                     if (_itemEstaSobre != null)
                     {
-                        string nombre1 = _draggingInventary.Name;
+                        string nombre1 = _draggingInventory.Name;
                         string nombre2 = _itemEstaSobre.Name;
                         string str3 = "";
                         // The pair is put into a fixed order so the combination key does not
@@ -236,11 +236,11 @@ namespace XnaAnimationCreator
                     {
                         // An item dropped outside every inventory slot is offered to the scene as
                         // a use-item interaction at the drop point.
-                        Juego.Get.MapaCargado.InterfaceInteractionAtPoint(new Point(_mouse.X, _mouse.Y), XNAMap.TipoDeInteraccionEnum.UseItem, _draggingInventary);
+                        Juego.Get.MapaCargado.InterfaceInteractionAtPoint(new Point(_mouse.X, _mouse.Y), XNAMap.TipoDeInteraccionEnum.UseItem, _draggingInventory);
                     }
                     // The drag ends on every release, whether or not the combine or use did
                     // anything.
-                    _draggingInventary = null;
+                    _draggingInventory = null;
                 }
                 else if (_mouse.RightButton == ButtonState.Pressed)
                 {
@@ -471,11 +471,11 @@ namespace XnaAnimationCreator
                     _textoObjeto = item.Name;
                     // Dragging starts only with the hand cursor, when the button is down over a
                     // slot and nothing is already being dragged.
-                    if (((_mouse.LeftButton == ButtonState.Pressed) && (_draggingInventary == null)) && (_cursor == CursorTypeEnum.hand))
+                    if (((_mouse.LeftButton == ButtonState.Pressed) && (_draggingInventory == null)) && (_cursor == CursorTypeEnum.hand))
                     {
-                        _draggingInventary = item;
+                        _draggingInventory = item;
                     }
-                    if ((_draggingInventary != null) && (_draggingInventary != item))
+                    if ((_draggingInventory != null) && (_draggingInventory != item))
                     {
                         _itemEstaSobre = item;
                     }
@@ -490,7 +490,7 @@ namespace XnaAnimationCreator
                 }
                 // The item being dragged is left out of its slot. Draw shows it at the cursor
                 // instead.
-                if (_draggingInventary != item)
+                if (_draggingInventory != item)
                 {
                     spritePorNombre.Draw(spriteBatch, new Vector2(start.X + (num * num3), start.Y + (num2 * num4)), true, Color.White);
                 }
@@ -548,10 +548,10 @@ namespace XnaAnimationCreator
                 {
                     spriteBatch.Draw(_imgMouthOrb, new Vector2(_ref.X + 73f, _ref.Y + 115f), Color.White);
                 }
-                if (_draggingInventary != null)
+                if (_draggingInventory != null)
                 {
-                    PaletaDeSpritesClass paleta = XnaGeneral.Paletas[_draggingInventary.Paleta];
-                    SpriteClass class3 = paleta.Sprites[_draggingInventary.NombreSprite];
+                    PaletaDeSpritesClass paleta = XnaGeneral.Paletas[_draggingInventory.Paleta];
+                    SpriteClass class3 = paleta.Sprites[_draggingInventory.NombreSprite];
                     // The dragged sprite is offset 10 px right of and 10 px above the cursor so
                     // the cursor stays visible.
                     class3.Draw(spriteBatch, new Vector2((float)(_mouse.X + 10), (float)(_mouse.Y - 10)), true, Color.White);
