@@ -177,7 +177,7 @@ namespace XnaAnimationCreator
 
         public static void Update(GameTime gameTime)
         {
-            float num;
+            float rowTop;
             _mouse = Mouse.GetState();
             // A click counts only on the released-to-pressed edge. Holding the button down does
             // not repeat it. This depends on _mouseLastState being saved at the very end of
@@ -406,8 +406,8 @@ namespace XnaAnimationCreator
                 {
                     for (int i = 0; i < _preguntas.Count; i++)
                     {
-                        num = _refPreguntas.Y + (i * _sepPreguntas);
-                        if ((_mouse.Y >= num) && (_mouse.Y < (num + _sepPreguntas)))
+                        rowTop = _refPreguntas.Y + (i * _sepPreguntas);
+                        if ((_mouse.Y >= rowTop) && (_mouse.Y < (rowTop + _sepPreguntas)))
                         {
                             // Cleared first, so a reply list the next node asks for stays open.
                             _haciendoPreguntas = false;
@@ -434,11 +434,11 @@ namespace XnaAnimationCreator
         /// </summary>
         public static void DrawInventario(SpriteBatch spriteBatch, Vector2 start)
         {
-            int num = 0;
-            float num2 = 0f;
-            int num3 = 100;
-            int num4 = 100;
-            int num5 = 0;
+            int column = 0;
+            float row = 0f;
+            int columnSpacing = 100;
+            int rowSpacing = 100;
+            int index = 0;
             GalveviaCollection<InventoryItem> inventoryItems = Juego.Get.MapaCargado.GetCharacterPrincipal().InventoryItems;
             // Reset every draw so a stale target cannot survive after the cursor leaves a slot or
             // the bag is closed.
@@ -448,26 +448,26 @@ namespace XnaAnimationCreator
                 // Index 0-2 sit at columns 0-2 rising by half a row each. Index 3-6 sit at columns
                 // 0-3 starting one row lower, and index 7-10 at columns 1-4 starting 1.5 rows
                 // lower. For example, item 4 is at (start.X+100, start.Y+50).
-                if ((num5 >= 0) && (num5 <= 2))
+                if ((index >= 0) && (index <= 2))
                 {
-                    num = num5;
-                    num2 = -num5 * 0.5f;
+                    column = index;
+                    row = -index * 0.5f;
                 }
-                if ((num5 >= 3) && (num5 <= 6))
+                if ((index >= 3) && (index <= 6))
                 {
-                    num = num5 - 3;
-                    num2 = (2 - num) * 0.5f;
+                    column = index - 3;
+                    row = (2 - column) * 0.5f;
                 }
-                if ((num5 >= 7) && (num5 <= 10))
+                if ((index >= 7) && (index <= 10))
                 {
-                    num = num5 - 6;
-                    num2 = (4 - num) * 0.5f;
+                    column = index - 6;
+                    row = (4 - column) * 0.5f;
                 }
                 PaletaDeSpritesClass class2 = XnaGeneral.Paletas[item.Paleta];
                 SpriteClass spritePorNombre = class2.Sprites[item.NombreSprite];
-                if (Linea.GetDistance(new Point((int)(start.X + (num * num3)), (int)(start.Y + (num2 * num4))), new Point(_mouse.X, _mouse.Y)) <= 40.0)
+                if (Linea.GetDistance(new Point((int)(start.X + (column * columnSpacing)), (int)(start.Y + (row * rowSpacing))), new Point(_mouse.X, _mouse.Y)) <= 40.0)
                 {
-                    spriteBatch.Draw(_imgCircInvSel, new Vector2((start.X + (num * num3)) - (_imgCircInvSel.Width / 2), (start.Y + (num2 * num4)) - (_imgCircInvSel.Height / 2)), Color.White);
+                    spriteBatch.Draw(_imgCircInvSel, new Vector2((start.X + (column * columnSpacing)) - (_imgCircInvSel.Width / 2), (start.Y + (row * rowSpacing)) - (_imgCircInvSel.Height / 2)), Color.White);
                     _textoObjeto = item.Name;
                     // Dragging starts only with the hand cursor, when the button is down over a
                     // slot and nothing is already being dragged.
@@ -486,21 +486,21 @@ namespace XnaAnimationCreator
                 }
                 else
                 {
-                    spriteBatch.Draw(_imgCircInv, new Vector2((start.X + (num * num3)) - (_imgCircInv.Width / 2), (start.Y + (num2 * num4)) - (_imgCircInv.Height / 2)), Color.White);
+                    spriteBatch.Draw(_imgCircInv, new Vector2((start.X + (column * columnSpacing)) - (_imgCircInv.Width / 2), (start.Y + (row * rowSpacing)) - (_imgCircInv.Height / 2)), Color.White);
                 }
                 // The item being dragged is left out of its slot. Draw shows it at the cursor
                 // instead.
                 if (_draggingInventory != item)
                 {
-                    spritePorNombre.Draw(spriteBatch, new Vector2(start.X + (num * num3), start.Y + (num2 * num4)), true, Color.White);
+                    spritePorNombre.Draw(spriteBatch, new Vector2(start.X + (column * columnSpacing), start.Y + (row * rowSpacing)), true, Color.White);
                 }
-                num5++;
+                index++;
             }
         }
 
         public static void Draw(SpriteBatch spriteBatch)
         {
-            float num;
+            float rowTop;
             if (_muestraMenu && !_modoDialogo)
             {
                 if (_bagSelected)
@@ -587,14 +587,14 @@ namespace XnaAnimationCreator
                 SpriteFont font = XnaGeneral.Fonts["DIALOG"];
                 for (int i = 0; i < _preguntas.Count; i++)
                 {
-                    num = _refPreguntas.Y + (i * _sepPreguntas);
-                    if ((_mouse.Y >= num) && (_mouse.Y < (num + _sepPreguntas)))
+                    rowTop = _refPreguntas.Y + (i * _sepPreguntas);
+                    if ((_mouse.Y >= rowTop) && (_mouse.Y < (rowTop + _sepPreguntas)))
                     {
-                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, num), Color.Violet);
+                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, rowTop), Color.Violet);
                     }
                     else
                     {
-                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, num), Color.Yellow);
+                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, rowTop), Color.Yellow);
                     }
                 }
                 spriteBatch.Draw(_imgCursorArrow, new Vector2((float)_mouse.X, (float)_mouse.Y), Color.White);
