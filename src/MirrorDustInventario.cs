@@ -115,9 +115,9 @@ namespace XnaAnimationCreator
             // An empty line list draws nothing and leaves the current speaker unchanged.
             if (Lineas.Count > 0)
             {
-                Character c = Juego.Get.MapaCargado.Char(NombrePersonaje);
+                Character personaje = Juego.Get.MapaCargado.Char(NombrePersonaje);
                 _ultChrEnHablar = NombrePersonaje;
-                Juego.Get.MapaCargado.DrawText(c.Nombre, Lineas, (double)c.AbsoluteTalkPosition.X, (double)c.AbsoluteTalkPosition.Y, 5d, c.TalkColor, "DIALOG", onTextTimeExpired);
+                Juego.Get.MapaCargado.DrawText(personaje.Nombre, Lineas, (double)personaje.AbsoluteTalkPosition.X, (double)personaje.AbsoluteTalkPosition.Y, 5d, personaje.TalkColor, "DIALOG", onTextTimeExpired);
             }
         }
 
@@ -195,22 +195,22 @@ namespace XnaAnimationCreator
                     {
                         string nombre1 = _draggingInventory.Name;
                         string nombre2 = _itemEstaSobre.Name;
-                        string str3 = "";
+                        string nombreMescla = "";
                         // The pair is put into a fixed order so the combination key does not
                         // depend on which item was dragged onto which. For example, dragging
                         // "llave" onto "cuerda", or the other way round, both give "cuerda+llave".
                         if (string.Compare(nombre1, nombre2) < 0)
                         {
-                            str3 = nombre1 + "+" + nombre2;
+                            nombreMescla = nombre1 + "+" + nombre2;
                         }
                         else
                         {
-                            str3 = nombre2 + "+" + nombre1;
+                            nombreMescla = nombre2 + "+" + nombre1;
                         }
                         charPrincipal = Juego.Get.MapaCargado.GetCharacterPrincipal();
-                        if (XnaGeneral.InventoryMescla.Exist(str3))
+                        if (XnaGeneral.InventoryMescla.Exist(nombreMescla))
                         {
-                            InventoryMescla inv = XnaGeneral.InventoryMescla[str3];
+                            InventoryMescla inv = XnaGeneral.InventoryMescla[nombreMescla];
                             // Each ingredient is removed only if its recipe flag says so. The
                             // output item is always added, even when neither ingredient is lost.
                             if (inv.Item1SePierde)
@@ -463,8 +463,8 @@ namespace XnaAnimationCreator
                     column = index - 6;
                     row = (4 - column) * 0.5f;
                 }
-                PaletaDeSpritesClass class2 = XnaGeneral.Paletas[item.Paleta];
-                SpriteClass spritePorNombre = class2.Sprites[item.NombreSprite];
+                PaletaDeSpritesClass paleta = XnaGeneral.Paletas[item.Paleta];
+                SpriteClass spritePorNombre = paleta.Sprites[item.NombreSprite];
                 if (Linea.GetDistance(new Point((int)(start.X + (column * columnSpacing)), (int)(start.Y + (row * rowSpacing))), new Point(_mouse.X, _mouse.Y)) <= 40.0)
                 {
                     spriteBatch.Draw(_imgCircInvSel, new Vector2((start.X + (column * columnSpacing)) - (_imgCircInvSel.Width / 2), (start.Y + (row * rowSpacing)) - (_imgCircInvSel.Height / 2)), Color.White);
@@ -551,10 +551,10 @@ namespace XnaAnimationCreator
                 if (_draggingInventory != null)
                 {
                     PaletaDeSpritesClass paleta = XnaGeneral.Paletas[_draggingInventory.Paleta];
-                    SpriteClass class3 = paleta.Sprites[_draggingInventory.NombreSprite];
+                    SpriteClass sprite = paleta.Sprites[_draggingInventory.NombreSprite];
                     // The dragged sprite is offset 10 px right of and 10 px above the cursor so
                     // the cursor stays visible.
-                    class3.Draw(spriteBatch, new Vector2((float)(_mouse.X + 10), (float)(_mouse.Y - 10)), true, Color.White);
+                    sprite.Draw(spriteBatch, new Vector2((float)(_mouse.X + 10), (float)(_mouse.Y - 10)), true, Color.White);
                 }
                 switch (_cursor)
                 {
