@@ -257,7 +257,7 @@ namespace XnaAnimationCreator
             int TotalStatements = GetTotalStatements();
             // Stops one statement before the last, so an unknown label leaves the player on the
             // next-to-last statement.
-            int lastState = TotalStatements - 1;
+            int lastStatement = TotalStatements - 1;
 
             
             m_curStatement = 0;
@@ -271,7 +271,7 @@ namespace XnaAnimationCreator
             m_StartEditingPosition = 0;
             bool isLabel = false;
 
-            for (int i = 0; i < m_Dialogo.Scripts.Count && m_curStatement <= lastState; i++)
+            for (int i = 0; i < m_Dialogo.Scripts.Count && m_curStatement <= lastStatement; i++)
             {
                 if (m_Dialogo.Scripts[i].Contains("@>"))
                 {
