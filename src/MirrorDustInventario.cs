@@ -53,7 +53,7 @@ namespace XnaAnimationCreator
         private static string _textoObjeto = "Hombre Deformado";
 
         private static MouseState _mouseLastState;
-        private static InventoryItem _draggingInventary = null;
+        private static InventoryItem _draggingInventory = null;
         private static InventoryItem _itemEstaSobre = null;
         private static DialogoPlayerClass _dialogoPlayer = new DialogoPlayerClass();
         private static bool _modoDialogo = false;
@@ -115,9 +115,9 @@ namespace XnaAnimationCreator
             // An empty line list draws nothing and leaves the current speaker unchanged.
             if (Lineas.Count > 0)
             {
-                Character c = Juego.Get.MapaCargado.Char(NombrePersonaje);
+                Character personaje = Juego.Get.MapaCargado.Char(NombrePersonaje);
                 _ultChrEnHablar = NombrePersonaje;
-                Juego.Get.MapaCargado.DrawText(c.Nombre, Lineas, (double)c.AbsoluteTalkPosition.X, (double)c.AbsoluteTalkPosition.Y, 5d, c.TalkColor, "DIALOG", onTextTimeExpired);
+                Juego.Get.MapaCargado.DrawText(personaje.Nombre, Lineas, (double)personaje.AbsoluteTalkPosition.X, (double)personaje.AbsoluteTalkPosition.Y, 5d, personaje.TalkColor, "DIALOG", onTextTimeExpired);
             }
         }
 
@@ -177,7 +177,7 @@ namespace XnaAnimationCreator
 
         public static void Update(GameTime gameTime)
         {
-            float num;
+            float rowTop;
             _mouse = Mouse.GetState();
             // A click counts only on the released-to-pressed edge. Holding the button down does
             // not repeat it. This depends on _mouseLastState being saved at the very end of
@@ -188,29 +188,29 @@ namespace XnaAnimationCreator
                 // Dropping happens on release. _itemEstaSobre is filled by DrawInventario during
                 // the previous Draw, so it reflects the slot under the cursor in the last drawn
                 // frame.
-                if ((_mouse.LeftButton == ButtonState.Released) && (_draggingInventary != null))
+                if ((_mouse.LeftButton == ButtonState.Released) && (_draggingInventory != null))
                 {
                     Character charPrincipal;
                     if (_itemEstaSobre != null)
                     {
-                        string nombre1 = _draggingInventary.Name;
+                        string nombre1 = _draggingInventory.Name;
                         string nombre2 = _itemEstaSobre.Name;
-                        string str3 = "";
+                        string nombreMescla = "";
                         // The pair is put into a fixed order so the combination key does not
                         // depend on which item was dragged onto which. For example, dragging
                         // "llave" onto "cuerda", or the other way round, both give "cuerda+llave".
                         if (string.Compare(nombre1, nombre2) < 0)
                         {
-                            str3 = nombre1 + "+" + nombre2;
+                            nombreMescla = nombre1 + "+" + nombre2;
                         }
                         else
                         {
-                            str3 = nombre2 + "+" + nombre1;
+                            nombreMescla = nombre2 + "+" + nombre1;
                         }
                         charPrincipal = Juego.Get.MapaCargado.GetCharacterPrincipal();
-                        if (XnaGeneral.InventoryMescla.Exist(str3))
+                        if (XnaGeneral.InventoryMescla.Exist(nombreMescla))
                         {
-                            InventoryMescla inv = XnaGeneral.InventoryMescla[str3];
+                            InventoryMescla inv = XnaGeneral.InventoryMescla[nombreMescla];
                             // Each ingredient is removed only if its recipe flag says so. The
                             // output item is always added, even when neither ingredient is lost.
                             if (inv.Item1SePierde)
@@ -236,11 +236,11 @@ namespace XnaAnimationCreator
                     {
                         // An item dropped outside every inventory slot is offered to the scene as
                         // a use-item interaction at the drop point.
-                        Juego.Get.MapaCargado.InterfaceInteractionAtPoint(new Point(_mouse.X, _mouse.Y), XNAMap.TipoDeInteraccionEnum.UseItem, _draggingInventary);
+                        Juego.Get.MapaCargado.InterfaceInteractionAtPoint(new Point(_mouse.X, _mouse.Y), XNAMap.TipoDeInteraccionEnum.UseItem, _draggingInventory);
                     }
                     // The drag ends on every release, whether or not the combine or use did
                     // anything.
-                    _draggingInventary = null;
+                    _draggingInventory = null;
                 }
                 else if (_mouse.RightButton == ButtonState.Pressed)
                 {
@@ -257,7 +257,7 @@ namespace XnaAnimationCreator
                     // Each centre sits a little inside where the icon is drawn. For example, the
                     // hand icon is drawn at (75,25). These tests are checked in order, so a click
                     // is handled by the first circle it falls in.
-                    if (Linea.GetDistance(new Point(((int)_ref.X) + 0x62, ((int)_ref.Y) + 0x36), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    if (Linea.GetDistance(new Point(((int)_ref.X) + 98, ((int)_ref.Y) + 54), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         // Hand, eye and mouth are mutually exclusive. Choosing one clears the
                         // others, and clicking the active one again goes back to the arrow (walk)
@@ -276,7 +276,7 @@ namespace XnaAnimationCreator
                             _cursor = CursorTypeEnum.arrow;
                         }
                     }
-                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 0x8e, ((int)_ref.Y) + 0x59), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 142, ((int)_ref.Y) + 89), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         if (!_eyesSelected)
                         {
@@ -292,7 +292,7 @@ namespace XnaAnimationCreator
                             _cursor = CursorTypeEnum.arrow;
                         }
                     }
-                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 100, ((int)_ref.Y) + 0x86), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 100, ((int)_ref.Y) + 134), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         if (!_mouthSelected)
                         {
@@ -308,7 +308,7 @@ namespace XnaAnimationCreator
                             _mouthSelected = false;
                         }
                     }
-                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 0x36, ((int)_ref.Y) + 0x61), new Point(_mouse.X, _mouse.Y)) < 30.0)
+                    else if (Linea.GetDistance(new Point(((int)_ref.X) + 54, ((int)_ref.Y) + 97), new Point(_mouse.X, _mouse.Y)) < 30.0)
                     {
                         // The bag only opens or closes the inventory ring. It does not change the
                         // cursor or the other selections.
@@ -406,8 +406,8 @@ namespace XnaAnimationCreator
                 {
                     for (int i = 0; i < _preguntas.Count; i++)
                     {
-                        num = _refPreguntas.Y + (i * _sepPreguntas);
-                        if ((_mouse.Y >= num) && (_mouse.Y < (num + _sepPreguntas)))
+                        rowTop = _refPreguntas.Y + (i * _sepPreguntas);
+                        if ((_mouse.Y >= rowTop) && (_mouse.Y < (rowTop + _sepPreguntas)))
                         {
                             // Cleared first, so a reply list the next node asks for stays open.
                             _haciendoPreguntas = false;
@@ -434,11 +434,11 @@ namespace XnaAnimationCreator
         /// </summary>
         public static void DrawInventario(SpriteBatch spriteBatch, Vector2 start)
         {
-            int num = 0;
-            float num2 = 0f;
-            int num3 = 100;
-            int num4 = 100;
-            int num5 = 0;
+            int column = 0;
+            float row = 0f;
+            int columnSpacing = 100;
+            int rowSpacing = 100;
+            int index = 0;
             GalveviaCollection<InventoryItem> inventoryItems = Juego.Get.MapaCargado.GetCharacterPrincipal().InventoryItems;
             // Reset every draw so a stale target cannot survive after the cursor leaves a slot or
             // the bag is closed.
@@ -448,34 +448,34 @@ namespace XnaAnimationCreator
                 // Index 0-2 sit at columns 0-2 rising by half a row each. Index 3-6 sit at columns
                 // 0-3 starting one row lower, and index 7-10 at columns 1-4 starting 1.5 rows
                 // lower. For example, item 4 is at (start.X+100, start.Y+50).
-                if ((num5 >= 0) && (num5 <= 2))
+                if ((index >= 0) && (index <= 2))
                 {
-                    num = num5;
-                    num2 = -num5 * 0.5f;
+                    column = index;
+                    row = -index * 0.5f;
                 }
-                if ((num5 >= 3) && (num5 <= 6))
+                if ((index >= 3) && (index <= 6))
                 {
-                    num = num5 - 3;
-                    num2 = (2 - num) * 0.5f;
+                    column = index - 3;
+                    row = (2 - column) * 0.5f;
                 }
-                if ((num5 >= 7) && (num5 <= 10))
+                if ((index >= 7) && (index <= 10))
                 {
-                    num = num5 - 6;
-                    num2 = (4 - num) * 0.5f;
+                    column = index - 6;
+                    row = (4 - column) * 0.5f;
                 }
-                PaletaDeSpritesClass class2 = XnaGeneral.Paletas[item.Paleta];
-                SpriteClass spritePorNombre = class2.Sprites[item.NombreSprite];
-                if (Linea.GetDistance(new Point((int)(start.X + (num * num3)), (int)(start.Y + (num2 * num4))), new Point(_mouse.X, _mouse.Y)) <= 40.0)
+                PaletaDeSpritesClass paleta = XnaGeneral.Paletas[item.Paleta];
+                SpriteClass spritePorNombre = paleta.Sprites[item.NombreSprite];
+                if (Linea.GetDistance(new Point((int)(start.X + (column * columnSpacing)), (int)(start.Y + (row * rowSpacing))), new Point(_mouse.X, _mouse.Y)) <= 40.0)
                 {
-                    spriteBatch.Draw(_imgCircInvSel, new Vector2((start.X + (num * num3)) - (_imgCircInvSel.Width / 2), (start.Y + (num2 * num4)) - (_imgCircInvSel.Height / 2)), Color.White);
+                    spriteBatch.Draw(_imgCircInvSel, new Vector2((start.X + (column * columnSpacing)) - (_imgCircInvSel.Width / 2), (start.Y + (row * rowSpacing)) - (_imgCircInvSel.Height / 2)), Color.White);
                     _textoObjeto = item.Name;
                     // Dragging starts only with the hand cursor, when the button is down over a
                     // slot and nothing is already being dragged.
-                    if (((_mouse.LeftButton == ButtonState.Pressed) && (_draggingInventary == null)) && (_cursor == CursorTypeEnum.hand))
+                    if (((_mouse.LeftButton == ButtonState.Pressed) && (_draggingInventory == null)) && (_cursor == CursorTypeEnum.hand))
                     {
-                        _draggingInventary = item;
+                        _draggingInventory = item;
                     }
-                    if ((_draggingInventary != null) && (_draggingInventary != item))
+                    if ((_draggingInventory != null) && (_draggingInventory != item))
                     {
                         _itemEstaSobre = item;
                     }
@@ -486,21 +486,21 @@ namespace XnaAnimationCreator
                 }
                 else
                 {
-                    spriteBatch.Draw(_imgCircInv, new Vector2((start.X + (num * num3)) - (_imgCircInv.Width / 2), (start.Y + (num2 * num4)) - (_imgCircInv.Height / 2)), Color.White);
+                    spriteBatch.Draw(_imgCircInv, new Vector2((start.X + (column * columnSpacing)) - (_imgCircInv.Width / 2), (start.Y + (row * rowSpacing)) - (_imgCircInv.Height / 2)), Color.White);
                 }
                 // The item being dragged is left out of its slot. Draw shows it at the cursor
                 // instead.
-                if (_draggingInventary != item)
+                if (_draggingInventory != item)
                 {
-                    spritePorNombre.Draw(spriteBatch, new Vector2(start.X + (num * num3), start.Y + (num2 * num4)), true, Color.White);
+                    spritePorNombre.Draw(spriteBatch, new Vector2(start.X + (column * columnSpacing), start.Y + (row * rowSpacing)), true, Color.White);
                 }
-                num5++;
+                index++;
             }
         }
 
         public static void Draw(SpriteBatch spriteBatch)
         {
-            float num;
+            float rowTop;
             if (_muestraMenu && !_modoDialogo)
             {
                 if (_bagSelected)
@@ -548,13 +548,13 @@ namespace XnaAnimationCreator
                 {
                     spriteBatch.Draw(_imgMouthOrb, new Vector2(_ref.X + 73f, _ref.Y + 115f), Color.White);
                 }
-                if (_draggingInventary != null)
+                if (_draggingInventory != null)
                 {
-                    PaletaDeSpritesClass paleta = XnaGeneral.Paletas[_draggingInventary.Paleta];
-                    SpriteClass class3 = paleta.Sprites[_draggingInventary.NombreSprite];
+                    PaletaDeSpritesClass paleta = XnaGeneral.Paletas[_draggingInventory.Paleta];
+                    SpriteClass sprite = paleta.Sprites[_draggingInventory.NombreSprite];
                     // The dragged sprite is offset 10 px right of and 10 px above the cursor so
                     // the cursor stays visible.
-                    class3.Draw(spriteBatch, new Vector2((float)(_mouse.X + 10), (float)(_mouse.Y - 10)), true, Color.White);
+                    sprite.Draw(spriteBatch, new Vector2((float)(_mouse.X + 10), (float)(_mouse.Y - 10)), true, Color.White);
                 }
                 switch (_cursor)
                 {
@@ -587,14 +587,14 @@ namespace XnaAnimationCreator
                 SpriteFont font = XnaGeneral.Fonts["DIALOG"];
                 for (int i = 0; i < _preguntas.Count; i++)
                 {
-                    num = _refPreguntas.Y + (i * _sepPreguntas);
-                    if ((_mouse.Y >= num) && (_mouse.Y < (num + _sepPreguntas)))
+                    rowTop = _refPreguntas.Y + (i * _sepPreguntas);
+                    if ((_mouse.Y >= rowTop) && (_mouse.Y < (rowTop + _sepPreguntas)))
                     {
-                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, num), Color.Violet);
+                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, rowTop), Color.Violet);
                     }
                     else
                     {
-                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, num), Color.Yellow);
+                        spriteBatch.DrawString(font, _preguntas[i], new Vector2((float)_refPreguntas.X, rowTop), Color.Yellow);
                     }
                 }
                 spriteBatch.Draw(_imgCursorArrow, new Vector2((float)_mouse.X, (float)_mouse.Y), Color.White);
