@@ -202,8 +202,8 @@ namespace XnaAnimationCreator
             }
             if (_2Player)
             {
-                // Ball 2 begins standing still. Update2 sets it rolling only once ball 1 is more
-                // than 300 units ahead.
+                // Ball 2 begins standing still. UpdateLevel sets it rolling only once ball 1 is
+                // more than 300 units ahead.
                 _ball2.NombreSecuenciaActual = "QUIETO";
 
                 _ball2.Floating = false;
@@ -239,7 +239,7 @@ namespace XnaAnimationCreator
 
             Hud.MostrarAttempt = true;
             // The base level music plays only when no practice markers are set. While markers
-            // exist, Update2 plays the "practica" track instead.
+            // exist, UpdateLevel plays the "practica" track instead.
             if (Markers.Count == 0)
             {
                 SoundManager.Instance.StopAll();
@@ -290,7 +290,7 @@ namespace XnaAnimationCreator
 
         }
 
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             if (Markers.Count > 0)
             {
@@ -748,7 +748,7 @@ namespace XnaAnimationCreator
 
         public override void OnEachFrame(GameTime gameTime)
         {
-           Update2(gameTime);
+           UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)

@@ -223,8 +223,8 @@ namespace XnaAnimationCreator
         {
             Hud.MostrarAttempt = true;
 
-            // Level music is restarted only outside practice. While markers exist, Update2 keeps
-            // the "practica" track playing instead.
+            // Level music is restarted only outside practice. While markers exist, UpdateLevel
+            // keeps the "practica" track playing instead.
             if (Markers.Count == 0)
             {
                 SoundManager.Instance.StopAll();
@@ -272,7 +272,7 @@ namespace XnaAnimationCreator
             _juego.Attempt++;
         }
 
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             if (Markers.Count > 0)
             {
@@ -710,11 +710,11 @@ namespace XnaAnimationCreator
         }
 
         /// <summary>
-        /// All per-frame level logic lives in Update2.
+        /// All per-frame level logic lives in UpdateLevel.
         /// </summary>
         public override void OnEachFrame(GameTime gameTime)
         {
-            Update2(gameTime);
+            UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)

@@ -81,7 +81,7 @@ namespace XnaAnimationCreator
 
 
         /// <summary>
-        /// No single main character; the camera is driven by Update2 instead.
+        /// No single main character; the camera is driven by UpdateLevel instead.
         /// </summary>
         public override Character GetCharacterPrincipal()
         {
@@ -108,8 +108,8 @@ namespace XnaAnimationCreator
 
         public override void OnEachFrame(GameTime gameTime)
         {
-            // All per-frame game logic lives in Update2.
-            Update2(gameTime);
+            // All per-frame game logic lives in UpdateLevel.
+            UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)
@@ -547,7 +547,7 @@ namespace XnaAnimationCreator
             _ball2 = null;
 
             // The trial line is only a visual guide; the actual stop is tested against the
-            // TRIALFLAG position in Update2.
+            // TRIALFLAG position in UpdateLevel.
             if (Guide.IsTrialMode)
             {
                 Element("TRIALLINE").Visible = true;
@@ -665,7 +665,7 @@ namespace XnaAnimationCreator
 
             }
             // Ball 2 waits in place at the start and only starts rolling once ball 1 is far enough
-            // ahead (see Update2).
+            // ahead (see UpdateLevel).
             if (_2Player)
             {
                 _ball2.NombreSecuenciaActual = "QUIETO";
@@ -695,7 +695,7 @@ namespace XnaAnimationCreator
         /// </summary>
         private void NextAttempt()
         {
-            // Leaving practice mode brings back the level music; while markers exist, Update2
+            // Leaving practice mode brings back the level music; while markers exist, UpdateLevel
             // keeps the practice track playing instead.
             if (Markers.Count == 0)
             {
@@ -735,7 +735,7 @@ namespace XnaAnimationCreator
         /// Runs every frame. Markers.Count == 0 means a normal scored run; any marker means
         /// practice mode.
         /// </summary>
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             
             // Restart the practice track only when it is not already playing, so it is not

@@ -182,7 +182,7 @@ namespace XnaAnimationCreator
 
 
             // The second ball starts idle and grounded. It is released by the distance check in
-            // Update2.
+            // UpdateLevel.
             if (_2Player)
             {
                 _ball2.NombreSecuenciaActual = "QUIETO";
@@ -270,7 +270,7 @@ namespace XnaAnimationCreator
             _juego.Attempt++;
         }
 
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             // Any planted flag puts the level into practice, which plays its own music in place of
             // the level track.
@@ -735,7 +735,7 @@ namespace XnaAnimationCreator
 
         public override void OnEachFrame(GameTime gameTime)
         {
-            Update2(gameTime);
+            UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)
