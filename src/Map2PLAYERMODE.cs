@@ -134,29 +134,29 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character A = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character Dad = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = Nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = Nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                AgregarCharacter(A);
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -164,28 +164,28 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character A = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                AgregarCharacter(A);
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character A = null;
+            Character chr = null;
             string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
             while (this.Characters.ContainsKey(nombre + i))
@@ -206,23 +206,23 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                AgregarCharacter(A);
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character A = null;
+            Character chr = null;
             string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
             while (this.Characters.ContainsKey(nombre + i))
@@ -241,24 +241,24 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                A.ParentCharacter = parentCharacter;
-                AgregarCharacter(A);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>

@@ -134,41 +134,41 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character A = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character Dad = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
-                    if (A != null)
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    if (chr != null)
                     {
-                        A.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
-                    if (A != null)
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    if (chr != null)
                     {
-                        A.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, Dad);
-                    if (A != null)
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    if (chr != null)
                     {
-                        A.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
                 // ParentCharacter is set to null explicitly before registering, so the new
                 // character starts with no parent whatever the constructor assigned.
-                A.ParentCharacter = null;
-                AgregarCharacter(A);
+                chr.ParentCharacter = null;
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -177,38 +177,38 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character A = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    if (A != null)
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr != null)
                     {
-                        A.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    if (A != null)
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr != null)
                     {
-                        A.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    if (A != null)
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr != null)
                     {
-                        A.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                A.ParentCharacter = parentCharacter;
-                AgregarCharacter(A);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character A = null;
+            Character chr = null;
             string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
             // Names are checked against the existing keys in Characters, so repeated calls produce
@@ -231,34 +231,34 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
-                    if (A != null)
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    if (chr != null)
                     {
-                        A.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
-                    if (A != null)
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    if (chr != null)
                     {
-                        A.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, Dad);
-                    if (A != null)
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    if (chr != null)
                     {
-                        A.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
                 // Clears the parent, matching the parentless overload above.
-                A.ParentCharacter = null;
-                AgregarCharacter(A);
+                chr.ParentCharacter = null;
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character A = null;
+            Character chr = null;
             string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
             while (this.Characters.ContainsKey(nombre + i))
@@ -278,33 +278,33 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    if (A != null)
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr != null)
                     {
-                        A.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    if (A != null)
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr != null)
                     {
-                        A.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    if (A != null)
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr != null)
                     {
-                        A.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                A.ParentCharacter = parentCharacter;
-                AgregarCharacter(A);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>

@@ -208,7 +208,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character A = null;
+            Character chr = null;
             // The name is stored trimmed and upper-cased, so " p1 " and "P1" become the same name.
             Nombre = Nombre.Trim().ToUpper();
             // This overload always passes a null parent to the character constructor.
@@ -216,25 +216,25 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = Nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = Nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = Nombre;
                     break;
             }
             // Only a built character is registered. An unknown kind leaves the map's character set
             // unchanged.
-            if (A != null)
+            if (chr != null)
             {
-                AgregarCharacter(A);
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -243,28 +243,28 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character A = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                AgregarCharacter(A);
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character A = null;
+            Character chr = null;
             // Kind is trimmed and upper-cased before "_" is added, so " volley" probes VOLLEY_1,
             // VOLLEY_2 and so on.
             string nombre = Clase.Trim().ToUpper() + "_";
@@ -290,23 +290,23 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, Dad);
-                    A.Nombre = nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr.Nombre = nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
-                AgregarCharacter(A);
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character A = null;
+            Character chr = null;
             string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
             while (this.Characters.ContainsKey(nombre + i))
@@ -326,26 +326,26 @@ namespace XnaAnimationCreator
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    A = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = nombre;
                     break;
                 case ("VOLLEY"):
-                    A = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = nombre;
                     break;
                 case ("BASKET"):
-                    A = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    A.Nombre = nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = nombre;
                     break;
             }
-            if (A != null)
+            if (chr != null)
             {
                 // ParentCharacter is assigned before AgregarCharacter, so the character is
                 // registered already linked to its parent.
-                A.ParentCharacter = parentCharacter;
-                AgregarCharacter(A);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return A;
+            return chr;
         }
 
         /// <summary>
