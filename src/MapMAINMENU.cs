@@ -466,60 +466,60 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character chrr = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character pare = null;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, pare);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, pare);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = Nombre; }                    
+                        chr = new ChrBASKET((Game1)ThisGame, this, pare);
+                    if (chr != null) { chr.Nombre = Nombre; }                    
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = null;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = null;
+                this.AgregarCharacter(chr);
 
             }
-            return chrr;
+            return chr;
         }
         
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character chrr = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = parentCharacter;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = parentCharacter;
+                this.AgregarCharacter(chr);
             }
-            return chrr;
+            return chr;
         }
         
         /// <summary>
@@ -528,7 +528,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character chrr = null;
+            Character chr = null;
 
             string n = Clase.Trim().ToUpper() + "_";
 
@@ -542,31 +542,31 @@ namespace XnaAnimationCreator
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, pare);
+                    if (chr != null) { chr.Nombre = n; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, pare);
+                    if (chr != null) { chr.Nombre = n; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = n; }
+                        chr = new ChrBASKET((Game1)ThisGame, this, pare);
+                    if (chr != null) { chr.Nombre = n; }
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = null;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = null;
+                this.AgregarCharacter(chr);
 
             }
-            return chrr;
+            return chr;
         }
 
         
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character chrr = null;
+            Character chr = null;
             string n = Clase.Trim().ToUpper() + "_"; int part = 1;
             while (Characters.ContainsKey(n + part)) { part++; }
             n = n + part;
@@ -574,25 +574,25 @@ namespace XnaAnimationCreator
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = n; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = n; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = n; }
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = n; }
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = parentCharacter;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = parentCharacter;
+                this.AgregarCharacter(chr);
 
             }
-            return chrr;
+            return chr;
         }
 
     }//end class MapMAINMENU

@@ -235,7 +235,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character me = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character ParentCharacter = null;
             switch (Clase.ToUpper().Trim())
@@ -244,20 +244,20 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) this.AgregarCharacter(me);
-            return me;
+            if (chr != null) this.AgregarCharacter(chr);
+            return chr;
         }
 
         /// <summary>
@@ -266,27 +266,27 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character me = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) this.AgregarCharacter(me);
-            return me;
+            if (chr != null) this.AgregarCharacter(chr);
+            return chr;
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character me = null;
+            Character chr = null;
             // The name prefix is trimmed and upper-cased like the switch key, so " Soccer" and
             // "SOCCER" share the same numbering.
             string Nombre = Clase.Trim().ToUpper() + "_";
@@ -309,25 +309,25 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) this.AgregarCharacter(me);
-            return me;
+            if (chr != null) this.AgregarCharacter(chr);
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character me = null;
+            Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
             while (this.Characters.ContainsKey(Nombre + x)) ++x;
@@ -337,22 +337,22 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
             // The parent is given to the constructor and also set again on the property before the
             // character is added.
-            if (me != null) { me.ParentCharacter = parentCharacter; this.AgregarCharacter(me); }
-            return me;
+            if (chr != null) { chr.ParentCharacter = parentCharacter; this.AgregarCharacter(chr); }
+            return chr;
         }
     }
 }

@@ -891,7 +891,7 @@ namespace XnaAnimationCreator
         public override Character CrearCharacter(string Clase, string Nombre)
         {
 
-            Character r = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character pc = null;
 
@@ -900,64 +900,64 @@ namespace XnaAnimationCreator
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
 
             }
-            if (r != null)
+            if (chr != null)
             {
                 // The parentless overload explicitly leaves the character without a parent.
-                r.ParentCharacter = null;
-                AgregarCharacter(r);
+                chr.ParentCharacter = null;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
 
 
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
 
-            Character r = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
             }
-            if (r != null)
+            if (chr != null)
             {
-                r.ParentCharacter = parentCharacter;
-                AgregarCharacter(r);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
 
 
         public override Character CrearCharacter(string Clase)
         {
 
-            Character r = null;
+            Character chr = null;
             // An auto name takes the first free numeric suffix. For example, if "SOCCER_1" exists,
             // the new character is "SOCCER_2".
             string N = Clase.Trim().ToUpper() + "_";
@@ -974,32 +974,32 @@ namespace XnaAnimationCreator
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
+                    if (chr != null) chr.Nombre = N;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
+                    if (chr != null) chr.Nombre = N;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
+                    if (chr != null) chr.Nombre = N;
                     break;
 
             }
-            if (r != null)
+            if (chr != null)
             {
-                r.ParentCharacter = null;
-                AgregarCharacter(r);
+                chr.ParentCharacter = null;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
 
 
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
 
-            Character r = null;
+            Character chr = null;
             string N = Clase.Trim().ToUpper() + "_";
             int i = 1;
             while (Characters.ContainsKey(N + i.ToString()))
@@ -1013,24 +1013,24 @@ namespace XnaAnimationCreator
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = N;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = N;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = N;
                     break;
             }
-            if (r != null)
+            if (chr != null)
             {
-                r.ParentCharacter = parentCharacter;
-                AgregarCharacter(r);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
     }
 }

@@ -136,7 +136,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character me = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character ParentCharacter = null;
             switch (Clase.ToUpper().Trim())
@@ -144,50 +144,50 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) { me.ParentCharacter = null; this.AgregarCharacter(me); }
-            return me;
+            if (chr != null) { chr.ParentCharacter = null; this.AgregarCharacter(chr); }
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character me = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) { me.ParentCharacter = parentCharacter; this.AgregarCharacter(me); }
-            return me;
+            if (chr != null) { chr.ParentCharacter = parentCharacter; this.AgregarCharacter(chr); }
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase)
         {
-            Character me = null;
+            Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
             Character ParentCharacter = null;
@@ -198,25 +198,25 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) { me.ParentCharacter = null; this.AgregarCharacter(me); }
-            return me;
+            if (chr != null) { chr.ParentCharacter = null; this.AgregarCharacter(chr); }
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character me = null;
+            Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
             while (this.Characters.ContainsKey(Nombre + x)) ++x;
@@ -226,20 +226,20 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    me = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    me = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
-                    if (me == null) break; me.Nombre = Nombre;
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
+                    if (chr == null) break; chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) { me.ParentCharacter = parentCharacter; this.AgregarCharacter(me); }
-            return me;
+            if (chr != null) { chr.ParentCharacter = parentCharacter; this.AgregarCharacter(chr); }
+            return chr;
         }
         
         //Menu variables

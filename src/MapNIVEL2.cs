@@ -221,7 +221,7 @@ namespace XnaAnimationCreator
 
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character me = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character ParentCharacter = null;
             // Only SOCCER is accepted on this map; VOLLEY or BASKET return null, so any caller
@@ -231,29 +231,29 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) this.AgregarCharacter(me);
-            return me;
+            if (chr != null) this.AgregarCharacter(chr);
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character me = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) this.AgregarCharacter(me);
-            return me;
+            if (chr != null) this.AgregarCharacter(chr);
+            return chr;
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character me = null;
+            Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
             Character ParentCharacter = null;
@@ -272,17 +272,17 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
-            if (me != null) this.AgregarCharacter(me);
-            return me;
+            if (chr != null) this.AgregarCharacter(chr);
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character me = null;
+            Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
             while (this.Characters.ContainsKey(Nombre + x)) ++x;
@@ -292,14 +292,14 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    me = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
-                    me.Nombre = Nombre;
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
+                    chr.Nombre = Nombre;
                     break;
             }
             // The parent is given to the constructor and then set again on ParentCharacter before
             // the character is added.
-            if (me != null) { me.ParentCharacter = parentCharacter; this.AgregarCharacter(me); }
-            return me;
+            if (chr != null) { chr.ParentCharacter = parentCharacter; this.AgregarCharacter(chr); }
+            return chr;
         }
     }
 }
