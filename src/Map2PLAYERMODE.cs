@@ -136,19 +136,19 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character Dad = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case ("VOLLEY"):
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case ("BASKET"):
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
             }
@@ -202,19 +202,19 @@ namespace XnaAnimationCreator
                 i++;
             }
             nombre = nombre + i;
-            Character Dad = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = nombre;
                     break;
                 case ("VOLLEY"):
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = nombre;
                     break;
                 case ("BASKET"):
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = nombre;
                     break;
             }

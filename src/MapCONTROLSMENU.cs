@@ -136,25 +136,25 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character Dad = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     if (chr != null)
                     {
                         chr.Nombre = Nombre;
                     }
                     break;
                 case ("VOLLEY"):
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     if (chr != null)
                     {
                         chr.Nombre = Nombre;
                     }
                     break;
                 case ("BASKET"):
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     if (chr != null)
                     {
                         chr.Nombre = Nombre;
@@ -227,25 +227,25 @@ namespace XnaAnimationCreator
                 i++;
             }
             nombre = nombre + i;
-            Character Dad = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     if (chr != null)
                     {
                         chr.Nombre = nombre;
                     }
                     break;
                 case ("VOLLEY"):
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     if (chr != null)
                     {
                         chr.Nombre = nombre;
                     }
                     break;
                 case ("BASKET"):
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     if (chr != null)
                     {
                         chr.Nombre = nombre;

@@ -468,20 +468,20 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character pare = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)ThisGame, this, pare);
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "VOLLEY":
-                    chr = new ChrVOLLEY((Game1)ThisGame, this, pare);
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "BASKET":                    
-                        chr = new ChrBASKET((Game1)ThisGame, this, pare);
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) { chr.Nombre = Nombre; }                    
                         break;
             }
@@ -533,7 +533,7 @@ namespace XnaAnimationCreator
             string n = Clase.Trim().ToUpper() + "_";
 
             int part = 1;
-            Character pare = null;
+            Character parentCharacter = null;
             // Scans upward from 1 until a name is not taken, so gaps left by removed characters
             // are reused.
             while (Characters.ContainsKey(n + part)) { part++; }
@@ -542,15 +542,15 @@ namespace XnaAnimationCreator
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)ThisGame, this, pare);
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) { chr.Nombre = n; }
                     break;
                 case "VOLLEY":
-                    chr = new ChrVOLLEY((Game1)ThisGame, this, pare);
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) { chr.Nombre = n; }
                     break;
                 case "BASKET":                    
-                        chr = new ChrBASKET((Game1)ThisGame, this, pare);
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) { chr.Nombre = n; }
                         break;
             }

@@ -237,22 +237,22 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character ParentCharacter = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 // This placeholder case matches no real class; it only keeps the switch non-empty.
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
             }
@@ -301,7 +301,7 @@ namespace XnaAnimationCreator
             // "SOCCER" share the same numbering.
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
-            Character ParentCharacter = null;
+            Character parentCharacter = null;
             while (this.Characters.ContainsKey(Nombre + x)) ++x;
             Nombre = Nombre + x;
             switch (Clase.ToUpper().Trim())
@@ -309,15 +309,15 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
             }

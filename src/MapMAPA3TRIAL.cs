@@ -384,21 +384,21 @@ namespace XnaAnimationCreator
         {
             Character res = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character c = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    res = (new ChrSOCCER((Game1)ThisGame, this, c));
+                    res = (new ChrSOCCER((Game1)ThisGame, this, parentCharacter));
                     res.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    res = (new ChrVOLLEY((Game1)ThisGame, this, c));
+                    res = (new ChrVOLLEY((Game1)ThisGame, this, parentCharacter));
                     res.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    res = (new ChrBASKET((Game1)ThisGame, this, c));
+                    res = (new ChrBASKET((Game1)ThisGame, this, parentCharacter));
                     res.Nombre = Nombre;
                     break;
 

@@ -893,22 +893,22 @@ namespace XnaAnimationCreator
 
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character pc = null;
+            Character parentCharacter = null;
 
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) chr.Nombre = Nombre;
                     break;
 
@@ -962,7 +962,7 @@ namespace XnaAnimationCreator
             // the new character is "SOCCER_2".
             string N = Clase.Trim().ToUpper() + "_";
             int i = 1;
-            Character pc = null;
+            Character parentCharacter = null;
             while (Characters.ContainsKey(N + i.ToString()))
             {
                 i++;
@@ -974,15 +974,15 @@ namespace XnaAnimationCreator
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) chr.Nombre = N;
                     break;
                 case "VOLLEY":
-                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) chr.Nombre = N;
                     break;
                 case "BASKET":
-                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
                     if (chr != null) chr.Nombre = N;
                     break;
 

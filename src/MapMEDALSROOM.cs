@@ -212,19 +212,19 @@ namespace XnaAnimationCreator
             // The name is stored trimmed and upper-cased, so " p1 " and "P1" become the same name.
             Nombre = Nombre.Trim().ToUpper();
             // This overload always passes a null parent to the character constructor.
-            Character Dad = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case ("VOLLEY"):
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
                 case ("BASKET"):
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
             }
@@ -286,19 +286,19 @@ namespace XnaAnimationCreator
                 i++;
             }
             nombre = nombre + i;
-            Character Dad = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case ("SOCCER"):
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = nombre;
                     break;
                 case ("VOLLEY"):
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = nombre;
                     break;
                 case ("BASKET"):
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, Dad);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = nombre;
                     break;
             }

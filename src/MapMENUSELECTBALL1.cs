@@ -138,21 +138,21 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character ParentCharacter = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     if (chr == null) break; chr.Nombre = Nombre;
                     break;
             }
@@ -190,7 +190,7 @@ namespace XnaAnimationCreator
             Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
-            Character ParentCharacter = null;
+            Character parentCharacter = null;
             while (this.Characters.ContainsKey(Nombre + x)) ++x;
             Nombre = Nombre + x;
             switch (Clase.ToUpper().Trim())
@@ -198,15 +198,15 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrVOLLEY((Game1)this.ThisGame, this, parentCharacter);
                     if (chr == null) break; chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    chr = new ChrBASKET((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrBASKET((Game1)this.ThisGame, this, parentCharacter);
                     if (chr == null) break; chr.Nombre = Nombre;
                     break;
             }

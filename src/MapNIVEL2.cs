@@ -223,7 +223,7 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character ParentCharacter = null;
+            Character parentCharacter = null;
             // Only SOCCER is accepted on this map; VOLLEY or BASKET return null, so any caller
             // must handle null.
             switch (Clase.ToUpper().Trim())
@@ -231,7 +231,7 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
             }
@@ -264,7 +264,7 @@ namespace XnaAnimationCreator
             Character chr = null;
             string Nombre = Clase.Trim().ToUpper() + "_";
             int x = 1;
-            Character ParentCharacter = null;
+            Character parentCharacter = null;
             while (this.Characters.ContainsKey(Nombre + x)) ++x;
             Nombre = Nombre + x;
             switch (Clase.ToUpper().Trim())
@@ -272,7 +272,7 @@ namespace XnaAnimationCreator
                 case "$%^#": // comentario para VS2010
                     break;
                 case "SOCCER":
-                    chr = new ChrSOCCER((Game1)this.ThisGame, this, ParentCharacter);
+                    chr = new ChrSOCCER((Game1)this.ThisGame, this, parentCharacter);
                     chr.Nombre = Nombre;
                     break;
             }
