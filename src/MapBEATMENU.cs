@@ -307,10 +307,10 @@ namespace XnaAnimationCreator
             // so an unknown kind still runs the search and then returns null.
             String nombre = Clase.Trim().ToUpper() + "_";
             //Obtenemos Nombre
-            int rvn = 1;
-            while (this.Characters.ContainsKey(nombre + rvn)) rvn++;
+            int i = 1;
+            while (this.Characters.ContainsKey(nombre + i)) i++;
             // The chosen number is appended once, after the search has stopped on a free key.
-            nombre = nombre + rvn;
+            nombre = nombre + i;
             // No parent for this overload. The constructors receive null, as in
             // CrearCharacter(Clase, Nombre).
             Character parentCharacter = null;
@@ -348,9 +348,9 @@ namespace XnaAnimationCreator
             // "VOLLEY_1" is removed the next volley player is "VOLLEY_1" again.
             String nombre = Clase.Trim().ToUpper()+"_";
             //Obtenemos Nombre
-            int rvn = 1;
-            while (this.Characters.ContainsKey(nombre + rvn)) rvn++;
-            nombre = nombre + rvn;
+            int i = 1;
+            while (this.Characters.ContainsKey(nombre + i)) i++;
+            nombre = nombre + i;
             switch (Clase.ToUpper().Trim()) {
                 case "$%^#":
                     break;

@@ -530,28 +530,28 @@ namespace XnaAnimationCreator
         {
             Character chr = null;
 
-            string n = Clase.Trim().ToUpper() + "_";
+            string nombre = Clase.Trim().ToUpper() + "_";
 
-            int part = 1;
+            int i = 1;
             Character parentCharacter = null;
             // Scans upward from 1 until a name is not taken, so gaps left by removed characters
             // are reused.
-            while (Characters.ContainsKey(n + part)) { part++; }
-            n = n + part;
+            while (Characters.ContainsKey(nombre + i)) { i++; }
+            nombre = nombre + i;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
                     chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) { chr.Nombre = n; }
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "VOLLEY":
                     chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) { chr.Nombre = n; }
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "BASKET":                    
                         chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) { chr.Nombre = n; }
+                    if (chr != null) { chr.Nombre = nombre; }
                         break;
             }
             if (chr != null)
@@ -567,23 +567,23 @@ namespace XnaAnimationCreator
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
             Character chr = null;
-            string n = Clase.Trim().ToUpper() + "_"; int part = 1;
-            while (Characters.ContainsKey(n + part)) { part++; }
-            n = n + part;
+            string nombre = Clase.Trim().ToUpper() + "_"; int i = 1;
+            while (Characters.ContainsKey(nombre + i)) { i++; }
+            nombre = nombre + i;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
                     chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) { chr.Nombre = n; }
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "VOLLEY":
                     chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) { chr.Nombre = n; }
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "BASKET":                    
                         chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) { chr.Nombre = n; }
+                    if (chr != null) { chr.Nombre = nombre; }
                         break;
             }
             if (chr != null)

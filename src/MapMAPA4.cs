@@ -960,14 +960,14 @@ namespace XnaAnimationCreator
             Character chr = null;
             // An auto name takes the first free numeric suffix. For example, if "SOCCER_1" exists,
             // the new character is "SOCCER_2".
-            string N = Clase.Trim().ToUpper() + "_";
+            string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
             Character parentCharacter = null;
-            while (Characters.ContainsKey(N + i.ToString()))
+            while (Characters.ContainsKey(nombre + i.ToString()))
             {
                 i++;
             }
-            N = N + i.ToString();
+            nombre = nombre + i.ToString();
 
             switch (Clase.ToUpper().Trim())
             {
@@ -975,15 +975,15 @@ namespace XnaAnimationCreator
                     break;
                 case "SOCCER":
                     chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) chr.Nombre = N;
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "VOLLEY":
                     chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) chr.Nombre = N;
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "BASKET":
                     chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) chr.Nombre = N;
+                    if (chr != null) chr.Nombre = nombre;
                     break;
 
             }
@@ -1000,13 +1000,13 @@ namespace XnaAnimationCreator
         {
 
             Character chr = null;
-            string N = Clase.Trim().ToUpper() + "_";
+            string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
-            while (Characters.ContainsKey(N + i.ToString()))
+            while (Characters.ContainsKey(nombre + i.ToString()))
             {
                 i++;
             }
-            N = N + i.ToString();
+            nombre = nombre + i.ToString();
 
             switch (Clase.ToUpper().Trim())
             {
@@ -1014,15 +1014,15 @@ namespace XnaAnimationCreator
                     break;
                 case "SOCCER":
                     chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) chr.Nombre = N;
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "VOLLEY":
                     chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) chr.Nombre = N;
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "BASKET":
                     chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chr != null) chr.Nombre = N;
+                    if (chr != null) chr.Nombre = nombre;
                     break;
             }
             if (chr != null)
