@@ -127,8 +127,8 @@ namespace XnaAnimationCreator
         #region MapaFlags
         public override void FlagCollision(MapaFlag flag, Character Chr)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -145,8 +145,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnTalk(MapaFlag flag, Character Chr, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -163,8 +163,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnAction(MapaFlag flag, Character Chr, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -181,8 +181,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnUseItem(MapaFlag flag, Character Chr, InventoryItem item, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -200,8 +200,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnLook(MapaFlag flag, Character Chr, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;

@@ -748,76 +748,76 @@ namespace XnaAnimationCreator
 
         public override void FlagCollision(MapaFlag flag, Character Chr)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnTalk(MapaFlag flag, Character Chr, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnAction(MapaFlag flag, Character Chr, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnUseItem(MapaFlag flag, Character Chr, InventoryItem item, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnLook(MapaFlag flag, Character Chr, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
