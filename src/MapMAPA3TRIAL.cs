@@ -26,7 +26,7 @@ namespace XnaAnimationCreator
         private XNAJuego _juego;
         private ControlBallAi _c1, _c2;
         private bool _showFlags;
-        private MapElement _e;
+        private MapElement _finishElement;
         private int OffScreenX = 500;
         /// <summary>
         /// Not read anywhere in this class; checkpoints are kept in the base class Markers list
@@ -867,7 +867,7 @@ namespace XnaAnimationCreator
                         // without markers sets the normal finish medal.
                         if (Markers.Count > 0)
                         {
-                            _e = Element("FINISH_PRACTICE");
+                            _finishElement = Element("FINISH_PRACTICE");
                             if (!_2Player)
                             {
                                 // _medalUnlocked is set only when the medal was not already owned,
@@ -890,7 +890,7 @@ namespace XnaAnimationCreator
                         }
                         else
                         {
-                            _e = Element("FINISH");
+                            _finishElement = Element("FINISH");
                             // The two-player medal needs both balls still active at the finish.
                             if (_ball1.Active && _ball2 != null && _ball2.Active)
                             {
@@ -909,13 +909,13 @@ namespace XnaAnimationCreator
                                 Medals.Medal1G1 = true;
                             }
                         }
-                        _e.Visible = true;
-                        _e.PositionX = Scroll.X + 200;
-                        _e.PositionY = Scroll.Y + 50;
+                        _finishElement.Visible = true;
+                        _finishElement.PositionX = Scroll.X + 200;
+                        _finishElement.PositionY = Scroll.Y + 50;
                         // Any face button, Start or Back on either pad leaves the finish screen.
                         if (XNAInput.VP1.A || XNAInput.VP1.B || XNAInput.VP1.Y || XNAInput.VP1.X || XNAInput.VP1.Start || XNAInput.VP1.Back || XNAInput.VP2.A || XNAInput.VP2.B || XNAInput.VP2.Y || XNAInput.VP2.X || XNAInput.VP2.Start || XNAInput.VP2.Back)
                         {
-                            _e.Visible = false;
+                            _finishElement.Visible = false;
                             PauseCharacters = false;
                             Markers.Clear();
                             // Medals are saved before the map changes, so the newly set flag is
