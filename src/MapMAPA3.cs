@@ -697,7 +697,7 @@ namespace XnaAnimationCreator
                 // display gives an Edge of 0.75.
                 Point RelativeEnd = Flag("BOTTOM").Position;
                 RelativeEnd.Y += 70;
-                XnaGeneral.Edge = ((float)ConvertirCoordenadasVirtualesAReales(new Point(RelativeEnd.X - 40, RelativeEnd.Y - 55), ScreenCenter, Scroll, Zoom).Y) / XnaDisplay.Height;
+                XnaGeneral.Edge = ConvertirCoordenadasVirtualesAReales(new Point(RelativeEnd.X - 40, RelativeEnd.Y - 55), ScreenCenter, Scroll, Zoom).Y / XnaDisplay.Height;
             }
             else
             {
