@@ -104,7 +104,7 @@ namespace XnaAnimationCreator
 
             // Two-player mode needs a ball chosen for both slots. If only one slot is set, that
             // ball becomes _ball1, and its controller gets the matching player number, 1 or 2.
-            if (_juego.BP1 != 0 && _juego.BP2 != 0)
+            if (_juego.BP1 != BallEnum.None && _juego.BP2 != BallEnum.None)
             {
                 _2Player = true;
 
@@ -156,7 +156,7 @@ namespace XnaAnimationCreator
                 _2Player = false;
 
 
-                if (_juego.BP1 != 0)
+                if (_juego.BP1 != BallEnum.None)
                 {
                     switch (_juego.BP1)
                     {
