@@ -104,7 +104,7 @@ namespace XnaAnimationCreator
 
             // Two-player mode needs a ball chosen for both slots. If only one slot is set, that
             // ball becomes _ball1, and its controller gets the matching player number, 1 or 2.
-            if (_juego.BP1 != 0 && _juego.BP2 != 0)
+            if (_juego.BP1 != BallEnum.None && _juego.BP2 != BallEnum.None)
             {
                 _2Player = true;
 
@@ -156,7 +156,7 @@ namespace XnaAnimationCreator
                 _2Player = false;
 
 
-                if (_juego.BP1 != 0)
+                if (_juego.BP1 != BallEnum.None)
                 {
                     switch (_juego.BP1)
                     {
@@ -202,8 +202,8 @@ namespace XnaAnimationCreator
             }
             if (_2Player)
             {
-                // Ball 2 begins standing still. Update2 sets it rolling only once ball 1 is more
-                // than 300 units ahead.
+                // Ball 2 begins standing still. UpdateLevel sets it rolling only once ball 1 is
+                // more than 300 units ahead.
                 _ball2.NombreSecuenciaActual = "QUIETO";
 
                 _ball2.Floating = false;
@@ -239,7 +239,7 @@ namespace XnaAnimationCreator
 
             Hud.MostrarAttempt = true;
             // The base level music plays only when no practice markers are set. While markers
-            // exist, Update2 plays the "practica" track instead.
+            // exist, UpdateLevel plays the "practica" track instead.
             if (Markers.Count == 0)
             {
                 SoundManager.Instance.StopAll();
@@ -290,7 +290,7 @@ namespace XnaAnimationCreator
 
         }
 
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             if (Markers.Count > 0)
             {
@@ -748,7 +748,7 @@ namespace XnaAnimationCreator
 
         public override void OnEachFrame(GameTime gameTime)
         {
-           Update2(gameTime);
+           UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)
@@ -960,7 +960,7 @@ namespace XnaAnimationCreator
         public override Character CrearCharacter(string Clase, string Nombre)
         {
 
-            Character c1 = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             Character parentChr = null;
 
@@ -970,44 +970,44 @@ namespace XnaAnimationCreator
                     break;
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentChr);
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentChr);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentChr);
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentChr);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET((Game1)ThisGame, this, parentChr);
+                    chr = new ChrBASKET((Game1)ThisGame, this, parentChr);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
 
             }
-            if (c1 != null)
+            if (chr != null)
             {
-                c1.ParentCharacter = null;
-                this.AgregarCharacter(c1);
+                chr.ParentCharacter = null;
+                this.AgregarCharacter(chr);
             }
 
-            return c1;
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character c1 = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
 
             switch (Clase.ToUpper().Trim())
@@ -1016,43 +1016,43 @@ namespace XnaAnimationCreator
                     break;
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = Nombre;
+                        chr.Nombre = Nombre;
                     }
                     break;
             }
-            if (c1 != null)
+            if (chr != null)
             {
-                c1.ParentCharacter = parentCharacter;
-                this.AgregarCharacter(c1);
+                chr.ParentCharacter = parentCharacter;
+                this.AgregarCharacter(chr);
             }
 
-            return c1;
+            return chr;
         }
 
         public override Character CrearCharacter(string Clase)
         {
-            Character c1 = null;
+            Character chr = null;
             // An unused name is generated by counting up. For example, if SOCCER_1 already exists,
             // the new character is named SOCCER_2.
             string nombre = Clase.Trim().ToUpper() + "_";
@@ -1069,43 +1069,43 @@ namespace XnaAnimationCreator
 
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentChr);
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentChr);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
 
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentChr);
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentChr);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET((Game1)ThisGame, this, parentChr);
+                    chr = new ChrBASKET((Game1)ThisGame, this, parentChr);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
             }
-            if (c1 != null)
+            if (chr != null)
             {
-                c1.ParentCharacter = null;
-                this.AgregarCharacter(c1);
+                chr.ParentCharacter = null;
+                this.AgregarCharacter(chr);
             }
 
-            return c1;
+            return chr;
         }
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character c1 = null;
+            Character chr = null;
             string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
 
@@ -1118,40 +1118,40 @@ namespace XnaAnimationCreator
                     break;
 
                 case "SOCCER":
-                    c1 = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
 
                 case "VOLLEY":
-                    c1 = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
 
                 case "BASKET":
-                    c1 = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
 
-                    if (c1 != null)
+                    if (chr != null)
                     {
-                        c1.Nombre = nombre;
+                        chr.Nombre = nombre;
                     }
                     break;
             }
 
-            if (c1 != null)
+            if (chr != null)
             {
-                c1.ParentCharacter = parentCharacter;
-                this.AgregarCharacter(c1);
+                chr.ParentCharacter = parentCharacter;
+                this.AgregarCharacter(chr);
             }
 
-            return c1;
+            return chr;
         }
     }
 }

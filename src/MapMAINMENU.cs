@@ -466,60 +466,60 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase, string Nombre)
         {
-            Character chrr = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character pare = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = Nombre; }                    
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }                    
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = null;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = null;
+                this.AgregarCharacter(chr);
 
             }
-            return chrr;
+            return chr;
         }
         
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
-            Character chrr = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = Nombre; }
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = Nombre; }
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = parentCharacter;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = parentCharacter;
+                this.AgregarCharacter(chr);
             }
-            return chrr;
+            return chr;
         }
         
         /// <summary>
@@ -528,71 +528,71 @@ namespace XnaAnimationCreator
         /// </summary>
         public override Character CrearCharacter(string Clase)
         {
-            Character chrr = null;
+            Character chr = null;
 
-            string n = Clase.Trim().ToUpper() + "_";
+            string nombre = Clase.Trim().ToUpper() + "_";
 
-            int part = 1;
-            Character pare = null;
+            int i = 1;
+            Character parentCharacter = null;
             // Scans upward from 1 until a name is not taken, so gaps left by removed characters
             // are reused.
-            while (Characters.ContainsKey(n + part)) { part++; }
-            n = n + part;
+            while (Characters.ContainsKey(nombre + i)) { i++; }
+            nombre = nombre + i;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, pare);
-                    if (chrr != null) { chrr.Nombre = n; }
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = nombre; }
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = null;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = null;
+                this.AgregarCharacter(chr);
 
             }
-            return chrr;
+            return chr;
         }
 
         
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
-            Character chrr = null;
-            string n = Clase.Trim().ToUpper() + "_"; int part = 1;
-            while (Characters.ContainsKey(n + part)) { part++; }
-            n = n + part;
+            Character chr = null;
+            string nombre = Clase.Trim().ToUpper() + "_"; int i = 1;
+            while (Characters.ContainsKey(nombre + i)) { i++; }
+            nombre = nombre + i;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#": break;
                 case "SOCCER":
-                    chrr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "VOLLEY":
-                    chrr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = n; }
+                    chr = new ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = nombre; }
                     break;
                 case "BASKET":                    
-                        chrr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (chrr != null) { chrr.Nombre = n; }
+                        chr = new ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) { chr.Nombre = nombre; }
                         break;
             }
-            if (chrr != null)
+            if (chr != null)
             {
-                chrr.ParentCharacter = parentCharacter;
-                this.AgregarCharacter(chrr);
+                chr.ParentCharacter = parentCharacter;
+                this.AgregarCharacter(chr);
 
             }
-            return chrr;
+            return chr;
         }
 
     }//end class MapMAINMENU

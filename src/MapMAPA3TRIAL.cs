@@ -26,7 +26,7 @@ namespace XnaAnimationCreator
         private XNAJuego _juego;
         private ControlBallAi _c1, _c2;
         private bool _showFlags;
-        private MapElement _e;
+        private MapElement _finishElement;
         private int OffScreenX = 500;
         /// <summary>
         /// Not read anywhere in this class; checkpoints are kept in the base class Markers list
@@ -81,7 +81,7 @@ namespace XnaAnimationCreator
 
 
         /// <summary>
-        /// No single main character; the camera is driven by Update2 instead.
+        /// No single main character; the camera is driven by UpdateLevel instead.
         /// </summary>
         public override Character GetCharacterPrincipal()
         {
@@ -108,8 +108,8 @@ namespace XnaAnimationCreator
 
         public override void OnEachFrame(GameTime gameTime)
         {
-            // All per-frame game logic lives in Update2.
-            Update2(gameTime);
+            // All per-frame game logic lives in UpdateLevel.
+            UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)
@@ -127,8 +127,8 @@ namespace XnaAnimationCreator
         #region MapaFlags
         public override void FlagCollision(MapaFlag flag, Character Chr)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -145,8 +145,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnTalk(MapaFlag flag, Character Chr, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -163,8 +163,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnAction(MapaFlag flag, Character Chr, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -181,8 +181,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnUseItem(MapaFlag flag, Character Chr, InventoryItem item, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -200,8 +200,8 @@ namespace XnaAnimationCreator
 
         public override void FlagOnLook(MapaFlag flag, Character Chr, int time)
         {
-            string Flag = flag.FlagName.Trim().ToUpper();
-            switch (Flag)
+            string flagName = flag.FlagName.Trim().ToUpper();
+            switch (flagName)
             {
                 case "INICIO":
                     break;
@@ -384,21 +384,21 @@ namespace XnaAnimationCreator
         {
             Character res = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character c = null;
+            Character parentCharacter = null;
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    res = (new ChrSOCCER((Game1)ThisGame, this, c));
+                    res = (new ChrSOCCER((Game1)ThisGame, this, parentCharacter));
                     res.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    res = (new ChrVOLLEY((Game1)ThisGame, this, c));
+                    res = (new ChrVOLLEY((Game1)ThisGame, this, parentCharacter));
                     res.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    res = (new ChrBASKET((Game1)ThisGame, this, c));
+                    res = (new ChrBASKET((Game1)ThisGame, this, parentCharacter));
                     res.Nombre = Nombre;
                     break;
 
@@ -547,7 +547,7 @@ namespace XnaAnimationCreator
             _ball2 = null;
 
             // The trial line is only a visual guide; the actual stop is tested against the
-            // TRIALFLAG position in Update2.
+            // TRIALFLAG position in UpdateLevel.
             if (Guide.IsTrialMode)
             {
                 Element("TRIALLINE").Visible = true;
@@ -665,7 +665,7 @@ namespace XnaAnimationCreator
 
             }
             // Ball 2 waits in place at the start and only starts rolling once ball 1 is far enough
-            // ahead (see Update2).
+            // ahead (see UpdateLevel).
             if (_2Player)
             {
                 _ball2.NombreSecuenciaActual = "QUIETO";
@@ -695,7 +695,7 @@ namespace XnaAnimationCreator
         /// </summary>
         private void NextAttempt()
         {
-            // Leaving practice mode brings back the level music; while markers exist, Update2
+            // Leaving practice mode brings back the level music; while markers exist, UpdateLevel
             // keeps the practice track playing instead.
             if (Markers.Count == 0)
             {
@@ -735,7 +735,7 @@ namespace XnaAnimationCreator
         /// Runs every frame. Markers.Count == 0 means a normal scored run; any marker means
         /// practice mode.
         /// </summary>
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             
             // Restart the practice track only when it is not already playing, so it is not
@@ -867,7 +867,7 @@ namespace XnaAnimationCreator
                         // without markers sets the normal finish medal.
                         if (Markers.Count > 0)
                         {
-                            _e = Element("FINISH_PRACTICE");
+                            _finishElement = Element("FINISH_PRACTICE");
                             if (!_2Player)
                             {
                                 // _medalUnlocked is set only when the medal was not already owned,
@@ -890,7 +890,7 @@ namespace XnaAnimationCreator
                         }
                         else
                         {
-                            _e = Element("FINISH");
+                            _finishElement = Element("FINISH");
                             // The two-player medal needs both balls still active at the finish.
                             if (_ball1.Active && _ball2 != null && _ball2.Active)
                             {
@@ -909,13 +909,13 @@ namespace XnaAnimationCreator
                                 Medals.Medal1G1 = true;
                             }
                         }
-                        _e.Visible = true;
-                        _e.PositionX = Scroll.X + 200;
-                        _e.PositionY = Scroll.Y + 50;
+                        _finishElement.Visible = true;
+                        _finishElement.PositionX = Scroll.X + 200;
+                        _finishElement.PositionY = Scroll.Y + 50;
                         // Any face button, Start or Back on either pad leaves the finish screen.
                         if (XNAInput.VP1.A || XNAInput.VP1.B || XNAInput.VP1.Y || XNAInput.VP1.X || XNAInput.VP1.Start || XNAInput.VP1.Back || XNAInput.VP2.A || XNAInput.VP2.B || XNAInput.VP2.Y || XNAInput.VP2.X || XNAInput.VP2.Start || XNAInput.VP2.Back)
                         {
-                            _e.Visible = false;
+                            _finishElement.Visible = false;
                             PauseCharacters = false;
                             Markers.Clear();
                             // Medals are saved before the map changes, so the newly set flag is

@@ -182,7 +182,7 @@ namespace XnaAnimationCreator
 
 
             // The second ball starts idle and grounded. It is released by the distance check in
-            // Update2.
+            // UpdateLevel.
             if (_2Player)
             {
                 _ball2.NombreSecuenciaActual = "QUIETO";
@@ -270,7 +270,7 @@ namespace XnaAnimationCreator
             _juego.Attempt++;
         }
 
-        public void Update2(GameTime gameTime)
+        public void UpdateLevel(GameTime gameTime)
         {
             // Any planted flag puts the level into practice, which plays its own music in place of
             // the level track.
@@ -735,7 +735,7 @@ namespace XnaAnimationCreator
 
         public override void OnEachFrame(GameTime gameTime)
         {
-            Update2(gameTime);
+            UpdateLevel(gameTime);
         }
 
         public override void OnDialogCommand(string dialogFrom, string cmd)
@@ -748,76 +748,76 @@ namespace XnaAnimationCreator
 
         public override void FlagCollision(MapaFlag flag, Character Chr)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnTalk(MapaFlag flag, Character Chr, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnAction(MapaFlag flag, Character Chr, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnUseItem(MapaFlag flag, Character Chr, InventoryItem item, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
         public override void FlagOnLook(MapaFlag flag, Character Chr, int time)
         {
-            string p = flag.FlagName.Trim().ToUpper();
-            if (p == "INICIO")
+            string flagName = flag.FlagName.Trim().ToUpper();
+            if (flagName == "INICIO")
                 return;
-            if (p == "BOTTOM")
+            if (flagName == "BOTTOM")
                 return;
-            if (p == "FIN")
+            if (flagName == "FIN")
                 return;
-            if (p == "INICIOX")
+            if (flagName == "INICIOX")
                 return;
-            if (p == "TRIALFLAG")
+            if (flagName == "TRIALFLAG")
                 return;
         }
 
@@ -891,146 +891,146 @@ namespace XnaAnimationCreator
         public override Character CrearCharacter(string Clase, string Nombre)
         {
 
-            Character r = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
-            Character pc = null;
+            Character parentCharacter = null;
 
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
 
             }
-            if (r != null)
+            if (chr != null)
             {
                 // The parentless overload explicitly leaves the character without a parent.
-                r.ParentCharacter = null;
-                AgregarCharacter(r);
+                chr.ParentCharacter = null;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
 
 
         public override Character CrearCharacter(string Clase, string Nombre, Character parentCharacter)
         {
 
-            Character r = null;
+            Character chr = null;
             Nombre = Nombre.Trim().ToUpper();
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = Nombre;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = Nombre;
                     break;
             }
-            if (r != null)
+            if (chr != null)
             {
-                r.ParentCharacter = parentCharacter;
-                AgregarCharacter(r);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
 
 
         public override Character CrearCharacter(string Clase)
         {
 
-            Character r = null;
+            Character chr = null;
             // An auto name takes the first free numeric suffix. For example, if "SOCCER_1" exists,
             // the new character is "SOCCER_2".
-            string N = Clase.Trim().ToUpper() + "_";
+            string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
-            Character pc = null;
-            while (Characters.ContainsKey(N + i.ToString()))
+            Character parentCharacter = null;
+            while (Characters.ContainsKey(nombre + i.ToString()))
             {
                 i++;
             }
-            N = N + i.ToString();
+            nombre = nombre + i.ToString();
 
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, pc);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = nombre;
                     break;
 
             }
-            if (r != null)
+            if (chr != null)
             {
-                r.ParentCharacter = null;
-                AgregarCharacter(r);
+                chr.ParentCharacter = null;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
 
 
         public override Character CrearCharacter(string Clase, Character parentCharacter)
         {
 
-            Character r = null;
-            string N = Clase.Trim().ToUpper() + "_";
+            Character chr = null;
+            string nombre = Clase.Trim().ToUpper() + "_";
             int i = 1;
-            while (Characters.ContainsKey(N + i.ToString()))
+            while (Characters.ContainsKey(nombre + i.ToString()))
             {
                 i++;
             }
-            N = N + i.ToString();
+            nombre = nombre + i.ToString();
 
             switch (Clase.ToUpper().Trim())
             {
                 case "$%^#":
                     break;
                 case "SOCCER":
-                    r = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrSOCCER((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "VOLLEY":
-                    r = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrVOLLEY((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = nombre;
                     break;
                 case "BASKET":
-                    r = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
-                    if (r != null) r.Nombre = N;
+                    chr = new XnaAnimationCreator.ChrBASKET((Game1)ThisGame, this, parentCharacter);
+                    if (chr != null) chr.Nombre = nombre;
                     break;
             }
-            if (r != null)
+            if (chr != null)
             {
-                r.ParentCharacter = parentCharacter;
-                AgregarCharacter(r);
+                chr.ParentCharacter = parentCharacter;
+                AgregarCharacter(chr);
             }
-            return r;
+            return chr;
         }
     }
 }
