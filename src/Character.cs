@@ -87,11 +87,11 @@ namespace XnaAnimationCreator
             set { _startDie = value; }
         }
 
-        private bool _isFollowinfPath = false;
-        public bool IsFollowinfPath
+        private bool _isFollowingPath = false;
+        public bool IsFollowingPath
         {
-            get { return _isFollowinfPath; }
-            set { _isFollowinfPath = value; }
+            get { return _isFollowingPath; }
+            set { _isFollowingPath = value; }
         }
 
         private bool _active = true;
@@ -1002,11 +1002,11 @@ namespace XnaAnimationCreator
             if (_pathFinder != null)
             {
                 if (_pathFinder.GetDirAndAngleOfComando(this.Position, 5.0
-                    , out angle, out distance) && _isFollowinfPath)
+                    , out angle, out distance) && _isFollowingPath)
                 {
                     _distanceToNextPathPoint = distance;
                     _angleToNextMapPoint = angle;
-                    _isFollowinfPath = true;
+                    _isFollowingPath = true;
                     if (_pathFinder.IsLastStep())
                     {
                         DirectionDistance = _distanceToNextPathPoint / 10.0;
@@ -1018,7 +1018,7 @@ namespace XnaAnimationCreator
                     // Once the pathfinder reports no further step, the character is placed exactly
                     // on the path end and the pending interaction is carried out. This only
                     // happens if a path was being followed, so it cannot fire twice.
-                    if (_isFollowinfPath)
+                    if (_isFollowingPath)
                     {
                         dest = _pathFinder.End;
                         this.Position = dest;
@@ -1026,7 +1026,7 @@ namespace XnaAnimationCreator
                     }
                     // Speed is cleared whether or not an interaction ran, so nothing keeps
                     // drifting after the path ends.
-                    _isFollowinfPath = false;
+                    _isFollowingPath = false;
                     _distanceToNextPathPoint = 0;
                     DirectionDistance = 0;
                 }
@@ -1046,7 +1046,7 @@ namespace XnaAnimationCreator
                 _objetoAAccionar = null;
                 // The result of CrearRuta is also the following flag. When no route is found, the
                 // character stays still and nothing is triggered.
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, goal);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, goal);
             }
             else return false;
         }
@@ -1063,7 +1063,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndLook;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1075,7 +1075,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag; ;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1087,7 +1087,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndTalk;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1104,7 +1104,7 @@ namespace XnaAnimationCreator
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag;
                 _inventarioAEntregar = inv;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1116,7 +1116,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1128,7 +1128,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndLook;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1140,7 +1140,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndTalk;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1153,7 +1153,7 @@ namespace XnaAnimationCreator
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
                 _inventarioAEntregar = inv;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1169,7 +1169,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndLook;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1181,7 +1181,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1193,7 +1193,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndTalk;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1206,7 +1206,7 @@ namespace XnaAnimationCreator
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
                 _inventarioAEntregar = inv;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -2149,7 +2149,7 @@ namespace XnaAnimationCreator
         {
             if (m_Mapa != null && m_Mapa.MapFlags.ContainsKey(FlagName))
             {
-                _isFollowinfPath = false;
+                _isFollowingPath = false;
                 Position = m_Mapa.MapFlags[FlagName].Position;
             }
         }

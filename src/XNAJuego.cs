@@ -109,7 +109,7 @@ namespace XnaAnimationCreator
         {
             // Stops the old main character following its path before the map is replaced.
             if (m_charPrincipal != null)
-                m_charPrincipal.IsFollowinfPath = false;
+                m_charPrincipal.IsFollowingPath = false;
             // Maps come from XnaGeneral.GetMap, so the same preloaded instance may be reused.
             m_mapaCargado = XnaGeneral.GetMap(nombre);
             m_mapaCargado.OnLoad();
