@@ -1343,7 +1343,7 @@ namespace XnaAnimationCreator
 
 		public PressedKeys pressedKey;
         public PressedKeys PressedKey;
-        KeyboardState m_previoKeboardState;
+        KeyboardState m_previoKeyboardState;
         GamePadState m_previoGamePadState;
         CharState StateAnterior { get; set; }
         
@@ -1841,7 +1841,7 @@ namespace XnaAnimationCreator
             set { _limitUp = value; }
         }
 
-        List<Linea> _auxDistToGound = new List<Linea>();
+        List<Linea> _auxDistToGround = new List<Linea>();
 
         ////////////////////////////////////////////
         public GrabInfoClass GrabInfo { get; set; }
@@ -1871,12 +1871,12 @@ namespace XnaAnimationCreator
         /// frame, or when the class cannot be created. Otherwise the new character is placed at the
         /// hitpoint's end point.
         /// </summary>
-        public Character CrearCharacterAtHitpoint(String clase,String hittpointName)
+        public Character CrearCharacterAtHitpoint(String clase,String hitpointName)
         {
             Character chr = null;
             if(m_Mapa != null)
             {
-                if(HitPoints.HitPoints.ContainsKey(hittpointName))
+                if(HitPoints.HitPoints.ContainsKey(hitpointName))
                 {
                     chr = m_Mapa.CrearCharacter(clase,this);
                     if(chr == null)
@@ -1885,7 +1885,7 @@ namespace XnaAnimationCreator
                         return chr;
                     }
 
-                    chr.Position = HitPoints.HitPoints[hittpointName].Fin;
+                    chr.Position = HitPoints.HitPoints[hitpointName].Fin;
                 }
             }
 
@@ -2141,7 +2141,7 @@ namespace XnaAnimationCreator
             m_SecPlayer.DrawFrame(spriteBatch, Parallax, esCiudadano, this);
         }
 
-        public virtual void SendMessage(Character sender, string mesage, int iParam, string sParam)
+        public virtual void SendMessage(Character sender, string message, int iParam, string sParam)
         {
         }
 
@@ -2308,27 +2308,27 @@ namespace XnaAnimationCreator
                     KeyUp = true;
             }
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Jump) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Jump))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Jump) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Jump))
                 || (gamePad.Buttons.A == ButtonState.Pressed && m_previoGamePadState.Buttons.A == ButtonState.Released))
                 KeyJump = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Atack) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Atack))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Atack) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Atack))
                 || (gamePad.Buttons.X == ButtonState.Pressed && m_previoGamePadState.Buttons.X == ButtonState.Released))
                 KeyAttack = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Secondary) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Secondary))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Secondary) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Secondary))
                 || (gamePad.Buttons.LeftShoulder == ButtonState.Pressed && m_previoGamePadState.Buttons.LeftShoulder == ButtonState.Released))
                 KeySecondary = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Button1) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Button1))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Button1) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Button1))
                 || (gamePad.Buttons.B == ButtonState.Pressed && m_previoGamePadState.Buttons.B == ButtonState.Released))
                 KeyButton1 = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Button2) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Button2))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Button2) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Button2))
                 || (gamePad.Buttons.Y == ButtonState.Pressed && m_previoGamePadState.Buttons.Y == ButtonState.Released))
                 KeyButton2 = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Button3) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Button3))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Button3) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Button3))
                 || (gamePad.Buttons.RightShoulder == ButtonState.Pressed && m_previoGamePadState.Buttons.RightShoulder == ButtonState.Released))
                 KeyButton3 = true;
 
@@ -2350,7 +2350,7 @@ namespace XnaAnimationCreator
             if (keyboard.IsKeyDown(KeyboardAssignation.Button3) || gamePad.Buttons.RightShoulder == ButtonState.Pressed)
                 KeyButton3Hold = true;
 
-            m_previoKeboardState = keyboard;
+            m_previoKeyboardState = keyboard;
             m_previoGamePadState = gamePad;
         }
 
@@ -3745,7 +3745,7 @@ namespace XnaAnimationCreator
                 _hitpointsAntes = m_SecPlayer.HitPoints.GetCopy();
             }
             // Reading HitPoints recalculates the current frame's hitpoints once per frame.
-            ListaDeHitPoints hipoints = HitPoints;
+            ListaDeHitPoints hitpoints = HitPoints;
 
 
             double PisoY = 0d;
@@ -3757,7 +3757,7 @@ namespace XnaAnimationCreator
             double	intersectX, intersectY;
             Point	p1, 
                     p2;
-            foreach (HitPoint PuntoChequeador in hipoints.HitPoints.Values)
+            foreach (HitPoint PuntoChequeador in hitpoints.HitPoints.Values)
             {
 
                 if (_hitpointsAntes.HitPoints.ContainsKey(PuntoChequeador.Name))
@@ -3864,7 +3864,7 @@ namespace XnaAnimationCreator
             ListaDeHitPoints PuntosChequeadores = m_SecPlayer.HitPoints;
         }
 
-        private void ActualizarGeom(ListaDeHitPoints hipoints)
+        private void ActualizarGeom(ListaDeHitPoints hitpoints)
         {
         }
 
@@ -3927,7 +3927,7 @@ namespace XnaAnimationCreator
         /// PlayerMotionSpeed is mapped linearly from |DireccionX| / maxspeed onto the range min to
         /// max. With maxspeed 10, |DireccionX| 5, min 1 and max 2, it gives 1.5.
         /// </summary>
-        public void Run(double aceleration, double maxspeed, double minPlayerMotionSpeed, double maxPlayerMontionSpeed)
+        public void Run(double aceleration, double maxspeed, double minPlayerMotionSpeed, double maxPlayerMotionSpeed)
         {
             if (Face == CharDir.Right)
             {
@@ -3940,7 +3940,7 @@ namespace XnaAnimationCreator
                     DireccionX -= (float)aceleration;
             }
             PlayerMotionSpeed = System.Math.Abs(DireccionX) / maxspeed *
-                (maxPlayerMontionSpeed - minPlayerMotionSpeed) + minPlayerMotionSpeed;
+                (maxPlayerMotionSpeed - minPlayerMotionSpeed) + minPlayerMotionSpeed;
         }
         public void Walk()
         {
