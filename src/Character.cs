@@ -1503,7 +1503,7 @@ namespace XnaAnimationCreator
 
         private Vector2 _VecLastPos = new Vector2();
         private Vector2 _VecPos = new Vector2();
-        private Point _lasPosition;
+        private Point _positionBeforeMove;
 
         /// <summary>
         /// The setter also copies the point to the float position, so Scum-mode movement continues
@@ -2067,8 +2067,8 @@ namespace XnaAnimationCreator
                     case XNAMap.ModoDeFisicaEnum.TileGridCollision:
                         // TileGridCollision needs the position from before the move.
                         // VerifyCollisionWithTileGrids resets blocked axes to it.
-                        _lasPosition.X = (int)PositionX;
-                        _lasPosition.Y = (int)PositionY;
+                        _positionBeforeMove.X = (int)PositionX;
+                        _positionBeforeMove.Y = (int)PositionY;
                         PositionX += DireccionX * GameManager.MotionSpeed;
                         PositionY += DireccionY * GameManager.MotionSpeed;
                         if (!floating)
@@ -3731,7 +3731,7 @@ namespace XnaAnimationCreator
 
         /// <summary>
         /// Tile grid collision for TileGridCollision mode. Update has already moved the character
-        /// and saved the previous position in _lasPosition. A blocked axis is reset to that saved
+        /// and saved the previous position in _positionBeforeMove. A blocked axis is reset to that saved
         /// position instead of being pushed out pixel by pixel.
         /// </summary>
         public void VerifyCollisionWithTileGrids()
@@ -3750,7 +3750,7 @@ namespace XnaAnimationCreator
 
             double PisoY = 0d;
             State = CharState.OnAir;
-            bool hiText = false;
+            bool hitVertically = false;
             bool haveToRecalc = false;
             HitPoint	PuntoHit;
             TileGrid.Tile	currentTile;
@@ -3778,9 +3778,9 @@ namespace XnaAnimationCreator
                             {
                                 DireccionY = 0d;
                                 State = CharState.OnGround;
-                                // A floor hit sets hiText, which later puts Y back to the position
+                                // A floor hit sets hitVertically, which later puts Y back to the position
                                 // before the move.
-                                hiText = true;
+                                hitVertically = true;
                                 AtachToLedge = true;
                             }
                         }
@@ -3793,7 +3793,7 @@ namespace XnaAnimationCreator
                                     PisoY = PuntoChequeador.Fin.Y - intersectY - (int)PuntoHit.Diameter;
                                 }
                                 DireccionY = 0d;
-                                hiText = true;
+                                hitVertically = true;
                             }
                         }
                     }
@@ -3837,12 +3837,12 @@ namespace XnaAnimationCreator
             // Only the axis that was blocked goes back. Sliding along a wall while falling keeps
             // the free axis.
             if (haveToRecalc)
-                PositionX = _lasPosition.X;
+                PositionX = _positionBeforeMove.X;
 
-            if (hiText)
-                PositionY = _lasPosition.Y;
+            if (hitVertically)
+                PositionY = _positionBeforeMove.Y;
 
-            if (hiText || haveToRecalc)
+            if (hitVertically || haveToRecalc)
                 m_SecPlayer.RecalcularHitpoints();
 
             if (AtachToLedge)
