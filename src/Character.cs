@@ -1472,8 +1472,8 @@ namespace XnaAnimationCreator
                 double dist = DirectionDistance;
                 value = (value * Math.PI) / 180;
 
-                DireccionX = Math.Cos(Convert.ToDouble(value)) * dist;
-                DireccionY = Math.Sin(Convert.ToDouble(value)) * dist;
+                DireccionX = Math.Cos(value) * dist;
+                DireccionY = Math.Sin(value) * dist;
             }
         }
 
@@ -1491,8 +1491,8 @@ namespace XnaAnimationCreator
             {
                 double angle = Linea.GetAngleRadians(new Vector2(0, 0), new Vector2((float)DireccionX, (float)DireccionY));
 
-                DireccionX = Math.Cos(Convert.ToDouble(angle)) * value;
-                DireccionY = Math.Sin(Convert.ToDouble(angle)) * value;
+                DireccionX = Math.Cos(angle) * value;
+                DireccionY = Math.Sin(angle) * value;
             }
         }
 
@@ -2018,7 +2018,7 @@ namespace XnaAnimationCreator
             // current scale is returned unchanged.
             if (Linea.GetLineFunction(new Point(distancia, (int)scaleAtTop), new Point(0, 100), out m, out n))
             {
-                int y = Convert.ToInt32(Mapa.MapFlags[flagBottom].PositionY - Position.Y);
+                int y = Mapa.MapFlags[flagBottom].PositionY - Position.Y;
                 double escala = (m * y + n) / 100.0;
                 CharacterScale = escala;
                 return escala;
@@ -2121,7 +2121,7 @@ namespace XnaAnimationCreator
                     signo = -1;
                 GrabbedCharacter.Position = new Point(Position.X + signo * linea.Inicio.X, linea.Inicio.Y + Position.Y);
                 GrabbedCharacter.FaceLeft = !FaceLeft;
-                GrabbedCharacter.AngleOffset = -(double)linea.Angulo;
+                GrabbedCharacter.AngleOffset = -linea.Angulo;
             }
         }
 
