@@ -1074,7 +1074,7 @@ namespace XnaAnimationCreator
             {
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
-                _objetoAAccionar = flag; ;
+                _objetoAAccionar = flag;
                 return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
@@ -3811,7 +3811,7 @@ namespace XnaAnimationCreator
                                     || (FaceLeft && LimitBack.Contains(PuntoChequeador.Name)))
                                 {
                                     DireccionX = 0d;
-                                    haveToRecalc = true; ;
+                                    haveToRecalc = true;
                                 }
                             }
                         }
