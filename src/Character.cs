@@ -998,7 +998,6 @@ namespace XnaAnimationCreator
         public void NextMoveFollowPath()
         {
             double angle, distance;
-            Point dest;
             if (_pathFinder != null)
             {
                 if (_pathFinder.GetDirAndAngleOfComando(this.Position, 5.0
@@ -1020,8 +1019,7 @@ namespace XnaAnimationCreator
                     // happens if a path was being followed, so it cannot fire twice.
                     if (_isFollowingPath)
                     {
-                        dest = _pathFinder.End;
-                        this.Position = dest;
+                        this.Position = _pathFinder.End;
                         DoFinishPathInteraction();
                     }
                     // Speed is cleared whether or not an interaction ran, so nothing keeps
@@ -3047,7 +3045,7 @@ namespace XnaAnimationCreator
 
             State = CharState.OnAir;
 
-            HitPoint PuntoAntesHit, PuntoHit;
+            HitPoint PuntoAntesHit;
             Piso.Segmento seg;
             TileGrid.Tile currentTile;
             double intersectX, intersectY;
@@ -3392,7 +3390,7 @@ namespace XnaAnimationCreator
             HittingMap = false;
             HitpointsHittingMap.Clear();
             _tipoPiso = EnumTipoPiso.Aire;
-            HitPoint PuntoAntesHit, PuntoHit;
+            HitPoint PuntoAntesHit;
             Piso.Segmento seg;
             TileGrid.Tile currentTile;
             double intersectX, intersectY;
@@ -3487,7 +3485,7 @@ namespace XnaAnimationCreator
             // The horizontal pass still sweeps from the old snapshot but compares against the
             // recalculated current hitpoints.
             ListaDeHitPoints HitPuntosAntes = _hitpointsAntes;
-            HitPoint PuntoAntesHitH, PuntoHitH;
+            HitPoint PuntoAntesHitH;
             Piso.Segmento segH;
             TileGrid.Tile currentTileH;
             double intersectXH, intersectYH;
