@@ -436,8 +436,8 @@ namespace XnaAnimationCreator
         /// </summary>
         public void RecalcularPuntos()
         {
-            this.fin.X = (int)((Math.Cos(Convert.ToDouble(angulo)) * distancia) + inicio.X);
-            this.fin.Y = (int)((Math.Sin(Convert.ToDouble(angulo)) * distancia) + inicio.Y);
+            this.fin.X = (int)((Math.Cos(angulo) * distancia) + inicio.X);
+            this.fin.Y = (int)((Math.Sin(angulo) * distancia) + inicio.Y);
         }
       
         /// <summary>
@@ -1076,8 +1076,8 @@ namespace XnaAnimationCreator
 
         public static void CalcularPuntosEnBaseAAnguloYDistancia(double angulo, double distancia, Point inicio, ref Point fin)
         {
-            fin.X = (int)((Math.Cos(Convert.ToDouble(angulo)) * distancia) + inicio.X);
-            fin.Y = (int)((Math.Sin(Convert.ToDouble(angulo)) * distancia) + inicio.Y);
+            fin.X = (int)((Math.Cos(angulo) * distancia) + inicio.X);
+            fin.Y = (int)((Math.Sin(angulo) * distancia) + inicio.Y);
        
         }
 
@@ -1142,11 +1142,11 @@ namespace XnaAnimationCreator
                     // is Euclidean.
                     if (Math.Abs(punto.X - lineaP1.X) +Math.Abs(punto.Y - lineaP1.Y) <= Math.Abs(punto.X - lineaP2.X) + Math.Abs(punto.Y - lineaP2.Y))
                     {
-                        return Convert.ToDouble(Linea.GetDistance(punto, lineaP1));
+                        return Linea.GetDistance(punto, lineaP1);
                     }
                     else
                     {
-                        return Convert.ToDouble(Linea.GetDistance(punto, lineaP2));
+                        return Linea.GetDistance(punto, lineaP2);
                     }
                 }
             }
@@ -1203,7 +1203,7 @@ namespace XnaAnimationCreator
 
             double c = temp.Y - (a * temp.X);
 
-            if (((p.Y - c) / (double)a) > p.X)
+            if (((p.Y - c) / a) > p.X)
             {
                 return true;
             }
@@ -1289,7 +1289,7 @@ namespace XnaAnimationCreator
 
             double c = l1.Y - (a * l1.X);
 
-            if ((p.Y - c) / (double)a > p.X)
+            if ((p.Y - c) / a > p.X)
             {
                 return true;
             }
@@ -1577,7 +1577,7 @@ namespace XnaAnimationCreator
             if (p1.X == p2.X)
             {
                 X = p1.X;
-                Y = (double)(a2 * X + c2);
+                Y = a2 * X + c2;
                 if (Y >= TopLeft1.Y && Y <= BotRight1.Y && X >= TopLeft2.X && X <= BotRight2.X)
                 {
                     return true;
@@ -1591,7 +1591,7 @@ namespace XnaAnimationCreator
             if (q1.X == q2.X)
             {
                 X = q1.X;
-                Y = (double)(a1 * X + c1);
+                Y = a1 * X + c1;
 
                 if (Y >= TopLeft2.Y && Y <= BotRight2.Y && X >= TopLeft1.X && X <= BotRight1.X)
                 {
@@ -1606,8 +1606,8 @@ namespace XnaAnimationCreator
             // Crossing of the two lines y = a1*x + c1 and y = a2*x + c2. For a1 = 1, c1 = 0, a2 =
             // -1, c2 = 10 this gives X = 5, Y = 5. Parallel lines with equal slopes make the
             // divisor zero, giving an infinite or NaN X.
-            X = (double)(c2 - c1) / (double)(a1 - a2);
-            Y = (double)(X * a1 + c1);
+            X = (c2 - c1) / (a1 - a2);
+            Y = X * a1 + c1;
 
             if (Y >= TopLeft2.Y && Y <= BotRight2.Y && X >= TopLeft1.X && X <= BotRight1.X)
             {
