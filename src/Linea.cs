@@ -1093,7 +1093,7 @@ namespace XnaAnimationCreator
         /// Each element is copied with GetCopy, so the new list shares no Linea instances with the
         /// original. Palettes are still shared.
         /// </summary>
-        public static List<Linea> CopiarListaDeLinas(List<Linea> LineasACopiar)
+        public static List<Linea> CopiarListaDeLineas(List<Linea> LineasACopiar)
         {
             List<Linea> listaCopia = new List<Linea>();
 
@@ -1156,7 +1156,7 @@ namespace XnaAnimationCreator
         /// Same pattern as DoesPointIsOverToPerpendicularLine, but it picks the endpoint by X order
         /// and compares p.X with the X on the perpendicular at p.Y.
         /// </summary>
-        public static bool DoesPointIsLeftToPerpendicularLine(Point p, Point l1, Point l2, bool PerpendicularPasaPorPuntoMasIzquerdo)
+        public static bool DoesPointIsLeftToPerpendicularLine(Point p, Point l1, Point l2, bool PerpendicularPasaPorPuntoMasIzquierdo)
         {
             if (l1.X == l2.X)// Linea perpendicular Horizontal
             {//Linea vertical
@@ -1178,7 +1178,7 @@ namespace XnaAnimationCreator
 
             if (l1.X <= l2.X)
             {
-                if (PerpendicularPasaPorPuntoMasIzquerdo)
+                if (PerpendicularPasaPorPuntoMasIzquierdo)
                 {
                     temp = l1;
                 }
@@ -1190,7 +1190,7 @@ namespace XnaAnimationCreator
             }
             else
             {
-                if (PerpendicularPasaPorPuntoMasIzquerdo)
+                if (PerpendicularPasaPorPuntoMasIzquierdo)
                 {
                     temp = l2;
                 }
@@ -1743,9 +1743,9 @@ namespace XnaAnimationCreator
         /// truncated to integers. A zero-height or zero-width box on a horizontal or vertical
         /// segment can fail Rectangle.Intersects even when the segments cross.
         /// </summary>
-        public bool DoesIntersectPiso(Piso.Segmento s, out Point IntesectPoint)
+        public bool DoesIntersectPiso(Piso.Segmento s, out Point IntersectPoint)
         {
-            IntesectPoint = new Point();
+            IntersectPoint = new Point();
             ActualizarBoundBox();
 
              {
@@ -1756,8 +1756,8 @@ namespace XnaAnimationCreator
                      if (DoesLinesIntersectAndReturnIntersection(inicio, fin, s.P1, s.P2, out X, out Y) == false)
                          return false;
               
-                         IntesectPoint.X = (int)X;
-                         IntesectPoint.Y = (int)Y;
+                         IntersectPoint.X = (int)X;
+                         IntersectPoint.Y = (int)Y;
 
                          return true;
   
