@@ -447,50 +447,50 @@ namespace XnaAnimationCreator
         /// </summary>
         public Linea GetCopy()
         {
-            Linea temp = new Linea(this.inicio, this.fin);
-            temp.nombreDeEstaLinea=this.nombreDeEstaLinea;
-            temp.nombreLineaQueLinkea=this.nombreLineaQueLinkea;
-            temp.procesado = this.procesado;
-            temp.linkeadoAInicio = this.linkeadoAInicio;
-            temp.estaLinkeado = this.estaLinkeado;
+            Linea copy = new Linea(this.inicio, this.fin);
+            copy.nombreDeEstaLinea=this.nombreDeEstaLinea;
+            copy.nombreLineaQueLinkea=this.nombreLineaQueLinkea;
+            copy.procesado = this.procesado;
+            copy.linkeadoAInicio = this.linkeadoAInicio;
+            copy.estaLinkeado = this.estaLinkeado;
 
-            temp.Inicio = new Point(this.inicio.X, this.inicio.Y);
-            temp.Fin = new Point(this.fin.X, this.fin.Y);
-            temp.Angulo = this.Angulo;
-            temp.Distancia = this.Distancia;
-            temp.imagenOffsetXY = new Point(this.imagenOffsetXY.X, this.imagenOffsetXY.Y);
-            temp.imagenOffsetAngulo = this.imagenOffsetAngulo;
-            temp.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
-            temp.pathToImagen = this.pathToImagen;
-            temp.tieneImagenAsignada = this.tieneImagenAsignada;
-            temp.longitudLockeada = this.longitudLockeada;
-            temp.zOrder = this.zOrder;
-            temp.referencePoint = this.referencePoint;
-            temp.Opacity = this.Opacity;
-            temp.PaletaSprites = this.PaletaSprites;
-            temp.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
-            temp.NombreDeAnimacionCargada = this.NombreDeAnimacionCargada;
-            temp.Contenido = this.Contenido;
+            copy.Inicio = new Point(this.inicio.X, this.inicio.Y);
+            copy.Fin = new Point(this.fin.X, this.fin.Y);
+            copy.Angulo = this.Angulo;
+            copy.Distancia = this.Distancia;
+            copy.imagenOffsetXY = new Point(this.imagenOffsetXY.X, this.imagenOffsetXY.Y);
+            copy.imagenOffsetAngulo = this.imagenOffsetAngulo;
+            copy.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
+            copy.pathToImagen = this.pathToImagen;
+            copy.tieneImagenAsignada = this.tieneImagenAsignada;
+            copy.longitudLockeada = this.longitudLockeada;
+            copy.zOrder = this.zOrder;
+            copy.referencePoint = this.referencePoint;
+            copy.Opacity = this.Opacity;
+            copy.PaletaSprites = this.PaletaSprites;
+            copy.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
+            copy.NombreDeAnimacionCargada = this.NombreDeAnimacionCargada;
+            copy.Contenido = this.Contenido;
             // Goes through the setter, so the frame is only restored when the palette resolves the
             // animation. Otherwise it stays at 0.
-            temp.CurrentFrame = this.m_currentFrame;
-            temp.ScaleXImagen = this.ScaleXImagen;
-            temp.ScaleYImagen = this.ScaleYImagen;
-            temp.AnimPlaySpeed = this.AnimPlaySpeed;
-            temp.AnimLoopPlay = this.AnimLoopPlay;
-            temp.InvertirContenidoH = this.InvertirContenidoH;
+            copy.CurrentFrame = this.m_currentFrame;
+            copy.ScaleXImagen = this.ScaleXImagen;
+            copy.ScaleYImagen = this.ScaleYImagen;
+            copy.AnimPlaySpeed = this.AnimPlaySpeed;
+            copy.AnimLoopPlay = this.AnimLoopPlay;
+            copy.InvertirContenidoH = this.InvertirContenidoH;
 
-            temp.UsarAnguloDelPadre = this.UsarAnguloDelPadre;
-            temp.DrawInAdditive = this.DrawInAdditive;
+            copy.UsarAnguloDelPadre = this.UsarAnguloDelPadre;
+            copy.DrawInAdditive = this.DrawInAdditive;
            
 
-            temp._id = this._id;
-            temp._idLineaQLinkea = this._idLineaQLinkea;
-            temp._active=this._active;
-            temp.AtenuacionInversa = this.AtenuacionInversa;
-            temp.Atenuacion = this.Atenuacion;
+            copy._id = this._id;
+            copy._idLineaQLinkea = this._idLineaQLinkea;
+            copy._active=this._active;
+            copy.AtenuacionInversa = this.AtenuacionInversa;
+            copy.Atenuacion = this.Atenuacion;
 
-            return temp;
+            return copy;
         }
 
         /// <summary>
@@ -1174,17 +1174,17 @@ namespace XnaAnimationCreator
             double a = (l2.Y - l1.Y) / (double)(l2.X - l1.X);
             a = -1 / a;
 
-            Point temp;
+            Point throughPoint;
 
             if (l1.X <= l2.X)
             {
                 if (PerpendicularPasaPorPuntoMasIzquierdo)
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
                 else
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
 
             }
@@ -1192,16 +1192,16 @@ namespace XnaAnimationCreator
             {
                 if (PerpendicularPasaPorPuntoMasIzquierdo)
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
                 else
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
             }
 
 
-            double c = temp.Y - (a * temp.X);
+            double c = throughPoint.Y - (a * throughPoint.X);
 
             if (((p.Y - c) / a) > p.X)
             {
@@ -1212,7 +1212,7 @@ namespace XnaAnimationCreator
         }
 
         /// <summary>
-        /// a is the perpendicular slope (-1/slope). temp is the endpoint the perpendicular passes
+        /// a is the perpendicular slope (-1/slope). throughPoint is the endpoint the perpendicular passes
         /// through, chosen by Y order and the flag. Horizontal segments compare Y directly, and
         /// vertical ones always return false.
         /// </summary>
@@ -1234,32 +1234,32 @@ namespace XnaAnimationCreator
             double a = (l2.Y - l1.Y) / (double)(l2.X - l1.X);
             a = -1 / a;
 
-            Point temp;
+            Point throughPoint;
 
             if (l1.Y <= l2.Y)
             {
                 if (PerpendicularPasaPorPuntoMasAlto)
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
                 else
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
             }
             else
             {
                 if (PerpendicularPasaPorPuntoMasAlto)
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
                 else
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
             }
 
-            double c = temp.Y - (a * temp.X);
+            double c = throughPoint.Y - (a * throughPoint.X);
 
             if ((a * p.X + c) >= p.Y)
             {
