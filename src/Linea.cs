@@ -676,7 +676,6 @@ namespace XnaAnimationCreator
         /// </summary>
         public void ReadInfoFromFile(StreamReader r)
         {
-            CultureInfo Cultura = new CultureInfo("en-US");
             char[] C={'='};
             string[] s;
             string line="";
@@ -1132,9 +1131,7 @@ namespace XnaAnimationCreator
                     double K = 1;
                     double O = (lineaP1.X * -P - lineaP1.Y);
 
-                    double dist = Math.Abs((P * punto.X + K * punto.Y + O) / Math.Sqrt(P * P + K * K));
-
-                    return dist;
+                    return Math.Abs((P * punto.X + K * punto.Y + O) / Math.Sqrt(P * P + K * K));
                 }
                 else
                 {
