@@ -170,8 +170,8 @@ namespace XnaAnimationCreator
         public void RecalcularPuntos()
         {
             // The cast to int truncates toward zero rather than rounding.
-            fin.X = (int)(Math.Cos(Convert.ToDouble(angulo))*distancia + inicio.X);
-            fin.Y = (int)(Math.Sin(Convert.ToDouble(angulo)) * distancia + inicio.Y);
+            fin.X = (int)(Math.Cos(angulo)*distancia + inicio.X);
+            fin.Y = (int)(Math.Sin(angulo) * distancia + inicio.Y);
         }
         public double GetAngleRadians()
         {
