@@ -60,7 +60,7 @@ namespace XnaAnimationCreator
             set { _active = value; }
         }
         public HitPoint(string nombre, Point P1, Point P2, string NombreLineaQLinquea,
-            double AnguloLineaQueLinkea, double Radio)
+            double AnguloLineaQueLinkea, double Diametro)
         {
             // Fields are zeroed before GetDistance and GetAngleRadians read inicio and fin.
             inicio = P1; fin = P2; distancia = 0; angulo = 0;
@@ -71,7 +71,7 @@ namespace XnaAnimationCreator
             // Runs after distancia and angulo are computed from P1 and P2, so the offset is taken
             // against the real angle; the point itself does not move.
             this.AnguloDeLineaQueLinkea = AnguloLineaQueLinkea;
-            this.Diameter = Radio;
+            this.Diameter = Diametro;
         }
         public Point Inicio
         {
@@ -322,10 +322,10 @@ namespace XnaAnimationCreator
         public bool DoesPointCollide(Point punto)
         {
             // Picks within a radius of at least 3 pixels, even for tiny or zero diameters.
-            double anchorPunto = 6;
-            if (Diameter > anchorPunto)
-                anchorPunto = Diameter;
-            if (Linea.GetDistance(punto, fin) <= anchorPunto / 2)
+            double anchoPunto = 6;
+            if (Diameter > anchoPunto)
+                anchoPunto = Diameter;
+            if (Linea.GetDistance(punto, fin) <= anchoPunto / 2)
                 return true;
             else
                 return false;
