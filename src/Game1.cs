@@ -129,7 +129,7 @@ namespace XnaAnimationCreator
             _miJuego.LoadContent();
 
              m_gameManager = new GameManagerClass(_miJuego.MapaCargado, spriteBatch, _miJuego.MapaCargado.ScrollManager);
-             GameManagerClass.Intance = m_gameManager;
+             GameManagerClass.Instance = m_gameManager;
              _miJuego.GameManager = m_gameManager;
 
             

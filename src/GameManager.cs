@@ -177,11 +177,11 @@ namespace XnaAnimationCreator {
         /// <summary>
         /// Global instance slot, assigned from outside. The constructors never set it.
         /// </summary>
-        private static GameManagerClass _intance = null;
+        private static GameManagerClass _instance = null;
 
-        public static GameManagerClass Intance {
-            get { return _intance; }
-            set { _intance = value; }
+        public static GameManagerClass Instance {
+            get { return _instance; }
+            set { _instance = value; }
         }
 
         private XNAMap m_mapa;
