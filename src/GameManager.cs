@@ -37,8 +37,8 @@ namespace XnaAnimationCreator {
             double dy = h1.Fin.Y - h2.Fin.Y;
             double dc = (dx * dx) + (dy * dy);
 
-            double dre = (double)h1.Diameter / 2;
-            double drr = (double)h2.Diameter / 2;
+            double dre = h1.Diameter / 2;
+            double drr = h2.Diameter / 2;
 
             return dc <= ((dre + drr) * (dre + drr));
         }
@@ -60,7 +60,7 @@ namespace XnaAnimationCreator {
                     //ver cuales son los hitpoints tiene el objeto
                    
                     foreach (var player in _copyCharacters2) {
-                        if ( (object)player!=(object)enemigo1) {
+                        if ( player!=enemigo1) {
                             // HitAll skips the player, invincibility and team checks, but the
                             // character never hits itself.
                             if ((player.IsAPlayer && !player.Invencible && enemigo1.Team!=player.Team) || enemigo1.HitAll) {
@@ -122,7 +122,7 @@ namespace XnaAnimationCreator {
                         // This loop walks a copy too, so a die event that removes a character
                         // does not break it.
                         foreach (var enemigo2 in _copyCharacters2) {
-                            if ( (object)enemigo2!=(object)enemigo1 && !enemigo2.IsAPlayer) {
+                            if ( enemigo2!=enemigo1 && !enemigo2.IsAPlayer) {
                                 enemigo2.SecuenciaPlayer.Frame.Position = enemigo2.Position;
 
                                 if (enemigo1.SecuenciaPlayer.Frame.BoundBox.Intersects(enemigo2.SecuenciaPlayer.Frame.BoundBox)) {
