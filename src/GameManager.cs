@@ -21,7 +21,7 @@ namespace XnaAnimationCreator {
         private List<Character> _copyCharacters2 = new List<Character>();
 
         private HitPoint _h = new HitPoint("", new Point(), new Point(), "", 0, 0);
-        private List<HitPoint> _hitpointC2 = new List<HitPoint>();
+        private List<HitPoint> _hitpointsCopy = new List<HitPoint>();
 
         public CharacterManagerClass(GameManagerClass g) {
             _characters = new List<Character>();
@@ -35,12 +35,12 @@ namespace XnaAnimationCreator {
         public bool DoesHitpointCollide(HitPoint h1, HitPoint h2) {
             double dx = h1.Fin.X - h2.Fin.X;
             double dy = h1.Fin.Y - h2.Fin.Y;
-            double dc = (dx * dx) + (dy * dy);
+            double distanceSquared = (dx * dx) + (dy * dy);
 
-            double dre = h1.Diameter / 2;
-            double drr = h2.Diameter / 2;
+            double radius1 = h1.Diameter / 2;
+            double radius2 = h2.Diameter / 2;
 
-            return dc <= ((dre + drr) * (dre + drr));
+            return distanceSquared <= ((radius1 + radius2) * (radius1 + radius2));
         }
 
         public void VerificarTodasLasColisiones() {
@@ -81,13 +81,13 @@ namespace XnaAnimationCreator {
                                                     if (enemyH.Active) {
                                                         // Copies the player's hitpoints first, because the
                                                         // hit callbacks may change the dictionary.
-                                                        _hitpointC2.Clear();
+                                                        _hitpointsCopy.Clear();
                                                         foreach( var item in player.HitPoints.HitPoints.Values) {
-                                                            _hitpointC2.Add(item);
+                                                            _hitpointsCopy.Add(item);
                                                         }
 
 
-                                                        foreach (var playerHitpoint in _hitpointC2) {
+                                                        foreach (var playerHitpoint in _hitpointsCopy) {
                                                             if (playerHitpoint.Active) { 
                                                                 // Once a hit makes the player invincible, the
                                                                 // remaining hitpoints and attacks are skipped.
@@ -133,9 +133,9 @@ namespace XnaAnimationCreator {
                                                 var enemyH = enemigo1.HitPoints.HitPoints[hitpointName];
 
                                                 // A copy again, as the hit callbacks may change the dictionary.
-                                                _hitpointC2.Clear();
-                                                _hitpointC2.AddRange(enemigo2.HitPoints.HitPoints.Values);
-                                                foreach (var enemy2Hitpoint in _hitpointC2) {
+                                                _hitpointsCopy.Clear();
+                                                _hitpointsCopy.AddRange(enemigo2.HitPoints.HitPoints.Values);
+                                                foreach (var enemy2Hitpoint in _hitpointsCopy) {
                                                     if (DoesHitpointCollide(enemyH, enemy2Hitpoint)) {
                                                         enemigo2.YouGotHit(enemigo1, enemyH, enemy2Hitpoint,attack);
                                                         enemigo1.YouHitSomeone(enemigo2, enemy2Hitpoint, enemyH,attack);
