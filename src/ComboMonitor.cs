@@ -13,7 +13,7 @@ namespace XnaAnimationCreator
     /// </summary>
     public static class ComboMonitor
     {
-        public struct SDiplayEnemyBar
+        public struct SDisplayEnemyBar
         {
             public Character character;
             public double timeLeft;
@@ -148,7 +148,7 @@ namespace XnaAnimationCreator
         static double _sepYEnemyBars = 50d;
 
         public static Character CharPrincipal = null;
-        static ComboMonitor.SDiplayEnemyBar[] _displayEnemyEnergy = new ComboMonitor.SDiplayEnemyBar[5];
+        static ComboMonitor.SDisplayEnemyBar[] _displayEnemyEnergy = new ComboMonitor.SDisplayEnemyBar[5];
         static double _timeToDisplayEnergy = 3d;
 
         public static void Draw(SpriteBatch spriteBatch)
