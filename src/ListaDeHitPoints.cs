@@ -201,7 +201,7 @@ namespace XnaAnimationCreator
             }
             return null;
         }
-        public string SeleccionarHipointNombrePorPos(Linea linea, Point position)
+        public string SeleccionarHitpointNombrePorPos(Linea linea, Point position)
         {
             string nombreLinea = "";
             if (linea != null)
