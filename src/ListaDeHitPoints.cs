@@ -107,8 +107,6 @@ namespace XnaAnimationCreator
             foreach (HitPoint h in query)
             {
                 // corregir off set del angulo y eso.
-                double offsetangle = h.OffSetAngulo; // guardamos esto que lo cambia la función de abajo.
-                double angulo = h.Angulo;
 
 
                 // cambiamos el inicio y al hacer esto se recalcula el Offset de angulo.
