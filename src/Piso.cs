@@ -180,7 +180,7 @@ namespace XnaAnimationCreator
         #region Segmento Class
         /// <summary>
         /// BoundBox, A, C and Perpendicular are not kept in step with P1 and P2;
-        /// ActualizarBoundBoxAnLineInfo must be called after the endpoints change.
+        /// ActualizarBoundBoxAndLineInfo must be called after the endpoints change.
         /// </summary>
         public class Segmento
         {
@@ -290,7 +290,7 @@ namespace XnaAnimationCreator
 
             #region Public Methods
 
-            public void ActualizarBoundBoxAnLineInfo()
+            public void ActualizarBoundBoxAndLineInfo()
             {
                 //Actualizamos la Caja (para verificaciones optimisadas)
                 //Setear la posicion: 

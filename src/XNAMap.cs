@@ -901,7 +901,7 @@ namespace XnaAnimationCreator {
 
         public void ActualizarBoundBoxPisos() {
             foreach (Piso.Segmento seg in Pisos.Segmentos) {
-                seg.ActualizarBoundBoxAnLineInfo();
+                seg.ActualizarBoundBoxAndLineInfo();
             }
         }
 

@@ -139,7 +139,7 @@ namespace XnaAnimationCreator.Tests
             XNAMap map = c.Mapa;
             Piso pisos = map.Pisos;
             Piso.Segmento wall = new Piso.Segmento { P1 = new Point(300, 10), P2 = new Point(300, 30) };
-            wall.ActualizarBoundBoxAnLineInfo();
+            wall.ActualizarBoundBoxAndLineInfo();
             map.Pisos = new Piso();
             map.Pisos.Segmentos.Add(wall);
             try
@@ -204,9 +204,9 @@ namespace XnaAnimationCreator.Tests
         public void ASegmentEditedFromVerticalToSlopedIsNoLongerPerpendicular()
         {
             Piso.Segmento s = new Piso.Segmento { P1 = new Point(0, 0), P2 = new Point(0, 10) };
-            s.ActualizarBoundBoxAnLineInfo();
+            s.ActualizarBoundBoxAndLineInfo();
             s.P2 = new Point(10, 10);
-            s.ActualizarBoundBoxAnLineInfo();
+            s.ActualizarBoundBoxAndLineInfo();
             Assert.False(s.Perpendicular);
         }
 
