@@ -87,11 +87,11 @@ namespace XnaAnimationCreator
             set { _startDie = value; }
         }
 
-        private bool _isFollowinfPath = false;
-        public bool IsFollowinfPath
+        private bool _isFollowingPath = false;
+        public bool IsFollowingPath
         {
-            get { return _isFollowinfPath; }
-            set { _isFollowinfPath = value; }
+            get { return _isFollowingPath; }
+            set { _isFollowingPath = value; }
         }
 
         private bool _active = true;
@@ -998,15 +998,14 @@ namespace XnaAnimationCreator
         public void NextMoveFollowPath()
         {
             double angle, distance;
-            Point dest;
             if (_pathFinder != null)
             {
                 if (_pathFinder.GetDirAndAngleOfComando(this.Position, 5.0
-                    , out angle, out distance) && _isFollowinfPath)
+                    , out angle, out distance) && _isFollowingPath)
                 {
                     _distanceToNextPathPoint = distance;
                     _angleToNextMapPoint = angle;
-                    _isFollowinfPath = true;
+                    _isFollowingPath = true;
                     if (_pathFinder.IsLastStep())
                     {
                         DirectionDistance = _distanceToNextPathPoint / 10.0;
@@ -1018,15 +1017,14 @@ namespace XnaAnimationCreator
                     // Once the pathfinder reports no further step, the character is placed exactly
                     // on the path end and the pending interaction is carried out. This only
                     // happens if a path was being followed, so it cannot fire twice.
-                    if (_isFollowinfPath)
+                    if (_isFollowingPath)
                     {
-                        dest = _pathFinder.End;
-                        this.Position = dest;
+                        this.Position = _pathFinder.End;
                         DoFinishPathInteraction();
                     }
                     // Speed is cleared whether or not an interaction ran, so nothing keeps
                     // drifting after the path ends.
-                    _isFollowinfPath = false;
+                    _isFollowingPath = false;
                     _distanceToNextPathPoint = 0;
                     DirectionDistance = 0;
                 }
@@ -1046,7 +1044,7 @@ namespace XnaAnimationCreator
                 _objetoAAccionar = null;
                 // The result of CrearRuta is also the following flag. When no route is found, the
                 // character stays still and nothing is triggered.
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, goal);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, goal);
             }
             else return false;
         }
@@ -1063,7 +1061,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndLook;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1074,8 +1072,8 @@ namespace XnaAnimationCreator
             {
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
-                _objetoAAccionar = flag; ;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                _objetoAAccionar = flag;
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1087,7 +1085,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndTalk;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1104,7 +1102,7 @@ namespace XnaAnimationCreator
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.flag;
                 _objetoAAccionar = flag;
                 _inventarioAEntregar = inv;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, flag.RealPosToInteract);
             }
             else return false;
         }
@@ -1116,7 +1114,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1128,7 +1126,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndLook;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1140,7 +1138,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndTalk;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1153,7 +1151,7 @@ namespace XnaAnimationCreator
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.element;
                 _objetoAAccionar = ele;
                 _inventarioAEntregar = inv;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, ele.RealPosToInteract);
             }
             else return false;
         }
@@ -1169,7 +1167,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndLook;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1181,7 +1179,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndAction;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1193,7 +1191,7 @@ namespace XnaAnimationCreator
                 _accionActual = AccionEnum.goAndTalk;
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1206,7 +1204,7 @@ namespace XnaAnimationCreator
                 _tipoDeObjetoAInteractuar = TipoObjetoAInteractuarEnum.character;
                 _objetoAAccionar = chr;
                 _inventarioAEntregar = inv;
-                return _isFollowinfPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
+                return _isFollowingPath = _pathFinder.CrearRuta(Position, chr.AbsoluteInteractionPoint);
             }
             else return false;
         }
@@ -1343,7 +1341,7 @@ namespace XnaAnimationCreator
 
 		public PressedKeys pressedKey;
         public PressedKeys PressedKey;
-        KeyboardState m_previoKeboardState;
+        KeyboardState m_previoKeyboardState;
         GamePadState m_previoGamePadState;
         CharState StateAnterior { get; set; }
         
@@ -1472,8 +1470,8 @@ namespace XnaAnimationCreator
                 double dist = DirectionDistance;
                 value = (value * Math.PI) / 180;
 
-                DireccionX = Math.Cos(Convert.ToDouble(value)) * dist;
-                DireccionY = Math.Sin(Convert.ToDouble(value)) * dist;
+                DireccionX = Math.Cos(value) * dist;
+                DireccionY = Math.Sin(value) * dist;
             }
         }
 
@@ -1491,8 +1489,8 @@ namespace XnaAnimationCreator
             {
                 double angle = Linea.GetAngleRadians(new Vector2(0, 0), new Vector2((float)DireccionX, (float)DireccionY));
 
-                DireccionX = Math.Cos(Convert.ToDouble(angle)) * value;
-                DireccionY = Math.Sin(Convert.ToDouble(angle)) * value;
+                DireccionX = Math.Cos(angle) * value;
+                DireccionY = Math.Sin(angle) * value;
             }
         }
 
@@ -1503,7 +1501,7 @@ namespace XnaAnimationCreator
 
         private Vector2 _VecLastPos = new Vector2();
         private Vector2 _VecPos = new Vector2();
-        private Point _lasPosition;
+        private Point _positionBeforeMove;
 
         /// <summary>
         /// The setter also copies the point to the float position, so Scum-mode movement continues
@@ -1841,7 +1839,7 @@ namespace XnaAnimationCreator
             set { _limitUp = value; }
         }
 
-        List<Linea> _auxDistToGound = new List<Linea>();
+        List<Linea> _auxDistToGround = new List<Linea>();
 
         ////////////////////////////////////////////
         public GrabInfoClass GrabInfo { get; set; }
@@ -1871,12 +1869,12 @@ namespace XnaAnimationCreator
         /// frame, or when the class cannot be created. Otherwise the new character is placed at the
         /// hitpoint's end point.
         /// </summary>
-        public Character CrearCharacterAtHitpoint(String clase,String hittpointName)
+        public Character CrearCharacterAtHitpoint(String clase,String hitpointName)
         {
             Character chr = null;
             if(m_Mapa != null)
             {
-                if(HitPoints.HitPoints.ContainsKey(hittpointName))
+                if(HitPoints.HitPoints.ContainsKey(hitpointName))
                 {
                     chr = m_Mapa.CrearCharacter(clase,this);
                     if(chr == null)
@@ -1885,7 +1883,7 @@ namespace XnaAnimationCreator
                         return chr;
                     }
 
-                    chr.Position = HitPoints.HitPoints[hittpointName].Fin;
+                    chr.Position = HitPoints.HitPoints[hitpointName].Fin;
                 }
             }
 
@@ -2018,7 +2016,7 @@ namespace XnaAnimationCreator
             // current scale is returned unchanged.
             if (Linea.GetLineFunction(new Point(distancia, (int)scaleAtTop), new Point(0, 100), out m, out n))
             {
-                int y = Convert.ToInt32(Mapa.MapFlags[flagBottom].PositionY - Position.Y);
+                int y = Mapa.MapFlags[flagBottom].PositionY - Position.Y;
                 double escala = (m * y + n) / 100.0;
                 CharacterScale = escala;
                 return escala;
@@ -2067,8 +2065,8 @@ namespace XnaAnimationCreator
                     case XNAMap.ModoDeFisicaEnum.TileGridCollision:
                         // TileGridCollision needs the position from before the move.
                         // VerifyCollisionWithTileGrids resets blocked axes to it.
-                        _lasPosition.X = (int)PositionX;
-                        _lasPosition.Y = (int)PositionY;
+                        _positionBeforeMove.X = (int)PositionX;
+                        _positionBeforeMove.Y = (int)PositionY;
                         PositionX += DireccionX * GameManager.MotionSpeed;
                         PositionY += DireccionY * GameManager.MotionSpeed;
                         if (!floating)
@@ -2121,7 +2119,7 @@ namespace XnaAnimationCreator
                     signo = -1;
                 GrabbedCharacter.Position = new Point(Position.X + signo * linea.Inicio.X, linea.Inicio.Y + Position.Y);
                 GrabbedCharacter.FaceLeft = !FaceLeft;
-                GrabbedCharacter.AngleOffset = -(double)linea.Angulo;
+                GrabbedCharacter.AngleOffset = -linea.Angulo;
             }
         }
 
@@ -2141,7 +2139,7 @@ namespace XnaAnimationCreator
             m_SecPlayer.DrawFrame(spriteBatch, Parallax, esCiudadano, this);
         }
 
-        public virtual void SendMessage(Character sender, string mesage, int iParam, string sParam)
+        public virtual void SendMessage(Character sender, string message, int iParam, string sParam)
         {
         }
 
@@ -2149,7 +2147,7 @@ namespace XnaAnimationCreator
         {
             if (m_Mapa != null && m_Mapa.MapFlags.ContainsKey(FlagName))
             {
-                _isFollowinfPath = false;
+                _isFollowingPath = false;
                 Position = m_Mapa.MapFlags[FlagName].Position;
             }
         }
@@ -2308,27 +2306,27 @@ namespace XnaAnimationCreator
                     KeyUp = true;
             }
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Jump) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Jump))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Jump) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Jump))
                 || (gamePad.Buttons.A == ButtonState.Pressed && m_previoGamePadState.Buttons.A == ButtonState.Released))
                 KeyJump = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Attack) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Attack))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Attack) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Attack))
                 || (gamePad.Buttons.X == ButtonState.Pressed && m_previoGamePadState.Buttons.X == ButtonState.Released))
                 KeyAttack = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Secondary) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Secondary))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Secondary) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Secondary))
                 || (gamePad.Buttons.LeftShoulder == ButtonState.Pressed && m_previoGamePadState.Buttons.LeftShoulder == ButtonState.Released))
                 KeySecondary = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Button1) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Button1))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Button1) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Button1))
                 || (gamePad.Buttons.B == ButtonState.Pressed && m_previoGamePadState.Buttons.B == ButtonState.Released))
                 KeyButton1 = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Button2) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Button2))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Button2) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Button2))
                 || (gamePad.Buttons.Y == ButtonState.Pressed && m_previoGamePadState.Buttons.Y == ButtonState.Released))
                 KeyButton2 = true;
 
-            if ((keyboard.IsKeyDown(KeyboardAssignation.Button3) && m_previoKeboardState.IsKeyUp(KeyboardAssignation.Button3))
+            if ((keyboard.IsKeyDown(KeyboardAssignation.Button3) && m_previoKeyboardState.IsKeyUp(KeyboardAssignation.Button3))
                 || (gamePad.Buttons.RightShoulder == ButtonState.Pressed && m_previoGamePadState.Buttons.RightShoulder == ButtonState.Released))
                 KeyButton3 = true;
 
@@ -2350,7 +2348,7 @@ namespace XnaAnimationCreator
             if (keyboard.IsKeyDown(KeyboardAssignation.Button3) || gamePad.Buttons.RightShoulder == ButtonState.Pressed)
                 KeyButton3Hold = true;
 
-            m_previoKeboardState = keyboard;
+            m_previoKeyboardState = keyboard;
             m_previoGamePadState = gamePad;
         }
 
@@ -3047,7 +3045,7 @@ namespace XnaAnimationCreator
 
             State = CharState.OnAir;
 
-            HitPoint PuntoAntesHit, PuntoHit;
+            HitPoint PuntoAntesHit;
             Piso.Segmento seg;
             TileGrid.Tile currentTile;
             double intersectX, intersectY;
@@ -3392,7 +3390,7 @@ namespace XnaAnimationCreator
             HittingMap = false;
             HitpointsHittingMap.Clear();
             _tipoPiso = EnumTipoPiso.Aire;
-            HitPoint PuntoAntesHit, PuntoHit;
+            HitPoint PuntoAntesHit;
             Piso.Segmento seg;
             TileGrid.Tile currentTile;
             double intersectX, intersectY;
@@ -3487,7 +3485,7 @@ namespace XnaAnimationCreator
             // The horizontal pass still sweeps from the old snapshot but compares against the
             // recalculated current hitpoints.
             ListaDeHitPoints HitPuntosAntes = _hitpointsAntes;
-            HitPoint PuntoAntesHitH, PuntoHitH;
+            HitPoint PuntoAntesHitH;
             Piso.Segmento segH;
             TileGrid.Tile currentTileH;
             double intersectXH, intersectYH;
@@ -3731,7 +3729,7 @@ namespace XnaAnimationCreator
 
         /// <summary>
         /// Tile grid collision for TileGridCollision mode. Update has already moved the character
-        /// and saved the previous position in _lasPosition. A blocked axis is reset to that saved
+        /// and saved the previous position in _positionBeforeMove. A blocked axis is reset to that saved
         /// position instead of being pushed out pixel by pixel.
         /// </summary>
         public void VerifyCollisionWithTileGrids()
@@ -3745,19 +3743,19 @@ namespace XnaAnimationCreator
                 _hitpointsAntes = m_SecPlayer.HitPoints.GetCopy();
             }
             // Reading HitPoints recalculates the current frame's hitpoints once per frame.
-            ListaDeHitPoints hipoints = HitPoints;
+            ListaDeHitPoints hitpoints = HitPoints;
 
 
             double PisoY = 0d;
             State = CharState.OnAir;
-            bool hiText = false;
+            bool hitVertically = false;
             bool haveToRecalc = false;
             HitPoint	PuntoHit;
             TileGrid.Tile	currentTile;
             double	intersectX, intersectY;
             Point	p1, 
                     p2;
-            foreach (HitPoint PuntoChequeador in hipoints.HitPoints.Values)
+            foreach (HitPoint PuntoChequeador in hitpoints.HitPoints.Values)
             {
 
                 if (_hitpointsAntes.HitPoints.ContainsKey(PuntoChequeador.Name))
@@ -3778,9 +3776,9 @@ namespace XnaAnimationCreator
                             {
                                 DireccionY = 0d;
                                 State = CharState.OnGround;
-                                // A floor hit sets hiText, which later puts Y back to the position
+                                // A floor hit sets hitVertically, which later puts Y back to the position
                                 // before the move.
-                                hiText = true;
+                                hitVertically = true;
                                 AtachToLedge = true;
                             }
                         }
@@ -3793,7 +3791,7 @@ namespace XnaAnimationCreator
                                     PisoY = PuntoChequeador.Fin.Y - intersectY - (int)PuntoHit.Diameter;
                                 }
                                 DireccionY = 0d;
-                                hiText = true;
+                                hitVertically = true;
                             }
                         }
                     }
@@ -3811,7 +3809,7 @@ namespace XnaAnimationCreator
                                     || (FaceLeft && LimitBack.Contains(PuntoChequeador.Name)))
                                 {
                                     DireccionX = 0d;
-                                    haveToRecalc = true; ;
+                                    haveToRecalc = true;
                                 }
                             }
                         }
@@ -3837,12 +3835,12 @@ namespace XnaAnimationCreator
             // Only the axis that was blocked goes back. Sliding along a wall while falling keeps
             // the free axis.
             if (haveToRecalc)
-                PositionX = _lasPosition.X;
+                PositionX = _positionBeforeMove.X;
 
-            if (hiText)
-                PositionY = _lasPosition.Y;
+            if (hitVertically)
+                PositionY = _positionBeforeMove.Y;
 
-            if (hiText || haveToRecalc)
+            if (hitVertically || haveToRecalc)
                 m_SecPlayer.RecalcularHitpoints();
 
             if (AtachToLedge)
@@ -3864,7 +3862,7 @@ namespace XnaAnimationCreator
             ListaDeHitPoints PuntosChequeadores = m_SecPlayer.HitPoints;
         }
 
-        private void ActualizarGeom(ListaDeHitPoints hipoints)
+        private void ActualizarGeom(ListaDeHitPoints hitpoints)
         {
         }
 
@@ -3927,7 +3925,7 @@ namespace XnaAnimationCreator
         /// PlayerMotionSpeed is mapped linearly from |DireccionX| / maxspeed onto the range min to
         /// max. With maxspeed 10, |DireccionX| 5, min 1 and max 2, it gives 1.5.
         /// </summary>
-        public void Run(double aceleration, double maxspeed, double minPlayerMotionSpeed, double maxPlayerMontionSpeed)
+        public void Run(double aceleration, double maxspeed, double minPlayerMotionSpeed, double maxPlayerMotionSpeed)
         {
             if (Face == CharDir.Right)
             {
@@ -3940,7 +3938,7 @@ namespace XnaAnimationCreator
                     DireccionX -= (float)aceleration;
             }
             PlayerMotionSpeed = System.Math.Abs(DireccionX) / maxspeed *
-                (maxPlayerMontionSpeed - minPlayerMotionSpeed) + minPlayerMotionSpeed;
+                (maxPlayerMotionSpeed - minPlayerMotionSpeed) + minPlayerMotionSpeed;
         }
         public void Walk()
         {

@@ -436,8 +436,8 @@ namespace XnaAnimationCreator
         /// </summary>
         public void RecalcularPuntos()
         {
-            this.fin.X = (int)((Math.Cos(Convert.ToDouble(angulo)) * distancia) + inicio.X);
-            this.fin.Y = (int)((Math.Sin(Convert.ToDouble(angulo)) * distancia) + inicio.Y);
+            this.fin.X = (int)((Math.Cos(angulo) * distancia) + inicio.X);
+            this.fin.Y = (int)((Math.Sin(angulo) * distancia) + inicio.Y);
         }
       
         /// <summary>
@@ -447,50 +447,50 @@ namespace XnaAnimationCreator
         /// </summary>
         public Linea GetCopy()
         {
-            Linea temp = new Linea(this.inicio, this.fin);
-            temp.nombreDeEstaLinea=this.nombreDeEstaLinea;
-            temp.nombreLineaQueLinkea=this.nombreLineaQueLinkea;
-            temp.procesado = this.procesado;
-            temp.linkeadoAInicio = this.linkeadoAInicio;
-            temp.estaLinkeado = this.estaLinkeado;
+            Linea copy = new Linea(this.inicio, this.fin);
+            copy.nombreDeEstaLinea=this.nombreDeEstaLinea;
+            copy.nombreLineaQueLinkea=this.nombreLineaQueLinkea;
+            copy.procesado = this.procesado;
+            copy.linkeadoAInicio = this.linkeadoAInicio;
+            copy.estaLinkeado = this.estaLinkeado;
 
-            temp.Inicio = new Point(this.inicio.X, this.inicio.Y);
-            temp.Fin = new Point(this.fin.X, this.fin.Y);
-            temp.Angulo = this.Angulo;
-            temp.Distancia = this.Distancia;
-            temp.imagenOffsetXY = new Point(this.imagenOffsetXY.X, this.imagenOffsetXY.Y);
-            temp.imagenOffsetAngulo = this.imagenOffsetAngulo;
-            temp.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
-            temp.pathToImagen = this.pathToImagen;
-            temp.tieneImagenAsignada = this.tieneImagenAsignada;
-            temp.longitudLockeada = this.longitudLockeada;
-            temp.zOrder = this.zOrder;
-            temp.referencePoint = this.referencePoint;
-            temp.Opacity = this.Opacity;
-            temp.PaletaSprites = this.PaletaSprites;
-            temp.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
-            temp.NombreDeAnimacionCargada = this.NombreDeAnimacionCargada;
-            temp.Contenido = this.Contenido;
+            copy.Inicio = new Point(this.inicio.X, this.inicio.Y);
+            copy.Fin = new Point(this.fin.X, this.fin.Y);
+            copy.Angulo = this.Angulo;
+            copy.Distancia = this.Distancia;
+            copy.imagenOffsetXY = new Point(this.imagenOffsetXY.X, this.imagenOffsetXY.Y);
+            copy.imagenOffsetAngulo = this.imagenOffsetAngulo;
+            copy.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
+            copy.pathToImagen = this.pathToImagen;
+            copy.tieneImagenAsignada = this.tieneImagenAsignada;
+            copy.longitudLockeada = this.longitudLockeada;
+            copy.zOrder = this.zOrder;
+            copy.referencePoint = this.referencePoint;
+            copy.Opacity = this.Opacity;
+            copy.PaletaSprites = this.PaletaSprites;
+            copy.NombreDeSpriteCargada = this.NombreDeSpriteCargada;
+            copy.NombreDeAnimacionCargada = this.NombreDeAnimacionCargada;
+            copy.Contenido = this.Contenido;
             // Goes through the setter, so the frame is only restored when the palette resolves the
             // animation. Otherwise it stays at 0.
-            temp.CurrentFrame = this.m_currentFrame;
-            temp.ScaleXImagen = this.ScaleXImagen;
-            temp.ScaleYImagen = this.ScaleYImagen;
-            temp.AnimPlaySpeed = this.AnimPlaySpeed;
-            temp.AnimLoopPlay = this.AnimLoopPlay;
-            temp.InvertirContenidoH = this.InvertirContenidoH;
+            copy.CurrentFrame = this.m_currentFrame;
+            copy.ScaleXImagen = this.ScaleXImagen;
+            copy.ScaleYImagen = this.ScaleYImagen;
+            copy.AnimPlaySpeed = this.AnimPlaySpeed;
+            copy.AnimLoopPlay = this.AnimLoopPlay;
+            copy.InvertirContenidoH = this.InvertirContenidoH;
 
-            temp.UsarAnguloDelPadre = this.UsarAnguloDelPadre;
-            temp.DrawInAdditive = this.DrawInAdditive;
+            copy.UsarAnguloDelPadre = this.UsarAnguloDelPadre;
+            copy.DrawInAdditive = this.DrawInAdditive;
            
 
-            temp._id = this._id;
-            temp._idLineaQLinkea = this._idLineaQLinkea;
-            temp._active=this._active;
-            temp.AtenuacionInversa = this.AtenuacionInversa;
-            temp.Atenuacion = this.Atenuacion;
+            copy._id = this._id;
+            copy._idLineaQLinkea = this._idLineaQLinkea;
+            copy._active=this._active;
+            copy.AtenuacionInversa = this.AtenuacionInversa;
+            copy.Atenuacion = this.Atenuacion;
 
-            return temp;
+            return copy;
         }
 
         /// <summary>
@@ -676,7 +676,6 @@ namespace XnaAnimationCreator
         /// </summary>
         public void ReadInfoFromFile(StreamReader r)
         {
-            CultureInfo Cultura = new CultureInfo("en-US");
             char[] C={'='};
             string[] s;
             string line="";
@@ -1076,8 +1075,8 @@ namespace XnaAnimationCreator
 
         public static void CalcularPuntosEnBaseAAnguloYDistancia(double angulo, double distancia, Point inicio, ref Point fin)
         {
-            fin.X = (int)((Math.Cos(Convert.ToDouble(angulo)) * distancia) + inicio.X);
-            fin.Y = (int)((Math.Sin(Convert.ToDouble(angulo)) * distancia) + inicio.Y);
+            fin.X = (int)((Math.Cos(angulo) * distancia) + inicio.X);
+            fin.Y = (int)((Math.Sin(angulo) * distancia) + inicio.Y);
        
         }
 
@@ -1093,7 +1092,7 @@ namespace XnaAnimationCreator
         /// Each element is copied with GetCopy, so the new list shares no Linea instances with the
         /// original. Palettes are still shared.
         /// </summary>
-        public static List<Linea> CopiarListaDeLinas(List<Linea> LineasACopiar)
+        public static List<Linea> CopiarListaDeLineas(List<Linea> LineasACopiar)
         {
             List<Linea> listaCopia = new List<Linea>();
 
@@ -1132,9 +1131,7 @@ namespace XnaAnimationCreator
                     double K = 1;
                     double O = (lineaP1.X * -P - lineaP1.Y);
 
-                    double dist = Math.Abs((P * punto.X + K * punto.Y + O) / Math.Sqrt(P * P + K * K));
-
-                    return dist;
+                    return Math.Abs((P * punto.X + K * punto.Y + O) / Math.Sqrt(P * P + K * K));
                 }
                 else
                 {
@@ -1142,11 +1139,11 @@ namespace XnaAnimationCreator
                     // is Euclidean.
                     if (Math.Abs(punto.X - lineaP1.X) +Math.Abs(punto.Y - lineaP1.Y) <= Math.Abs(punto.X - lineaP2.X) + Math.Abs(punto.Y - lineaP2.Y))
                     {
-                        return Convert.ToDouble(Linea.GetDistance(punto, lineaP1));
+                        return Linea.GetDistance(punto, lineaP1);
                     }
                     else
                     {
-                        return Convert.ToDouble(Linea.GetDistance(punto, lineaP2));
+                        return Linea.GetDistance(punto, lineaP2);
                     }
                 }
             }
@@ -1156,7 +1153,7 @@ namespace XnaAnimationCreator
         /// Same pattern as DoesPointIsOverToPerpendicularLine, but it picks the endpoint by X order
         /// and compares p.X with the X on the perpendicular at p.Y.
         /// </summary>
-        public static bool DoesPointIsLeftToPerpendicularLine(Point p, Point l1, Point l2, bool PerpendicularPasaPorPuntoMasIzquerdo)
+        public static bool DoesPointIsLeftToPerpendicularLine(Point p, Point l1, Point l2, bool PerpendicularPasaPorPuntoMasIzquierdo)
         {
             if (l1.X == l2.X)// Linea perpendicular Horizontal
             {//Linea vertical
@@ -1174,36 +1171,36 @@ namespace XnaAnimationCreator
             double a = (l2.Y - l1.Y) / (double)(l2.X - l1.X);
             a = -1 / a;
 
-            Point temp;
+            Point throughPoint;
 
             if (l1.X <= l2.X)
             {
-                if (PerpendicularPasaPorPuntoMasIzquerdo)
+                if (PerpendicularPasaPorPuntoMasIzquierdo)
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
                 else
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
 
             }
             else
             {
-                if (PerpendicularPasaPorPuntoMasIzquerdo)
+                if (PerpendicularPasaPorPuntoMasIzquierdo)
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
                 else
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
             }
 
 
-            double c = temp.Y - (a * temp.X);
+            double c = throughPoint.Y - (a * throughPoint.X);
 
-            if (((p.Y - c) / (double)a) > p.X)
+            if (((p.Y - c) / a) > p.X)
             {
                 return true;
             }
@@ -1212,7 +1209,7 @@ namespace XnaAnimationCreator
         }
 
         /// <summary>
-        /// a is the perpendicular slope (-1/slope). temp is the endpoint the perpendicular passes
+        /// a is the perpendicular slope (-1/slope). throughPoint is the endpoint the perpendicular passes
         /// through, chosen by Y order and the flag. Horizontal segments compare Y directly, and
         /// vertical ones always return false.
         /// </summary>
@@ -1234,32 +1231,32 @@ namespace XnaAnimationCreator
             double a = (l2.Y - l1.Y) / (double)(l2.X - l1.X);
             a = -1 / a;
 
-            Point temp;
+            Point throughPoint;
 
             if (l1.Y <= l2.Y)
             {
                 if (PerpendicularPasaPorPuntoMasAlto)
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
                 else
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
             }
             else
             {
                 if (PerpendicularPasaPorPuntoMasAlto)
                 {
-                    temp = l2;
+                    throughPoint = l2;
                 }
                 else
                 {
-                    temp = l1;
+                    throughPoint = l1;
                 }
             }
 
-            double c = temp.Y - (a * temp.X);
+            double c = throughPoint.Y - (a * throughPoint.X);
 
             if ((a * p.X + c) >= p.Y)
             {
@@ -1289,7 +1286,7 @@ namespace XnaAnimationCreator
 
             double c = l1.Y - (a * l1.X);
 
-            if ((p.Y - c) / (double)a > p.X)
+            if ((p.Y - c) / a > p.X)
             {
                 return true;
             }
@@ -1577,7 +1574,7 @@ namespace XnaAnimationCreator
             if (p1.X == p2.X)
             {
                 X = p1.X;
-                Y = (double)(a2 * X + c2);
+                Y = a2 * X + c2;
                 if (Y >= TopLeft1.Y && Y <= BotRight1.Y && X >= TopLeft2.X && X <= BotRight2.X)
                 {
                     return true;
@@ -1591,7 +1588,7 @@ namespace XnaAnimationCreator
             if (q1.X == q2.X)
             {
                 X = q1.X;
-                Y = (double)(a1 * X + c1);
+                Y = a1 * X + c1;
 
                 if (Y >= TopLeft2.Y && Y <= BotRight2.Y && X >= TopLeft1.X && X <= BotRight1.X)
                 {
@@ -1606,8 +1603,8 @@ namespace XnaAnimationCreator
             // Crossing of the two lines y = a1*x + c1 and y = a2*x + c2. For a1 = 1, c1 = 0, a2 =
             // -1, c2 = 10 this gives X = 5, Y = 5. Parallel lines with equal slopes make the
             // divisor zero, giving an infinite or NaN X.
-            X = (double)(c2 - c1) / (double)(a1 - a2);
-            Y = (double)(X * a1 + c1);
+            X = (c2 - c1) / (a1 - a2);
+            Y = X * a1 + c1;
 
             if (Y >= TopLeft2.Y && Y <= BotRight2.Y && X >= TopLeft1.X && X <= BotRight1.X)
             {
@@ -1743,9 +1740,9 @@ namespace XnaAnimationCreator
         /// truncated to integers. A zero-height or zero-width box on a horizontal or vertical
         /// segment can fail Rectangle.Intersects even when the segments cross.
         /// </summary>
-        public bool DoesIntersectPiso(Piso.Segmento s, out Point IntesectPoint)
+        public bool DoesIntersectPiso(Piso.Segmento s, out Point IntersectPoint)
         {
-            IntesectPoint = new Point();
+            IntersectPoint = new Point();
             ActualizarBoundBox();
 
              {
@@ -1756,8 +1753,8 @@ namespace XnaAnimationCreator
                      if (DoesLinesIntersectAndReturnIntersection(inicio, fin, s.P1, s.P2, out X, out Y) == false)
                          return false;
               
-                         IntesectPoint.X = (int)X;
-                         IntesectPoint.Y = (int)Y;
+                         IntersectPoint.X = (int)X;
+                         IntersectPoint.Y = (int)Y;
 
                          return true;
   
