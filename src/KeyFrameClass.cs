@@ -662,7 +662,7 @@ namespace XnaAnimationCreator
             MyBoundsRect.Y = (int)((MyBoundsRect.Y - XnaDisplay.ScreenCenter.Y) * Zoom) + XnaDisplay.ScreenCenter.Y;
             MyBoundsRect.Width = (int)(MyBoundsRect.Width * Zoom);
             MyBoundsRect.Height = (int)(MyBoundsRect.Height * Zoom);
-            return MyBoundsRect.Intersects(XnaDisplay.ScreeenBoundBox);
+            return MyBoundsRect.Intersects(XnaDisplay.ScreenBoundBox);
         }
 
         public void CalcularBoundCircleRadius()

@@ -19,8 +19,8 @@ namespace XnaAnimationCreator
         /// The default values match 800x600 until a graphics manager is set and read.
         /// </summary>
         private static Point _realScreenCenter = new Point(400, 300);
-        private static Rectangle _screeenBoundBox = new Rectangle(0, 0, 800, 600);
-        public static Rectangle ScreeenBoundBox { get { return _screeenBoundBox; } }
+        private static Rectangle _screenBoundBox = new Rectangle(0, 0, 800, 600);
+        public static Rectangle ScreenBoundBox { get { return _screenBoundBox; } }
 
         /// <summary>
         /// Without a graphics manager this reads false and ignores writes. ApplyChanges runs only
@@ -105,8 +105,8 @@ namespace XnaAnimationCreator
                 {
                     _realScreenCenter.X = _graphics.GraphicsDevice.Viewport.Width / 2;
                     _realScreenCenter.Y = _graphics.GraphicsDevice.Viewport.Height / 2;
-                    _screeenBoundBox.Width = _graphics.GraphicsDevice.Viewport.Width;
-                    _screeenBoundBox.Height = _graphics.GraphicsDevice.Viewport.Height;
+                    _screenBoundBox.Width = _graphics.GraphicsDevice.Viewport.Width;
+                    _screenBoundBox.Height = _graphics.GraphicsDevice.Viewport.Height;
                 }
             }
         }
