@@ -1704,7 +1704,7 @@ namespace XnaAnimationCreator
         {
             if (m_SecPlayer != null)
             {
-                m_SecPlayer.Stoped = true;
+                m_SecPlayer.Stopped = true;
             }
         }
 
@@ -1712,7 +1712,7 @@ namespace XnaAnimationCreator
         {
             if (m_SecPlayer != null)
             {
-                m_SecPlayer.Stoped = false;
+                m_SecPlayer.Stopped = false;
             }
         }
 
@@ -1913,7 +1913,7 @@ namespace XnaAnimationCreator
 
             m_SecPlayer = new XnaSecuenciaPlayer(game, spriteFolder, XmlAnimFile, firstAnim);
             m_SecPlayer.CurrentSecHasChanged += new XnaSecuenciaPlayer.FrameReachedDelegate(m_SecPlayer_CurrentSecHasChanged);
-            m_SecPlayer.PartentCharacter = this;
+            m_SecPlayer.ParentCharacter = this;
 
             HitpointNamesLanding = new List<string>();
             HitpointNamesHittingUp = new List<string>();

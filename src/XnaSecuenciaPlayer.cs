@@ -25,7 +25,7 @@ namespace XnaAnimationCreator
         private Point m_LastDrawPosition = new Point(0, 0);
         private Point m_RefPoint = new Point(0, 0);
         private Point m_Position = new Point(0, 0);
-        private KeyFrameClass m_startTranstionFrame=new KeyFrameClass();
+        private KeyFrameClass m_startTransitionFrame=new KeyFrameClass();
         private KeyFrameClass m_endTransitionFrame = new KeyFrameClass();
         private string _lineaBarra = "";
         public float Zoom
@@ -77,35 +77,35 @@ namespace XnaAnimationCreator
             }
         }
 
-        public Character PartentCharacter
+        public Character ParentCharacter
         {
             get
             {
-                return _partentCharacter;
+                return _parentCharacter;
             }
 
             set
             {
-                _partentCharacter = value;
+                _parentCharacter = value;
             }
         }
 
-        private Character _partentCharacter;
+        private Character _parentCharacter;
 
-        public bool Stoped
+        public bool Stopped
         {
             get
             {
-                return _stoped;
+                return _stopped;
             }
 
             set
             {
-                _stoped = value;
+                _stopped = value;
             }
         }
 
-        private bool _stoped = false;
+        private bool _stopped = false;
 
         /// <summary>
         /// Ahora no guarda directamente los hitpoints sino que los obtiene de la secuencia, esto es para que por ejemplo no haya problemas a la hora
@@ -148,7 +148,7 @@ namespace XnaAnimationCreator
             }
             set
             {
-                _stoped = false;
+                _stopped = false;
                 // Changing the sequence does not reset the frame counter; the current frame number
                 // is kept and applied to the new sequence.
                 m_Secuencia = m_CharacterInfo[value];
@@ -346,7 +346,7 @@ namespace XnaAnimationCreator
         }
         public void GetCurrentFrame()
         {
-            if (!_stoped)
+            if (!_stopped)
             {
                 Point RefPoint = ReferencePoint;
                 if (!m_isInTransition)
@@ -380,7 +380,7 @@ namespace XnaAnimationCreator
                     // The blend is only computed here; m_refAngle is passed by ref so the
                     // interpolated angle is used for rotation, and link points are recalculated
                     // because the parts move relative to each other.
-                    m_Secuencia.GetFrameTransition(m_startTranstionFrame, m_endTransitionFrame, Frame, m_currentTransitionFrame, m_totalTransitionFrame, ref RefPoint, ref m_refAngle, out m_InvertirH);
+                    m_Secuencia.GetFrameTransition(m_startTransitionFrame, m_endTransitionFrame, Frame, m_currentTransitionFrame, m_totalTransitionFrame, ref RefPoint, ref m_refAngle, out m_InvertirH);
                     if (m_refAngle + AngleOffset != 0)
                     {
                         Frame.RotarKeyFrame(m_refAngle + AngleOffset);
@@ -453,7 +453,7 @@ namespace XnaAnimationCreator
 
             // Parts are drawn from highest zOrder to lowest, and inactive parts are dropped.
             IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.Cast<Linea>().OrderByDescending(lin => lin.zOrder).Where(lin => lin.Active);
-            bool DrawingInAdditve = false;
+            bool DrawingInAdditive = false;
 
 
             foreach (Linea Ln in Lineas)
@@ -553,20 +553,20 @@ namespace XnaAnimationCreator
                             // one batch.
                             if (Ln.DrawInAdditive)
                             {
-                                if (!DrawingInAdditve)
+                                if (!DrawingInAdditive)
                                 {
                                     spriteBatch.End();
                                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
-                                    DrawingInAdditve = true;
+                                    DrawingInAdditive = true;
                                 }
                             }
                             if (Ln.DrawInAdditive == false)
                             {
-                                if (DrawingInAdditve)
+                                if (DrawingInAdditive)
                                 {
                                     spriteBatch.End();
                                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-                                    DrawingInAdditve = false;
+                                    DrawingInAdditive = false;
                                 }
                             }
 
@@ -593,7 +593,7 @@ namespace XnaAnimationCreator
 
             // The batch is always left in alpha blend mode, which is what the caller expects to
             // continue drawing with.
-            if (DrawingInAdditve)
+            if (DrawingInAdditive)
             {
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
@@ -846,7 +846,7 @@ namespace XnaAnimationCreator
             //Aumentamos el parámetro que indica el cuadro que se está visualizando.
             if (m_isInTransition == false)
             {
-                if (!_stoped)
+                if (!_stopped)
                 {
                     m_currentFrame += MotionSpeed;
                 }
@@ -881,7 +881,7 @@ namespace XnaAnimationCreator
 
                 // While stopped, FrameReached fires on every call even though the frame does not
                 // change.
-                if (Frame != m_LastKeyFrame || _stoped)
+                if (Frame != m_LastKeyFrame || _stopped)
                 {
                     if (this.FrameReached != null)
                     {
@@ -935,7 +935,7 @@ namespace XnaAnimationCreator
         }
         public void GoToFrameNumber(int num)
         {
-            _stoped = false;
+            _stopped = false;
             m_currentFrame = num;
             
                 // Values equal to TotalFrames are kept and later shown as frame 0 by
@@ -953,7 +953,7 @@ namespace XnaAnimationCreator
         }
         public void GoToKeyFrameLabel(string label)
         {
-            _stoped = false;
+            _stopped = false;
             int num = m_Secuencia.GetFrameNumberOfLabel(label);
             if (num > -1)
             {
@@ -967,10 +967,10 @@ namespace XnaAnimationCreator
             m_VecesDeEjecucionDeCuadro.Clear();
             GetCurrentFrame();
         }
-        /// <param name="TotalTransitonFrames">numero de cuadros que demora la transicion en completarse</param>
+        /// <param name="TotalTransitionFrames">numero de cuadros que demora la transicion en completarse</param>
         /// <param name="DestinationAnim">nombre de la secuencia a la que apuntara el player una vez que llegue al fin de la transicion</param>
         /// <param name="DestinationFrameLabel">label de cuadro de la secusnciadestination</param>
-        public void StartTransitionFromCurrentFrame(float TotalTransitonFrames, string DestinationAnim, string DestinationFrameLabel)
+        public void StartTransitionFromCurrentFrame(float TotalTransitionFrames, string DestinationAnim, string DestinationFrameLabel)
         {
             // A transition that is already running is never restarted; the request is ignored.
             if (IsInTransition)
@@ -978,11 +978,11 @@ namespace XnaAnimationCreator
                 //ya se estaba haciendo una sencuencia
                 return;
             }
-            _stoped = false;
+            _stopped = false;
             // The start pose must be copied before changing sequence, because changing the
             // sequence overwrites Frame.
-            m_startTranstionFrame.CopyFrom(Frame);
-            m_totalTransitionFrame = TotalTransitonFrames;
+            m_startTransitionFrame.CopyFrom(Frame);
+            m_totalTransitionFrame = TotalTransitionFrames;
             m_currentTransitionFrame = 0;
             // Setting the name switches sequence and raises CurrentSecHasChanged before the
             // destination frame is set.
@@ -994,16 +994,16 @@ namespace XnaAnimationCreator
             m_isInTransition = true;
             GetCurrentFrame();
         }
-        public void StartTransitionFromCurrentFrame(float TotalTransitonFrames, string DestinationAnim, int DestinationNumber)
+        public void StartTransitionFromCurrentFrame(float TotalTransitionFrames, string DestinationAnim, int DestinationNumber)
         {
             if (IsInTransition)
             {
                 //ya se estaba haciendo una sencuencia
                 return;
             }
-            _stoped = false;
-            m_startTranstionFrame.CopyFrom(Frame);
-            m_totalTransitionFrame = TotalTransitonFrames;
+            _stopped = false;
+            m_startTransitionFrame.CopyFrom(Frame);
+            m_totalTransitionFrame = TotalTransitionFrames;
             m_currentTransitionFrame = 0;
             NombreDeSecActual = DestinationAnim;
             //cargamos el frame final
@@ -1013,20 +1013,20 @@ namespace XnaAnimationCreator
             m_isInTransition = true;
             GetCurrentFrame();
         }
-        public void StartTransitionFromCurrentFrame(float TotalTransitonFrames, string DestinationFrameLabel)
+        public void StartTransitionFromCurrentFrame(float TotalTransitionFrames, string DestinationFrameLabel)
         {
             if (IsInTransition)
             {
                 //ya se estaba haciendo una sencuencia
                 return;
             }
-            _stoped = false;
+            _stopped = false;
             // The flag is set before jumping, so the GetCurrentFrame calls made by the jump blend
             // from the start frame instead of copying the destination frame.
             m_isInTransition = true;
             //halllamos el frame inicial 
-            m_startTranstionFrame.CopyFrom(Frame);
-            m_totalTransitionFrame = TotalTransitonFrames;
+            m_startTransitionFrame.CopyFrom(Frame);
+            m_totalTransitionFrame = TotalTransitionFrames;
             m_currentTransitionFrame = 0;
             //cargamos el frame final
             GoToKeyFrameLabel(DestinationFrameLabel);
