@@ -84,11 +84,11 @@ namespace XnaAnimationCreator
         /// </summary>
         public bool Add( SecuenciaDeAnimacion secuencia )
         {
-            if ( m_secuencias.ContainsKey( secuencia.NombreDeEstaSecuanciaDeAnimacion ) )
+            if ( m_secuencias.ContainsKey( secuencia.NombreDeEstaSecuenciaDeAnimacion ) )
             {
                 return false;
             }
-            m_secuencias.Add( secuencia.NombreDeEstaSecuanciaDeAnimacion, secuencia );
+            m_secuencias.Add( secuencia.NombreDeEstaSecuenciaDeAnimacion, secuencia );
             return true;
         }
         #endregion
@@ -283,7 +283,7 @@ namespace XnaAnimationCreator
                         // point does not reach it.
                         seq.PaletaDeSprites = m_paleta;
                         seq.ReadInfoFromFile( r );
-                        m_secuencias.Add( seq.NombreDeEstaSecuanciaDeAnimacion, seq );
+                        m_secuencias.Add( seq.NombreDeEstaSecuenciaDeAnimacion, seq );
                         break;
                 }
             } while ( readline.Trim().ToUpper() != "</CHARACTER>" );

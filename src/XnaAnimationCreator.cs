@@ -19,7 +19,7 @@ namespace XnaAnimationCreator
 
         public ListaDeHitPoints m_HitPoints;
         public Point ReferencePoint;
-        public string NombreDeEstaSecuanciaDeAnimacion = "";
+        public string NombreDeEstaSecuenciaDeAnimacion = "";
         public PaletaDeSpritesClass PaletaDeSprites { get; set; }
 
         bool _crearEsqueletoDeFisica;
@@ -863,7 +863,7 @@ namespace XnaAnimationCreator
         public void WriteInfoInFile(StreamWriter w)
         {
             w.WriteLine("<SECUENCIADEANIMACION>");
-            w.WriteLine("NombreDeEstaSecuenciaDeAnimacion=" + this.NombreDeEstaSecuanciaDeAnimacion);
+            w.WriteLine("NombreDeEstaSecuenciaDeAnimacion=" + this.NombreDeEstaSecuenciaDeAnimacion);
             w.WriteLine("m_CantTotFrames=" + this.m_CantTotFrames);
             w.WriteLine("m_totalCuadros=" + this.m_totalCuadros);
             w.WriteLine("TotalSecuencias=" + this.TotalKeyFrames);
@@ -917,7 +917,7 @@ namespace XnaAnimationCreator
                 {
                     case "nombredeestasecuenciadeanimacion":
                         if (valSep.Length > 1)
-                            NombreDeEstaSecuanciaDeAnimacion = valSep[1].Trim().ToUpper();
+                            NombreDeEstaSecuenciaDeAnimacion = valSep[1].Trim().ToUpper();
 						break;
                     case "m_canttotframes" :
 						m_CantTotFrames = int.Parse(valSep[1], Culture.Get);

@@ -139,7 +139,7 @@ namespace XnaAnimationCreator
             {
                 if (m_Secuencia != null)
                 {
-                    return m_Secuencia.NombreDeEstaSecuanciaDeAnimacion;
+                    return m_Secuencia.NombreDeEstaSecuenciaDeAnimacion;
                 }
                 else 
                 {
@@ -156,7 +156,7 @@ namespace XnaAnimationCreator
                 {
 
                     KeyFrameClass Frame = GetCurrentKeyFrame();
-                    this.CurrentSecHasChanged(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, 0);
+                    this.CurrentSecHasChanged(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, 0);
 
                 }
             }
@@ -755,7 +755,7 @@ namespace XnaAnimationCreator
                 //avisar a los que corresponda que se ah enviado el evento de ultimo cuadro
                 if (this.LastFrameReached != null)
                 {
-                    this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames - 1].KeyFrameLabel, m_Secuencia.TotalKeyFrames - 1);
+                    this.LastFrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames - 1].KeyFrameLabel, m_Secuencia.TotalKeyFrames - 1);
                 }
                 if (Loop)
                 {
@@ -782,7 +782,7 @@ namespace XnaAnimationCreator
             {
                 if (this.FrameReached != null)
                 {
-                    this.FrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                    this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, indice);
                 }
             }
             m_LastKeyFrame = Frame;
@@ -857,7 +857,7 @@ namespace XnaAnimationCreator
                     //avisar a los que corresponda que se ah enviado el evento de ultimo cuadro
                     if (this.LastFrameReached != null)
                     {
-                        this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames-1].KeyFrameLabel, m_Secuencia.TotalKeyFrames-1);
+                        this.LastFrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames-1].KeyFrameLabel, m_Secuencia.TotalKeyFrames-1);
                     }
                     if (Loop)
                     {
@@ -885,7 +885,7 @@ namespace XnaAnimationCreator
                 {
                     if (this.FrameReached != null)
                     {
-                        this.FrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, indice);
                     }
                 }
                 m_LastKeyFrame = Frame;
@@ -906,7 +906,7 @@ namespace XnaAnimationCreator
                     KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
                     if (this.FrameReached != null)
                     {
-                        this.FrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, indice);
                     }
                 }
                 GetCurrentFrame();
