@@ -119,13 +119,13 @@ namespace XnaAnimationCreator
             // done.
             foreach (Linea l in m_Lineas.Values)
                 l.procesado = false;
-            bool terminoTodo;
+            bool quedanPendientes;
             do
             {
                 // The loop repeats until a full pass leaves no line waiting on an unprocessed
                 // parent. A parent that links to itself counts as ready, so that link gets cleared
                 // rather than waited on forever.
-                terminoTodo = false;
+                quedanPendientes = false;
                 foreach (Linea l in m_Lineas.Values)
                 {
                     if (l.estaLinkeado == false)
@@ -163,7 +163,7 @@ namespace XnaAnimationCreator
                         {
                             // The parent has not been placed yet, so another pass is needed. A
                             // cycle between two or more lines would keep this true forever.
-                            terminoTodo = true;
+                            quedanPendientes = true;
                         }
                     }
                     else
@@ -180,7 +180,7 @@ namespace XnaAnimationCreator
                         l.procesado = true;
                     }
                 }//*endfor
-            } while (terminoTodo);
+            } while (quedanPendientes);
         }//* endfunction
 
         //*----------------------------------------------------------------------
@@ -315,10 +315,10 @@ namespace XnaAnimationCreator
                 }
             }
             // The old name must exist, or this throws KeyNotFoundException.
-            Linea l1 = m_Lineas[viejoNombre];
+            Linea linea = m_Lineas[viejoNombre];
             m_Lineas.Remove(viejoNombre);
-            l1.nombreDeEstaLinea = nuevoNombre;
-            m_Lineas.Add(nuevoNombre, l1);
+            linea.nombreDeEstaLinea = nuevoNombre;
+            m_Lineas.Add(nuevoNombre, linea);
             return true;
         }
 
@@ -339,20 +339,20 @@ namespace XnaAnimationCreator
             if (string.Compare(nomLinALink, nomLinQueLink, true) == 0)
                 return false;
             bool dejarDeBuscar = false;
-            string linealQueMeFijo = nomLinQueLink;
+            string lineaQueMeFijo = nomLinQueLink;
             while (dejarDeBuscar == false)
             {
                 // This walks from nomLinQueLink up through its parents. Reaching a root means no
                 // cycle would form. Meeting nomLinALink on the way means linking would close a
                 // loop. An existing cycle that does not pass through nomLinALink would keep this
                 // loop running forever.
-                if (m_Lineas[linealQueMeFijo].estaLinkeado == false)
+                if (m_Lineas[lineaQueMeFijo].estaLinkeado == false)
                     return true;
-                if (m_Lineas[linealQueMeFijo].nombreLineaQueLinkea == nomLinALink)
+                if (m_Lineas[lineaQueMeFijo].nombreLineaQueLinkea == nomLinALink)
                     return false;
                 else
                 {
-                    linealQueMeFijo = m_Lineas[linealQueMeFijo].nombreLineaQueLinkea;
+                    lineaQueMeFijo = m_Lineas[lineaQueMeFijo].nombreLineaQueLinkea;
                 }
             }
             return true;
