@@ -347,7 +347,7 @@ namespace XnaAnimationCreator
             // with 4 frames gives dFrame 12 a dFrac of 0.5. The division assumes
             // FramesEntreKeyFrames is not zero. Frames in the last keyframe's span hold its pose
             // instead of running past it.
-            dFrac = (double)((double)(dFrame - m_CuadrosAnimacion[cont].NumeroFrameEmpieza) / (double)m_CuadrosAnimacion[cont].FramesEntreKeyFrames);
+            dFrac = (dFrame - m_CuadrosAnimacion[cont].NumeroFrameEmpieza) / m_CuadrosAnimacion[cont].FramesEntreKeyFrames;
             if (dFrac > 1) dFrac = 1;
             double newFrac = 0;
             foreach (Linea li in cuadroActual.m_Lineas.Values)
@@ -495,7 +495,7 @@ namespace XnaAnimationCreator
 
             // The fraction is linear; per-line Atenuacion is not used here. For example, frame 3
             // of 12 gives 0.25.
-            dFrac = (float)((float)(currentFrame) / (float)totalFrames);
+            dFrac = currentFrame / totalFrames;
 
             foreach (Linea li in Lineas.Values)
             {

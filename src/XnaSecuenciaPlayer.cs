@@ -452,7 +452,7 @@ namespace XnaAnimationCreator
             }
 
             // Parts are drawn from highest zOrder to lowest, and inactive parts are dropped.
-            IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.Cast<Linea>().OrderByDescending(lin => lin.zOrder).Where(lin => lin.Active);
+            IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.OrderByDescending(lin => lin.zOrder).Where(lin => lin.Active);
             bool DrawingInAdditive = false;
 
 
@@ -570,22 +570,22 @@ namespace XnaAnimationCreator
                                 }
                             }
 
-                         Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2((float)(Start.X*CharacterScale) + Position.X, (float)(Start.Y*CharacterScale) + Position.Y), ScreenCenter, Scroll, Zoom*Parallax);
+                         Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2(Start.X*CharacterScale + Position.X, Start.Y*CharacterScale + Position.Y), ScreenCenter, Scroll, Zoom*Parallax);
                             Microsoft.Xna.Framework.Rectangle Rec = Sprite.SourceRect;
                             // For the part named by LineaBarra, the sprite width shrinks with the
                             // frame counter during the first 100 frames: at frame 25 a 200 px wide
                             // sprite is drawn 150 px wide.
                             if (m_currentFrame <= 100 && String.Compare(Ln.nombreDeEstaLinea, LineaBarra, true) == 0)
                             {
-                                Rec.Width = (int)((float)Rec.Width * (100.0f - m_currentFrame) / 100.0f);
+                                Rec.Width = (int)(Rec.Width * (100.0f - m_currentFrame) / 100.0f);
                             }
                             // The tint comes from the character and the alpha from the part's
                             // opacity; the scale combines character scale, zoom and the part's own
                             // scale.
-                            spriteBatch.Draw(Textura, new Vector2((float)VirtualPoint.X, (float)VirtualPoint.Y),
+                            spriteBatch.Draw(Textura, new Vector2(VirtualPoint.X, VirtualPoint.Y),
                                                   Rec,
                                                   new Color(new Vector4((float)chr.TintRed, (float)chr.TintGreen, (float)chr.TintBlue, (float)Ln.Opacity)), TotalAngulo, new Vector2(ImageOffset, Ln.imagenOffsetXY.Y),
-                            new Vector2((float)( CharacterScale*Zoom * (double)Ln.ScaleXImagen), (float)(CharacterScale*Zoom * (double)Ln.ScaleYImagen)), Efecto, (float)Ln.zOrder);
+                            new Vector2((float)( CharacterScale*Zoom * Ln.ScaleXImagen), (float)(CharacterScale*Zoom * Ln.ScaleYImagen)), Efecto, (float)Ln.zOrder);
                          }
                     }
                 }
@@ -628,7 +628,7 @@ namespace XnaAnimationCreator
 
             Dictionary<string, Linea> nuevasLineas = new Dictionary<string, Linea>(StringComparer.OrdinalIgnoreCase);
             IEnumerable<Linea> Lineas = null;
-            Lineas = Frame.m_Lineas.Values.Cast<Linea>().OrderByDescending(lin => lin.zOrder);
+            Lineas = Frame.m_Lineas.Values.OrderByDescending(lin => lin.zOrder);
             foreach (Linea Ln in Lineas)
             {
                 if (Ln.Contenido != Linea.TipoDeContenido.Ninguno)
@@ -688,9 +688,9 @@ namespace XnaAnimationCreator
                         // screen conversion (position minus scroll) used.
                         if ((Zoom * CharacterScale) != 1 || Parallax != 1)
                         {
-                            Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2((float)(Start.X*CharacterScale) + Position.X, (float)(Start.Y*CharacterScale) + Position.Y), ScreenCenter, Scroll, Zoom * Parallax);
+                            Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2(Start.X*CharacterScale + Position.X, Start.Y*CharacterScale + Position.Y), ScreenCenter, Scroll, Zoom * Parallax);
 
-                            spriteBatch.Draw(Textura, new Vector2((float)VirtualPoint.X, (float)VirtualPoint.Y),
+                            spriteBatch.Draw(Textura, new Vector2(VirtualPoint.X, VirtualPoint.Y),
                                                       Sprite.SourceRect,
                                                       new Color(new Vector4(255, 255, 255, (float)Ln.Opacity)), TotalAngulo, new Vector2(ImageOffset, Ln.imagenOffsetXY.Y),
                                           Zoom*CharacterScale, Efecto, (float)Ln.zOrder);
