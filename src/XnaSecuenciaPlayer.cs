@@ -441,7 +441,7 @@ namespace XnaAnimationCreator
             m_LastDrawPosition = Position;
             Point Start = new Point(0, 0);
             Point End = new Point(0, 0);
-            bool IsFlipped = false; ;
+            bool IsFlipped = false;
             SpriteEffects Efecto = new SpriteEffects();
             // The flip is the exclusive-or of the player's mirror flag and the frame's own mirror
             // flag, so a frame authored mirrored shows unmirrored when the player is also
@@ -617,7 +617,7 @@ namespace XnaAnimationCreator
             m_LastDrawPosition = Position;
             Point Start = new Point(0, 0);
             Point End = new Point(0, 0);
-            bool IsFlipped = false; ;
+            bool IsFlipped = false;
             SpriteEffects Efecto = new SpriteEffects();
 
             if ((InvertirHorizontal && !m_InvertirH) || (!InvertirHorizontal && m_InvertirH))
