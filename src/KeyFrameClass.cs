@@ -369,7 +369,7 @@ namespace XnaAnimationCreator
             {
                 LineaAMirar = m_Lineas[LineaAMirar].nombreLineaQueLinkea;
                 lineasEncadenadas.Add(m_Lineas[LineaAMirar]);
-            };
+            }
             return lineasEncadenadas;
         }
         #endregion
