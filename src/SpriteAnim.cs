@@ -187,7 +187,6 @@ namespace XnaAnimationCreator
         public SpriteClass GetKeyFrameNumber( int keyNumber)
         {
             if (m_ListaDeSprites.Count == 0) return null;
-            if (m_ListaDeSprites.Count == 0) return null;
             // Indexes past the end are clamped to the last keyframe, negative ones to the first.
             if (keyNumber >= m_ListaDeSprites.Count - 1) keyNumber = m_ListaDeSprites.Count - 1;
             if (keyNumber < 0) keyNumber = 0;
