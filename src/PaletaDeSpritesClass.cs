@@ -166,7 +166,6 @@ namespace XnaAnimationCreator
                 Sprites.Clear();
                 Imagenes.ClearList();
                 Categorias.Clear();
-                Textura t = new Textura();
                 SpriteClass s = new SpriteClass();
                 s.PaletaDeSprites = this;
                 SpriteAnim sAnim = new SpriteAnim();

@@ -627,8 +627,7 @@ namespace XnaAnimationCreator
             }
 
             Dictionary<string, Linea> nuevasLineas = new Dictionary<string, Linea>(StringComparer.OrdinalIgnoreCase);
-            IEnumerable<Linea> Lineas = null;
-            Lineas = Frame.m_Lineas.Values.OrderByDescending(lin => lin.zOrder);
+            IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.OrderByDescending(lin => lin.zOrder);
             foreach (Linea Ln in Lineas)
             {
                 if (Ln.Contenido != Linea.TipoDeContenido.Ninguno)
@@ -735,8 +734,7 @@ namespace XnaAnimationCreator
         public KeyFrameClass GetCurrentKeyFrame()
         {
             int frameNum;
-            KeyFrameClass Frame= m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out frameNum);
-            return Frame;
+            return m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out frameNum);
         }
         /// <summary>
         /// Advances one whole frame, wraps or clamps at the end, raises FrameReached when a new key
