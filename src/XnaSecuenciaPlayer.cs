@@ -155,8 +155,8 @@ namespace XnaAnimationCreator
                 if (this.CurrentSecHasChanged != null)
                 {
 
-                    KeyFrameClass Frame = GetCurrentKeyFrame();
-                    this.CurrentSecHasChanged(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, 0);
+                    KeyFrameClass keyFrame = GetCurrentKeyFrame();
+                    this.CurrentSecHasChanged(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, 0);
 
                 }
             }
@@ -775,16 +775,16 @@ namespace XnaAnimationCreator
             //Obtenemos el cuadro de animacion de control para buscar los Gotos
             int indice;
 
-            KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
-            if (Frame != m_LastKeyFrame)
+            KeyFrameClass keyFrame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
+            if (keyFrame != m_LastKeyFrame)
             {
                 if (this.FrameReached != null)
                 {
-                    this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                    this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, indice);
                 }
             }
-            m_LastKeyFrame = Frame;
-            m_InvertirH=Frame.InvertidoHorizontal;
+            m_LastKeyFrame = keyFrame;
+            m_InvertirH=keyFrame.InvertidoHorizontal;
 
 
            
@@ -793,12 +793,12 @@ namespace XnaAnimationCreator
                 int numero = 0;
 
                 //Buscamos los goto en el cuadro
-                if (Frame.GotoKeyFrameLabel.Length > 0 && Frame.GotoKeyframeVeces != 0)
+                if (keyFrame.GotoKeyFrameLabel.Length > 0 && keyFrame.GotoKeyframeVeces != 0)
                 {
-                    if (Frame.GotoKeyframeVeces < 0)
+                    if (keyFrame.GotoKeyframeVeces < 0)
                     {
                         //loop infinito
-                        numero = m_Secuencia.GetFrameNumberOfLabel(Frame.GotoKeyFrameLabel);
+                        numero = m_Secuencia.GetFrameNumberOfLabel(keyFrame.GotoKeyFrameLabel);
                         // A label that is not found gives a negative number, and the jump is
                         // skipped.
                         if (numero >= 0)
@@ -810,9 +810,9 @@ namespace XnaAnimationCreator
                     {
                         //Si el cuadro ya existe en el diccionario de ejecuciones controlamos las veces que se ejecutó
                         //y realizamos el goto si todavia no llegamos al número de veces
-                        if (m_VecesDeEjecucionDeCuadro[indice] < Frame.GotoKeyframeVeces)
+                        if (m_VecesDeEjecucionDeCuadro[indice] < keyFrame.GotoKeyframeVeces)
                         {
-                            numero = m_Secuencia.GetFrameNumberOfLabel(Frame.GotoKeyFrameLabel);
+                            numero = m_Secuencia.GetFrameNumberOfLabel(keyFrame.GotoKeyFrameLabel);
                             m_VecesDeEjecucionDeCuadro[indice] += 1;
                             if (numero >= 0)
                             {
@@ -824,7 +824,7 @@ namespace XnaAnimationCreator
                     {
                         //si el cuadro no existe en el diccionario de ejecuciones, lo agregamos
                         m_VecesDeEjecucionDeCuadro.Add(indice, 1);
-                        numero = m_Secuencia.GetFrameNumberOfLabel(Frame.GotoKeyFrameLabel);
+                        numero = m_Secuencia.GetFrameNumberOfLabel(keyFrame.GotoKeyFrameLabel);
                         if (numero >= 0)
                         {
                             m_currentFrame = numero;
@@ -874,20 +874,20 @@ namespace XnaAnimationCreator
 
                 int indice;
 
-                KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
+                KeyFrameClass keyFrame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
                 GetCurrentFrame();
 
                 // While stopped, FrameReached fires on every call even though the frame does not
                 // change.
-                if (Frame != m_LastKeyFrame || _stopped)
+                if (keyFrame != m_LastKeyFrame || _stopped)
                 {
                     if (this.FrameReached != null)
                     {
-                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, indice);
                     }
                 }
-                m_LastKeyFrame = Frame;
-                m_InvertirH = Frame.InvertidoHorizontal;
+                m_LastKeyFrame = keyFrame;
+                m_InvertirH = keyFrame.InvertidoHorizontal;
 
 
             }
@@ -901,10 +901,10 @@ namespace XnaAnimationCreator
                     m_isInTransition = false;
                     //envia el evento de que se llego al cuadro correcto
                     int indice;
-                    KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
+                    KeyFrameClass keyFrame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
                     if (this.FrameReached != null)
                     {
-                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, indice);
                     }
                 }
                 GetCurrentFrame();
