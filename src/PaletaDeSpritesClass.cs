@@ -106,9 +106,9 @@ namespace XnaAnimationCreator
                 foreach (var item in Animaciones.Values)
                 {
                     var listasprites = item.GetCopyOfSpriteList();
-                    foreach (var item2 in listasprites)
+                    foreach (var sprite in listasprites)
                     {
-                        if (String.Compare(item2.NombreDeSprite, NombreDeSprite, true) == 0)
+                        if (String.Compare(sprite.NombreDeSprite, NombreDeSprite, true) == 0)
                         {
                             if (Retorno != "") Retorno += ",";
                             Retorno+="\""+item.NombreDeAnimacion+"\"";
@@ -325,17 +325,17 @@ namespace XnaAnimationCreator
             else throw new Exception("No se pudo encontrar el archivo de la paleta");
         }
 
-        public SpriteClass BuscarSpritePorNombre(String FileName)
+        public SpriteClass BuscarSpritePorNombre(String NombreDeSprite)
         {
             SpriteClass s = null;
-            if (Sprites.ContainsKey(FileName)) s = Sprites[FileName];
+            if (Sprites.ContainsKey(NombreDeSprite)) s = Sprites[NombreDeSprite];
             return s;
         }
 
-        public SpriteAnim BuscarSpriteAnimPorNombre(String FileName)
+        public SpriteAnim BuscarSpriteAnimPorNombre(String NombreDeAnimacion)
         {
             SpriteAnim anim = null;
-            if (Animaciones.ContainsKey(FileName)) anim = Animaciones[FileName];
+            if (Animaciones.ContainsKey(NombreDeAnimacion)) anim = Animaciones[NombreDeAnimacion];
             return anim;
         }
 
