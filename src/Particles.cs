@@ -39,10 +39,10 @@ namespace XnaAnimationCreator
             foreach (string file in files)
             {
                 string name = Path.GetFileNameWithoutExtension(file);
-                var e = Content.Load<ParticleEffect>(@"Mercury\" + name);
-                _PFX.Add(name, new PZ(e, 0));
-                e.LoadContent(Content);
-                e.Initialise();
+                var effect = Content.Load<ParticleEffect>(@"Mercury\" + name);
+                _PFX.Add(name, new PZ(effect, 0));
+                effect.LoadContent(Content);
+                effect.Initialise();
             }
 
             particleRenderer = new SpriteBatchRenderer

@@ -167,17 +167,17 @@ namespace XnaAnimationCreator
             if (frameNumber > m_TotalFrames-1) frameNumber = m_TotalFrames-1;
             if (frameNumber < 0) frameNumber = 0;
 
-            double TotalFrames = 0;
+            double framesPrevios = 0;
             Int32 recorreFotogramas = 0;
             
 
             for (recorreFotogramas = 0; recorreFotogramas < m_ListaDeSprites.Count; recorreFotogramas++ )
             {
-                if (frameNumber >= TotalFrames && frameNumber < m_ListaDeSprites[recorreFotogramas].HowManyFramesToTheNext + TotalFrames)
+                if (frameNumber >= framesPrevios && frameNumber < m_ListaDeSprites[recorreFotogramas].HowManyFramesToTheNext + framesPrevios)
                 {
                     break;
                 }
-                else TotalFrames += m_ListaDeSprites[recorreFotogramas].HowManyFramesToTheNext;
+                else framesPrevios += m_ListaDeSprites[recorreFotogramas].HowManyFramesToTheNext;
             }
             // If no span matched, the loop counter equals Count and this index is past the end of
             // the list.

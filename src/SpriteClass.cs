@@ -93,12 +93,12 @@ namespace XnaAnimationCreator
             // pixel (37,67).
             hitPos.X += SourceRect.X;
             hitPos.Y += SourceRect.Y;
-            Color[] c = new Color[1];
+            Color[] pixel = new Color[1];
             // Reads a single pixel from mip level 0. The int cast truncates, which is safe here
             // because both coordinates are already non-negative.
-            PaletaDeSprites.Imagenes.GetTextura(m_nombreDeImagen).Textura2D.GetData<Color>(0, new Rectangle((int)hitPos.X, (int)hitPos.Y, 1, 1),c, 0, 1);
+            PaletaDeSprites.Imagenes.GetTextura(m_nombreDeImagen).Textura2D.GetData<Color>(0, new Rectangle((int)hitPos.X, (int)hitPos.Y, 1, 1),pixel, 0, 1);
             // Any alpha above zero counts as a hit, even a nearly transparent one.
-            if (c[0].A != 0)
+            if (pixel[0].A != 0)
                 return true;
             return false;
         }

@@ -1046,7 +1046,7 @@ namespace XnaAnimationCreator
             
             // The dictionary already ignores case, so this is equivalent to ContainsKey. A null
             // Nombre throws.
-            query = this.m_ListaDeImagenes.Keys.Where(a => ((a.Length == Nombre.Length) && StringComparer.OrdinalIgnoreCase.Equals(a, Nombre)));
+            query = this.m_ListaDeImagenes.Keys.Where(clave => ((clave.Length == Nombre.Length) && StringComparer.OrdinalIgnoreCase.Equals(clave, Nombre)));
             
             if (query.Count() >= 1)
                 return m_ListaDeImagenes[Nombre];
