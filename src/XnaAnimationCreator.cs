@@ -19,7 +19,7 @@ namespace XnaAnimationCreator
 
         public ListaDeHitPoints m_HitPoints;
         public Point ReferencePoint;
-        public string NombreDeEstaSecuanciaDeAnimacion = "";
+        public string NombreDeEstaSecuenciaDeAnimacion = "";
         public PaletaDeSpritesClass PaletaDeSprites { get; set; }
 
         bool _crearEsqueletoDeFisica;
@@ -347,7 +347,7 @@ namespace XnaAnimationCreator
             // with 4 frames gives dFrame 12 a dFrac of 0.5. The division assumes
             // FramesEntreKeyFrames is not zero. Frames in the last keyframe's span hold its pose
             // instead of running past it.
-            dFrac = (double)((double)(dFrame - m_CuadrosAnimacion[cont].NumeroFrameEmpieza) / (double)m_CuadrosAnimacion[cont].FramesEntreKeyFrames);
+            dFrac = (dFrame - m_CuadrosAnimacion[cont].NumeroFrameEmpieza) / m_CuadrosAnimacion[cont].FramesEntreKeyFrames;
             if (dFrac > 1) dFrac = 1;
             double newFrac = 0;
             foreach (Linea li in cuadroActual.m_Lineas.Values)
@@ -495,7 +495,7 @@ namespace XnaAnimationCreator
 
             // The fraction is linear; per-line Atenuacion is not used here. For example, frame 3
             // of 12 gives 0.25.
-            dFrac = (float)((float)(currentFrame) / (float)totalFrames);
+            dFrac = currentFrame / totalFrames;
 
             foreach (Linea li in Lineas.Values)
             {
@@ -863,7 +863,7 @@ namespace XnaAnimationCreator
         public void WriteInfoInFile(StreamWriter w)
         {
             w.WriteLine("<SECUENCIADEANIMACION>");
-            w.WriteLine("NombreDeEstaSecuenciaDeAnimacion=" + this.NombreDeEstaSecuanciaDeAnimacion);
+            w.WriteLine("NombreDeEstaSecuenciaDeAnimacion=" + this.NombreDeEstaSecuenciaDeAnimacion);
             w.WriteLine("m_CantTotFrames=" + this.m_CantTotFrames);
             w.WriteLine("m_totalCuadros=" + this.m_totalCuadros);
             w.WriteLine("TotalSecuencias=" + this.TotalKeyFrames);
@@ -917,7 +917,7 @@ namespace XnaAnimationCreator
                 {
                     case "nombredeestasecuenciadeanimacion":
                         if (valSep.Length > 1)
-                            NombreDeEstaSecuanciaDeAnimacion = valSep[1].Trim().ToUpper();
+                            NombreDeEstaSecuenciaDeAnimacion = valSep[1].Trim().ToUpper();
 						break;
                     case "m_canttotframes" :
 						m_CantTotFrames = int.Parse(valSep[1], Culture.Get);
@@ -1046,7 +1046,7 @@ namespace XnaAnimationCreator
             
             // The dictionary already ignores case, so this is equivalent to ContainsKey. A null
             // Nombre throws.
-            query = this.m_ListaDeImagenes.Keys.Where(a => ((a.Length == Nombre.Length) && StringComparer.OrdinalIgnoreCase.Equals(a, Nombre)));
+            query = this.m_ListaDeImagenes.Keys.Where(clave => ((clave.Length == Nombre.Length) && StringComparer.OrdinalIgnoreCase.Equals(clave, Nombre)));
             
             if (query.Count() >= 1)
                 return m_ListaDeImagenes[Nombre];

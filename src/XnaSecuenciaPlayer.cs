@@ -25,7 +25,7 @@ namespace XnaAnimationCreator
         private Point m_LastDrawPosition = new Point(0, 0);
         private Point m_RefPoint = new Point(0, 0);
         private Point m_Position = new Point(0, 0);
-        private KeyFrameClass m_startTranstionFrame=new KeyFrameClass();
+        private KeyFrameClass m_startTransitionFrame=new KeyFrameClass();
         private KeyFrameClass m_endTransitionFrame = new KeyFrameClass();
         private string _lineaBarra = "";
         public float Zoom
@@ -77,35 +77,35 @@ namespace XnaAnimationCreator
             }
         }
 
-        public Character PartentCharacter
+        public Character ParentCharacter
         {
             get
             {
-                return _partentCharacter;
+                return _parentCharacter;
             }
 
             set
             {
-                _partentCharacter = value;
+                _parentCharacter = value;
             }
         }
 
-        private Character _partentCharacter;
+        private Character _parentCharacter;
 
-        public bool Stoped
+        public bool Stopped
         {
             get
             {
-                return _stoped;
+                return _stopped;
             }
 
             set
             {
-                _stoped = value;
+                _stopped = value;
             }
         }
 
-        private bool _stoped = false;
+        private bool _stopped = false;
 
         /// <summary>
         /// Ahora no guarda directamente los hitpoints sino que los obtiene de la secuencia, esto es para que por ejemplo no haya problemas a la hora
@@ -139,7 +139,7 @@ namespace XnaAnimationCreator
             {
                 if (m_Secuencia != null)
                 {
-                    return m_Secuencia.NombreDeEstaSecuanciaDeAnimacion;
+                    return m_Secuencia.NombreDeEstaSecuenciaDeAnimacion;
                 }
                 else 
                 {
@@ -148,15 +148,15 @@ namespace XnaAnimationCreator
             }
             set
             {
-                _stoped = false;
+                _stopped = false;
                 // Changing the sequence does not reset the frame counter; the current frame number
                 // is kept and applied to the new sequence.
                 m_Secuencia = m_CharacterInfo[value];
                 if (this.CurrentSecHasChanged != null)
                 {
 
-                    KeyFrameClass Frame = GetCurrentKeyFrame();
-                    this.CurrentSecHasChanged(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, 0);
+                    KeyFrameClass keyFrame = GetCurrentKeyFrame();
+                    this.CurrentSecHasChanged(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, 0);
 
                 }
             }
@@ -346,7 +346,7 @@ namespace XnaAnimationCreator
         }
         public void GetCurrentFrame()
         {
-            if (!_stoped)
+            if (!_stopped)
             {
                 Point RefPoint = ReferencePoint;
                 if (!m_isInTransition)
@@ -380,7 +380,7 @@ namespace XnaAnimationCreator
                     // The blend is only computed here; m_refAngle is passed by ref so the
                     // interpolated angle is used for rotation, and link points are recalculated
                     // because the parts move relative to each other.
-                    m_Secuencia.GetFrameTransition(m_startTranstionFrame, m_endTransitionFrame, Frame, m_currentTransitionFrame, m_totalTransitionFrame, ref RefPoint, ref m_refAngle, out m_InvertirH);
+                    m_Secuencia.GetFrameTransition(m_startTransitionFrame, m_endTransitionFrame, Frame, m_currentTransitionFrame, m_totalTransitionFrame, ref RefPoint, ref m_refAngle, out m_InvertirH);
                     if (m_refAngle + AngleOffset != 0)
                     {
                         Frame.RotarKeyFrame(m_refAngle + AngleOffset);
@@ -441,7 +441,7 @@ namespace XnaAnimationCreator
             m_LastDrawPosition = Position;
             Point Start = new Point(0, 0);
             Point End = new Point(0, 0);
-            bool IsFlipped = false; ;
+            bool IsFlipped = false;
             SpriteEffects Efecto = new SpriteEffects();
             // The flip is the exclusive-or of the player's mirror flag and the frame's own mirror
             // flag, so a frame authored mirrored shows unmirrored when the player is also
@@ -452,8 +452,8 @@ namespace XnaAnimationCreator
             }
 
             // Parts are drawn from highest zOrder to lowest, and inactive parts are dropped.
-            IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.Cast<Linea>().OrderByDescending(lin => lin.zOrder).Where(lin => lin.Active);
-            bool DrawingInAdditve = false;
+            IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.OrderByDescending(lin => lin.zOrder).Where(lin => lin.Active);
+            bool DrawingInAdditive = false;
 
 
             foreach (Linea Ln in Lineas)
@@ -553,39 +553,39 @@ namespace XnaAnimationCreator
                             // one batch.
                             if (Ln.DrawInAdditive)
                             {
-                                if (!DrawingInAdditve)
+                                if (!DrawingInAdditive)
                                 {
                                     spriteBatch.End();
                                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
-                                    DrawingInAdditve = true;
+                                    DrawingInAdditive = true;
                                 }
                             }
                             if (Ln.DrawInAdditive == false)
                             {
-                                if (DrawingInAdditve)
+                                if (DrawingInAdditive)
                                 {
                                     spriteBatch.End();
                                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-                                    DrawingInAdditve = false;
+                                    DrawingInAdditive = false;
                                 }
                             }
 
-                         Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2((float)(Start.X*CharacterScale) + Position.X, (float)(Start.Y*CharacterScale) + Position.Y), ScreenCenter, Scroll, Zoom*Parallax);
+                         Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2(Start.X*CharacterScale + Position.X, Start.Y*CharacterScale + Position.Y), ScreenCenter, Scroll, Zoom*Parallax);
                             Microsoft.Xna.Framework.Rectangle Rec = Sprite.SourceRect;
                             // For the part named by LineaBarra, the sprite width shrinks with the
                             // frame counter during the first 100 frames: at frame 25 a 200 px wide
                             // sprite is drawn 150 px wide.
                             if (m_currentFrame <= 100 && String.Compare(Ln.nombreDeEstaLinea, LineaBarra, true) == 0)
                             {
-                                Rec.Width = (int)((float)Rec.Width * (100.0f - m_currentFrame) / 100.0f);
+                                Rec.Width = (int)(Rec.Width * (100.0f - m_currentFrame) / 100.0f);
                             }
                             // The tint comes from the character and the alpha from the part's
                             // opacity; the scale combines character scale, zoom and the part's own
                             // scale.
-                            spriteBatch.Draw(Textura, new Vector2((float)VirtualPoint.X, (float)VirtualPoint.Y),
+                            spriteBatch.Draw(Textura, new Vector2(VirtualPoint.X, VirtualPoint.Y),
                                                   Rec,
                                                   new Color(new Vector4((float)chr.TintRed, (float)chr.TintGreen, (float)chr.TintBlue, (float)Ln.Opacity)), TotalAngulo, new Vector2(ImageOffset, Ln.imagenOffsetXY.Y),
-                            new Vector2((float)( CharacterScale*Zoom * (double)Ln.ScaleXImagen), (float)(CharacterScale*Zoom * (double)Ln.ScaleYImagen)), Efecto, (float)Ln.zOrder);
+                            new Vector2((float)( CharacterScale*Zoom * Ln.ScaleXImagen), (float)(CharacterScale*Zoom * Ln.ScaleYImagen)), Efecto, (float)Ln.zOrder);
                          }
                     }
                 }
@@ -593,7 +593,7 @@ namespace XnaAnimationCreator
 
             // The batch is always left in alpha blend mode, which is what the caller expects to
             // continue drawing with.
-            if (DrawingInAdditve)
+            if (DrawingInAdditive)
             {
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
@@ -617,7 +617,7 @@ namespace XnaAnimationCreator
             m_LastDrawPosition = Position;
             Point Start = new Point(0, 0);
             Point End = new Point(0, 0);
-            bool IsFlipped = false; ;
+            bool IsFlipped = false;
             SpriteEffects Efecto = new SpriteEffects();
 
             if ((InvertirHorizontal && !m_InvertirH) || (!InvertirHorizontal && m_InvertirH))
@@ -627,8 +627,7 @@ namespace XnaAnimationCreator
             }
 
             Dictionary<string, Linea> nuevasLineas = new Dictionary<string, Linea>(StringComparer.OrdinalIgnoreCase);
-            IEnumerable<Linea> Lineas = null;
-            Lineas = Frame.m_Lineas.Values.Cast<Linea>().OrderByDescending(lin => lin.zOrder);
+            IEnumerable<Linea> Lineas = Frame.m_Lineas.Values.OrderByDescending(lin => lin.zOrder);
             foreach (Linea Ln in Lineas)
             {
                 if (Ln.Contenido != Linea.TipoDeContenido.Ninguno)
@@ -688,9 +687,9 @@ namespace XnaAnimationCreator
                         // screen conversion (position minus scroll) used.
                         if ((Zoom * CharacterScale) != 1 || Parallax != 1)
                         {
-                            Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2((float)(Start.X*CharacterScale) + Position.X, (float)(Start.Y*CharacterScale) + Position.Y), ScreenCenter, Scroll, Zoom * Parallax);
+                            Vector2 VirtualPoint = XNAMap.ConvertirCoordenadasVirtualesAReales(new Vector2(Start.X*CharacterScale + Position.X, Start.Y*CharacterScale + Position.Y), ScreenCenter, Scroll, Zoom * Parallax);
 
-                            spriteBatch.Draw(Textura, new Vector2((float)VirtualPoint.X, (float)VirtualPoint.Y),
+                            spriteBatch.Draw(Textura, new Vector2(VirtualPoint.X, VirtualPoint.Y),
                                                       Sprite.SourceRect,
                                                       new Color(new Vector4(255, 255, 255, (float)Ln.Opacity)), TotalAngulo, new Vector2(ImageOffset, Ln.imagenOffsetXY.Y),
                                           Zoom*CharacterScale, Efecto, (float)Ln.zOrder);
@@ -735,8 +734,7 @@ namespace XnaAnimationCreator
         public KeyFrameClass GetCurrentKeyFrame()
         {
             int frameNum;
-            KeyFrameClass Frame= m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out frameNum);
-            return Frame;
+            return m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out frameNum);
         }
         /// <summary>
         /// Advances one whole frame, wraps or clamps at the end, raises FrameReached when a new key
@@ -755,7 +753,7 @@ namespace XnaAnimationCreator
                 //avisar a los que corresponda que se ah enviado el evento de ultimo cuadro
                 if (this.LastFrameReached != null)
                 {
-                    this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames - 1].KeyFrameLabel, m_Secuencia.TotalKeyFrames - 1);
+                    this.LastFrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames - 1].KeyFrameLabel, m_Secuencia.TotalKeyFrames - 1);
                 }
                 if (Loop)
                 {
@@ -777,16 +775,16 @@ namespace XnaAnimationCreator
             //Obtenemos el cuadro de animacion de control para buscar los Gotos
             int indice;
 
-            KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
-            if (Frame != m_LastKeyFrame)
+            KeyFrameClass keyFrame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
+            if (keyFrame != m_LastKeyFrame)
             {
                 if (this.FrameReached != null)
                 {
-                    this.FrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                    this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, indice);
                 }
             }
-            m_LastKeyFrame = Frame;
-            m_InvertirH=Frame.InvertidoHorizontal;
+            m_LastKeyFrame = keyFrame;
+            m_InvertirH=keyFrame.InvertidoHorizontal;
 
 
            
@@ -795,12 +793,12 @@ namespace XnaAnimationCreator
                 int numero = 0;
 
                 //Buscamos los goto en el cuadro
-                if (Frame.GotoKeyFrameLabel.Length > 0 && Frame.GotoKeyframeVeces != 0)
+                if (keyFrame.GotoKeyFrameLabel.Length > 0 && keyFrame.GotoKeyframeVeces != 0)
                 {
-                    if (Frame.GotoKeyframeVeces < 0)
+                    if (keyFrame.GotoKeyframeVeces < 0)
                     {
                         //loop infinito
-                        numero = m_Secuencia.GetFrameNumberOfLabel(Frame.GotoKeyFrameLabel);
+                        numero = m_Secuencia.GetFrameNumberOfLabel(keyFrame.GotoKeyFrameLabel);
                         // A label that is not found gives a negative number, and the jump is
                         // skipped.
                         if (numero >= 0)
@@ -812,9 +810,9 @@ namespace XnaAnimationCreator
                     {
                         //Si el cuadro ya existe en el diccionario de ejecuciones controlamos las veces que se ejecutó
                         //y realizamos el goto si todavia no llegamos al número de veces
-                        if (m_VecesDeEjecucionDeCuadro[indice] < Frame.GotoKeyframeVeces)
+                        if (m_VecesDeEjecucionDeCuadro[indice] < keyFrame.GotoKeyframeVeces)
                         {
-                            numero = m_Secuencia.GetFrameNumberOfLabel(Frame.GotoKeyFrameLabel);
+                            numero = m_Secuencia.GetFrameNumberOfLabel(keyFrame.GotoKeyFrameLabel);
                             m_VecesDeEjecucionDeCuadro[indice] += 1;
                             if (numero >= 0)
                             {
@@ -826,7 +824,7 @@ namespace XnaAnimationCreator
                     {
                         //si el cuadro no existe en el diccionario de ejecuciones, lo agregamos
                         m_VecesDeEjecucionDeCuadro.Add(indice, 1);
-                        numero = m_Secuencia.GetFrameNumberOfLabel(Frame.GotoKeyFrameLabel);
+                        numero = m_Secuencia.GetFrameNumberOfLabel(keyFrame.GotoKeyFrameLabel);
                         if (numero >= 0)
                         {
                             m_currentFrame = numero;
@@ -846,7 +844,7 @@ namespace XnaAnimationCreator
             //Aumentamos el parámetro que indica el cuadro que se está visualizando.
             if (m_isInTransition == false)
             {
-                if (!_stoped)
+                if (!_stopped)
                 {
                     m_currentFrame += MotionSpeed;
                 }
@@ -857,7 +855,7 @@ namespace XnaAnimationCreator
                     //avisar a los que corresponda que se ah enviado el evento de ultimo cuadro
                     if (this.LastFrameReached != null)
                     {
-                        this.LastFrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames-1].KeyFrameLabel, m_Secuencia.TotalKeyFrames-1);
+                        this.LastFrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, m_Secuencia[m_Secuencia.TotalKeyFrames-1].KeyFrameLabel, m_Secuencia.TotalKeyFrames-1);
                     }
                     if (Loop)
                     {
@@ -876,20 +874,20 @@ namespace XnaAnimationCreator
 
                 int indice;
 
-                KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
+                KeyFrameClass keyFrame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
                 GetCurrentFrame();
 
                 // While stopped, FrameReached fires on every call even though the frame does not
                 // change.
-                if (Frame != m_LastKeyFrame || _stoped)
+                if (keyFrame != m_LastKeyFrame || _stopped)
                 {
                     if (this.FrameReached != null)
                     {
-                        this.FrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, indice);
                     }
                 }
-                m_LastKeyFrame = Frame;
-                m_InvertirH = Frame.InvertidoHorizontal;
+                m_LastKeyFrame = keyFrame;
+                m_InvertirH = keyFrame.InvertidoHorizontal;
 
 
             }
@@ -903,10 +901,10 @@ namespace XnaAnimationCreator
                     m_isInTransition = false;
                     //envia el evento de que se llego al cuadro correcto
                     int indice;
-                    KeyFrameClass Frame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
+                    KeyFrameClass keyFrame = m_Secuencia.GetKeyFrameOfFrameNumber((int)m_currentFrame, out indice);
                     if (this.FrameReached != null)
                     {
-                        this.FrameReached(m_Secuencia.NombreDeEstaSecuanciaDeAnimacion, Frame.KeyFrameLabel, indice);
+                        this.FrameReached(m_Secuencia.NombreDeEstaSecuenciaDeAnimacion, keyFrame.KeyFrameLabel, indice);
                     }
                 }
                 GetCurrentFrame();
@@ -935,7 +933,7 @@ namespace XnaAnimationCreator
         }
         public void GoToFrameNumber(int num)
         {
-            _stoped = false;
+            _stopped = false;
             m_currentFrame = num;
             
                 // Values equal to TotalFrames are kept and later shown as frame 0 by
@@ -953,7 +951,7 @@ namespace XnaAnimationCreator
         }
         public void GoToKeyFrameLabel(string label)
         {
-            _stoped = false;
+            _stopped = false;
             int num = m_Secuencia.GetFrameNumberOfLabel(label);
             if (num > -1)
             {
@@ -967,10 +965,10 @@ namespace XnaAnimationCreator
             m_VecesDeEjecucionDeCuadro.Clear();
             GetCurrentFrame();
         }
-        /// <param name="TotalTransitonFrames">numero de cuadros que demora la transicion en completarse</param>
+        /// <param name="TotalTransitionFrames">numero de cuadros que demora la transicion en completarse</param>
         /// <param name="DestinationAnim">nombre de la secuencia a la que apuntara el player una vez que llegue al fin de la transicion</param>
         /// <param name="DestinationFrameLabel">label de cuadro de la secusnciadestination</param>
-        public void StartTransitionFromCurrentFrame(float TotalTransitonFrames, string DestinationAnim, string DestinationFrameLabel)
+        public void StartTransitionFromCurrentFrame(float TotalTransitionFrames, string DestinationAnim, string DestinationFrameLabel)
         {
             // A transition that is already running is never restarted; the request is ignored.
             if (IsInTransition)
@@ -978,11 +976,11 @@ namespace XnaAnimationCreator
                 //ya se estaba haciendo una sencuencia
                 return;
             }
-            _stoped = false;
+            _stopped = false;
             // The start pose must be copied before changing sequence, because changing the
             // sequence overwrites Frame.
-            m_startTranstionFrame.CopyFrom(Frame);
-            m_totalTransitionFrame = TotalTransitonFrames;
+            m_startTransitionFrame.CopyFrom(Frame);
+            m_totalTransitionFrame = TotalTransitionFrames;
             m_currentTransitionFrame = 0;
             // Setting the name switches sequence and raises CurrentSecHasChanged before the
             // destination frame is set.
@@ -994,16 +992,16 @@ namespace XnaAnimationCreator
             m_isInTransition = true;
             GetCurrentFrame();
         }
-        public void StartTransitionFromCurrentFrame(float TotalTransitonFrames, string DestinationAnim, int DestinationNumber)
+        public void StartTransitionFromCurrentFrame(float TotalTransitionFrames, string DestinationAnim, int DestinationNumber)
         {
             if (IsInTransition)
             {
                 //ya se estaba haciendo una sencuencia
                 return;
             }
-            _stoped = false;
-            m_startTranstionFrame.CopyFrom(Frame);
-            m_totalTransitionFrame = TotalTransitonFrames;
+            _stopped = false;
+            m_startTransitionFrame.CopyFrom(Frame);
+            m_totalTransitionFrame = TotalTransitionFrames;
             m_currentTransitionFrame = 0;
             NombreDeSecActual = DestinationAnim;
             //cargamos el frame final
@@ -1013,20 +1011,20 @@ namespace XnaAnimationCreator
             m_isInTransition = true;
             GetCurrentFrame();
         }
-        public void StartTransitionFromCurrentFrame(float TotalTransitonFrames, string DestinationFrameLabel)
+        public void StartTransitionFromCurrentFrame(float TotalTransitionFrames, string DestinationFrameLabel)
         {
             if (IsInTransition)
             {
                 //ya se estaba haciendo una sencuencia
                 return;
             }
-            _stoped = false;
+            _stopped = false;
             // The flag is set before jumping, so the GetCurrentFrame calls made by the jump blend
             // from the start frame instead of copying the destination frame.
             m_isInTransition = true;
             //halllamos el frame inicial 
-            m_startTranstionFrame.CopyFrom(Frame);
-            m_totalTransitionFrame = TotalTransitonFrames;
+            m_startTransitionFrame.CopyFrom(Frame);
+            m_totalTransitionFrame = TotalTransitionFrames;
             m_currentTransitionFrame = 0;
             //cargamos el frame final
             GoToKeyFrameLabel(DestinationFrameLabel);
