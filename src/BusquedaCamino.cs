@@ -293,7 +293,7 @@ namespace XnaAnimationCreator
                     return true;
                 }
                 else
-                    openSet.AddOActualizaLista(actual.GetNeightbords());
+                    openSet.AddOActualizaLista(actual.GetNeighbours());
             }
             while (!openSet.IsEmpty()) ;
        

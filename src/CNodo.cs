@@ -103,7 +103,7 @@ namespace XnaAnimationCreator
         /// Returns up to eight neighbours, sorted by F through an OpenSet; cells already closed,
         /// off the map or in another zone are left out.
         /// </summary>
-        public List<CNodo> GetNeightbords()
+        public List<CNodo> GetNeighbours()
         {
             OpenSet o = new OpenSet();
             if (isValid(_pos.X - 1, _pos.Y))
