@@ -278,8 +278,8 @@ namespace XnaAnimationCreator
             { return false; }
             CNodo actual = null;
 
-            CNodo a = new CNodo(start, goal, map, closedSet, zona);
-            openSet.AddOActualizar(a);
+            CNodo startNode = new CNodo(start, goal, map, closedSet, zona);
+            openSet.AddOActualizar(startNode);
 
           
             // The open set is never empty on the first pass because the start node was just added.

@@ -105,40 +105,40 @@ namespace XnaAnimationCreator
         /// </summary>
         public List<CNodo> GetNeighbours()
         {
-            OpenSet o = new OpenSet();
+            OpenSet neighbours = new OpenSet();
             if (isValid(_pos.X - 1, _pos.Y))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X - 1, _pos.Y)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X - 1, _pos.Y)));
             }
             if (isValid(_pos.X + 1, _pos.Y))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X + 1, _pos.Y)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X + 1, _pos.Y)));
             }
             if (isValid(_pos.X , _pos.Y + 1))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X , _pos.Y +1 )));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X , _pos.Y +1 )));
             }
             if (isValid(_pos.X, _pos.Y - 1))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X, _pos.Y - 1)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X, _pos.Y - 1)));
             }
             if (isValid(_pos.X -1 , _pos.Y - 1))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X - 1, _pos.Y - 1)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X - 1, _pos.Y - 1)));
             }
             if (isValid(_pos.X + 1, _pos.Y - 1))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X + 1, _pos.Y - 1)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X + 1, _pos.Y - 1)));
             }
             if (isValid(_pos.X-1, _pos.Y + 1))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X - 1, _pos.Y + 1)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X - 1, _pos.Y + 1)));
             }
             if (isValid(_pos.X + 1, _pos.Y + 1))
             {
-                o.AddOActualizar(new CNodo(this, new Point(_pos.X + 1, _pos.Y + 1)));
+                neighbours.AddOActualizar(new CNodo(this, new Point(_pos.X + 1, _pos.Y + 1)));
             }
-            return o.Nodos;
+            return neighbours.Nodos;
         }
         /// <summary>
         /// A cell is walkable only if its map value equals the start zone, so paths never cross

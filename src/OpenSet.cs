@@ -55,9 +55,9 @@ namespace XnaAnimationCreator
         {
             if (_nodos.Count > 0)
             {
-                CNodo x = _nodos[0];
+                CNodo next = _nodos[0];
                 _nodos.RemoveAt(0);
-                return x;
+                return next;
             }
             return null;
         }
