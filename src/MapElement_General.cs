@@ -249,7 +249,7 @@ namespace XnaAnimationCreator
         /// <summary>
         /// Degrees are the stored unit. Setting π/2 stores 90.
         /// </summary>
-        public double AngreRad
+        public double AngleRad
         {
             get { return AngleGrad * Math.PI / 180; }
             set { AngleGrad = value * 180 / Math.PI; }
