@@ -32,7 +32,7 @@ namespace XnaAnimationCreator
         /// <remarks>Si valor es false los elementos se dibujan con alpha, sino se dibujan con batch add.</remarks>
         bool _drawInAdditive = false;
         bool _interactLookingLeft = false;
-        Point _relPosToIteract=new Point(0,0);
+        Point _relPosToInteract=new Point(0,0);
 
         string _displayText = "";
         #endregion
@@ -859,10 +859,10 @@ namespace XnaAnimationCreator
 
         public Point RelPosToInteract
         {
-            get { return _relPosToIteract; }
+            get { return _relPosToInteract; }
             set
             {
-                _relPosToIteract = value;
+                _relPosToInteract = value;
             }
         }
 

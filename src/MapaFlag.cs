@@ -129,18 +129,18 @@ namespace XnaAnimationCreator
             set { _visible = value; }
         }
 
-        private Point _relPosToIteract = new Point(0, 0);
-        public Point RelPosToIteract
+        private Point _relPosToInteract = new Point(0, 0);
+        public Point RelPosToInteract
         {
-            get { return _relPosToIteract; }
-            set { _relPosToIteract = value; }
+            get { return _relPosToInteract; }
+            set { _relPosToInteract = value; }
         }
 
         public Point RealPosToInteract
         {
             // Absolute interaction point, e.g. position (100, 50) with relative (10, -5) gives
             // (110, 45).
-            get { return new Point(PositionX + RelPosToIteract.X, PositionY + RelPosToIteract.Y); }
+            get { return new Point(PositionX + RelPosToInteract.X, PositionY + RelPosToInteract.Y); }
         }
 
         private bool _interactLookingLeft = true;
@@ -267,10 +267,10 @@ namespace XnaAnimationCreator
                             Visible = bool.Parse(atributos[1]);
                             break;
                         case "RELPOSTOINTERACTX":
-                            RelPosToIteract = new Point(int.Parse(atributos[1]), RelPosToIteract.Y);
+                            RelPosToInteract = new Point(int.Parse(atributos[1]), RelPosToInteract.Y);
                             break;
                         case "RELPOSTOINTERACTY":
-                            RelPosToIteract = new Point(RelPosToIteract.X, int.Parse(atributos[1]));
+                            RelPosToInteract = new Point(RelPosToInteract.X, int.Parse(atributos[1]));
                             break;
                         case "INTERACTLOOKINGLEFT":
                             InteractLookingLeft = bool.Parse(atributos[1]);
