@@ -792,7 +792,7 @@ namespace XnaAnimationCreator
                         this.ScaleY = double.Parse(ss[1]);
                         break;
                     case "ANGLEGRAD":
-                        this.AngleGrad = (double)double.Parse(ss[1]);
+                        this.AngleGrad = double.Parse(ss[1]);
                         break;
                     case "OPACITY":
                         this.Opacity = double.Parse(ss[1]);
