@@ -53,9 +53,9 @@ namespace XnaAnimationCreator {
 
         private string _backGroundImg="";
         private Point _backGroundImgOffset = new Point(0, 0);
-        private double _backGoundImgDX;
-        private double _backGoundImgDY;
-        private SpriteClass _backGoundSprite;
+        private double _backGroundImgDX;
+        private double _backGroundImgDY;
+        private SpriteClass _backGroundSprite;
         private bool _repeatX;
         private bool _repeatY;
         private GameTime _lastGameTime = new GameTime();
@@ -85,9 +85,9 @@ namespace XnaAnimationCreator {
         public void SetBackGroundImage(String backGroundImg,Point offsetImg,double Dx, double Dy, bool repeatX, bool repeatY) {
             _backGroundImg = backGroundImg;
             _backGroundImgOffset = offsetImg;
-            _backGoundImgDX = Dx;
-            _backGoundImgDY = Dy;
-            _backGoundSprite = m_PaletaSprites.BuscarSpritePorNombre(_backGroundImg);
+            _backGroundImgDX = Dx;
+            _backGroundImgDY = Dy;
+            _backGroundSprite = m_PaletaSprites.BuscarSpritePorNombre(_backGroundImg);
             _repeatX = repeatX;
             _repeatY = repeatY;
         }
@@ -958,25 +958,25 @@ namespace XnaAnimationCreator {
         }
 
         public void DrawBackGround(SpriteBatch spriteBatch) {
-            if (_backGoundSprite != null) {
-                Textura texturaDelSprite = this.m_PaletaSprites.Imagenes.GetTextura(_backGoundSprite.NombreDeImagen);
+            if (_backGroundSprite != null) {
+                Textura texturaDelSprite = this.m_PaletaSprites.Imagenes.GetTextura(_backGroundSprite.NombreDeImagen);
                 if (texturaDelSprite != null) {
                     // Background offset scales with the scroll by Dx and Dy. For repeat X, it is
                     // wrapped to the sprite width and drawn up to three times to cover the edges.
                     // A negative scroll gives a negative remainder.
-                    double x = (m_scroll.X-_backGroundImgOffset.X)* _backGoundImgDX ;
-                    double y = (m_scroll.Y-_backGroundImgOffset.Y)* _backGoundImgDY;
+                    double x = (m_scroll.X-_backGroundImgOffset.X)* _backGroundImgDX ;
+                    double y = (m_scroll.Y-_backGroundImgOffset.Y)* _backGroundImgDY;
                     
                     if (_repeatX) {
-                        x  %=_backGoundSprite.SourceRect.Width;
+                        x  %=_backGroundSprite.SourceRect.Width;
                     }
                     
-                    spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x, (float)y), _backGoundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
+                    spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x, (float)y), _backGroundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
                     if (_repeatX && x>0) {
-                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x - _backGoundSprite.SourceRect.Width, (float)y), _backGoundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
+                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x - _backGroundSprite.SourceRect.Width, (float)y), _backGroundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
                     }
-                    if ((_repeatX && x+ _backGoundSprite.SourceRect.Width<XnaDisplay.ScreenWidth)) {
-                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x + _backGoundSprite.SourceRect.Width, (float)y), _backGoundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
+                    if ((_repeatX && x+ _backGroundSprite.SourceRect.Width<XnaDisplay.ScreenWidth)) {
+                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x + _backGroundSprite.SourceRect.Width, (float)y), _backGroundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
                     }
                 }
             }
