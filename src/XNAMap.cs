@@ -1376,7 +1376,7 @@ namespace XnaAnimationCreator {
             m_PaletaSprites.Clear();
         }
 
-        protected virtual void Initilize() {
+        protected virtual void Initialize() {
 
         }
 
