@@ -4026,7 +4026,7 @@ namespace XnaAnimationCreator
             }
             #endregion
 
-            return Mapa.DipararRayo(this, hitpoint.Position, anguloRadians, distance, out chr, out hit, out pisoX, out pisoY);
+            return Mapa.DispararRayo(this, hitpoint.Position, anguloRadians, distance, out chr, out hit, out pisoX, out pisoY);
         }
     }
 }

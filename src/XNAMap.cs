@@ -1953,7 +1953,7 @@ namespace XnaAnimationCreator {
         /// characters outside the shooter's team and against the map floor segments. The nearest
         /// hit of each kind is found by squared distance from p1. chrDispara must not be null.
         /// </summary>
-        public EnumGolpeoRayo DipararRayo(Character chrDispara, Point p1,double angle,double distance,out Character chr,out HitPoint hitpoint,out double X,out double Y) {
+        public EnumGolpeoRayo DispararRayo(Character chrDispara, Point p1,double angle,double distance,out Character chr,out HitPoint hitpoint,out double X,out double Y) {
             X = 0;
             Y = 0;
             chr = null;

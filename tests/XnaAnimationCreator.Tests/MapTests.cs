@@ -85,7 +85,7 @@ namespace XnaAnimationCreator.Tests
                 map.Pisos.Segmentos.Add(far);
                 try
                 {
-                    var hit = map.DipararRayo(shooter, new Point(h.X - 100, h.Y), 0, 200, out Character chr, out HitPoint hp, out double x, out double y);
+                    var hit = map.DispararRayo(shooter, new Point(h.X - 100, h.Y), 0, 200, out Character chr, out HitPoint hp, out double x, out double y);
                     Assert.Equal(EnumGolpeoRayo.Piso, hit);
                     Assert.Equal(h.X - 60, x, 0);
                 }
