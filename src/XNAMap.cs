@@ -1626,7 +1626,7 @@ namespace XnaAnimationCreator {
             int testX = 0;
             int testY = 0;
 
-            const int OCCUPATED = 88;
+            const int OCCUPIED = 88;
 
 
             foreach (Piso.Segmento seg in this.Pisos.Segmentos) {
@@ -1657,7 +1657,7 @@ namespace XnaAnimationCreator {
                     while (LimitesY1 < LimitesY2) {
                         testY = (int)((LimitesY1 - Box.Y) / (HeightTile));
                         if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                            resultado[testX, testY] = OCCUPATED;
+                            resultado[testX, testY] = OCCUPIED;
                         }
                         LimitesY1 += HeightTile;
                     }
@@ -1688,7 +1688,7 @@ namespace XnaAnimationCreator {
                         testX = (int)((LimitesX1 - Box.X) / (WidthTile));
                         testY = (int)((val - Box.Y) / (HeightTile));
                         if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                            resultado[testX, testY] = OCCUPATED;
+                            resultado[testX, testY] = OCCUPIED;
                             if (oldZ != -1) {
                                 if (Math.Abs(testY - oldZ) >= 1) {//en este caso tambien es requerido llenar.
                                     resto = 1;
@@ -1701,7 +1701,7 @@ namespace XnaAnimationCreator {
                                     // current row, which was already marked.
                                     int desde = oldZ;
                                     while (desde != testY) {
-                                        resultado[testX, desde] = OCCUPATED;
+                                        resultado[testX, desde] = OCCUPIED;
                                         desde += resto;
                                     }
 
@@ -1724,13 +1724,13 @@ namespace XnaAnimationCreator {
                     testX = (int)Math.Round((seg.P1.X - Box.X) / (WidthTile));
                     testY = (int)Math.Round((seg.P1.Y - Box.Y) / (HeightTile));
                     if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                        resultado[testX, testY] = OCCUPATED;
+                        resultado[testX, testY] = OCCUPIED;
                     }
 
                     testX = (int)Math.Round((seg.P2.X - Box.X) / (WidthTile));
                     testY = (int)Math.Round((seg.P2.Y - Box.Y) / (HeightTile));
                     if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                        resultado[testX, testY] = OCCUPATED;
+                        resultado[testX, testY] = OCCUPIED;
                     }
 
 
@@ -1760,7 +1760,7 @@ namespace XnaAnimationCreator {
         /// </summary>
         public int[,] GetMapMatrix(TileGrid tileGrid) {
 
-            const int OCCUPATED = 88;
+            const int OCCUPIED = 88;
 
 
             int[,] resultado = new int[tileGrid.CantTilesX, tileGrid.CantTilesY];
@@ -1770,7 +1770,7 @@ namespace XnaAnimationCreator {
                         resultado[y, x] = 0;
                     }
                     else {
-                        resultado[y, x] = OCCUPATED;
+                        resultado[y, x] = OCCUPIED;
                     }
                 }
             }
