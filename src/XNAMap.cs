@@ -1490,15 +1490,15 @@ namespace XnaAnimationCreator {
             this.OnCharacterDie(Chr);
         }
 
-        public bool PisosQueColisionanConBoundBox(Rectangle _boundBox, List<Piso.Segmento> _listaDeSegementos) {
-            _listaDeSegementos.Clear();
+        public bool PisosQueColisionanConBoundBox(Rectangle boundBox, List<Piso.Segmento> listaDeSegmentos) {
+            listaDeSegmentos.Clear();
 
             foreach (Piso.Segmento seg in this.Pisos.Segmentos) {
-                if (_boundBox.Intersects(seg.BoundBox)) {
-                    _listaDeSegementos.Add(seg);
+                if (boundBox.Intersects(seg.BoundBox)) {
+                    listaDeSegmentos.Add(seg);
                 }
             }
-            if (_listaDeSegementos.Count > 0) {
+            if (listaDeSegmentos.Count > 0) {
                 return true;
             }
             return false;
