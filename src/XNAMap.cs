@@ -287,14 +287,14 @@ namespace XnaAnimationCreator {
         }
 
         public void SendMessageToMap(string map, string msg,double numParam,string strParam) {
-            XNAMap any = (XNAMap)XnaGeneral.GetMap(map);
+            XNAMap any = XnaGeneral.GetMap(map);
 
             any.OnMessage(this, msg, new Double[] { numParam }, new String[] { strParam });
 
         }
 
         public void SendMessageToMap(string map, string msg,Double[] numParams,String[] strParams) {
-            XNAMap any = (XNAMap)XnaGeneral.GetMap(map);
+            XNAMap any = XnaGeneral.GetMap(map);
             any.OnMessage(this, msg, numParams,strParams);
         }
         public void SendMessageToMap(string map,string msg) {
@@ -602,7 +602,7 @@ namespace XnaAnimationCreator {
         public MapElement SelectElementForPosition(Point position, String NombreCapaSeleccionada) {
             MapElement selectedElement = null;
             foreach (MapElement element in this.MapElements) {
-                if (element.Capa == NombreCapaSeleccionada && (DetectionDistance >= (Convert.ToDouble(Linea.GetDistance(position, element.Position))))) {
+                if (element.Capa == NombreCapaSeleccionada && (DetectionDistance >= Linea.GetDistance(position, element.Position))) {
                     selectedElement = element;
                     break;
                 }
