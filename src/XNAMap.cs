@@ -750,7 +750,7 @@ namespace XnaAnimationCreator {
                                     this.PathSearchStyle = PathSearchStyleEnum.byPisos;
                                 } else {
                                     this.PathSearchStyle = PathSearchStyleEnum.byTileGrid;
-                                };
+                                }
                                 break;
                             case "PATHSEARCHTILEGRIDNAME":
                                 PathSearchTileGridName = items[1].Trim();
@@ -1979,7 +1979,7 @@ namespace XnaAnimationCreator {
                             // The distance stored is from the ray start to the circle centre, not
                             // to the entry point on the circle.
                             charsGolpeados.Add(new CharacterGolpeado(item, hit, Linea.CuadraticDistance(V1,Vertice)));
-                        };
+                        }
                     }
                 }
             }
@@ -2006,7 +2006,7 @@ namespace XnaAnimationCreator {
                     // X and Y are overwritten by each segment tested; the nearest one's point is
                     // taken again below.
                     pisosGolpeados.Add(new PisoGolpeado(pi, Linea.CuadraticDistance(V1, new Vector2((float)X, (float)Y))));
-                };
+                }
             }
 
             PisoGolpeado elmejorPiso = default(PisoGolpeado);
