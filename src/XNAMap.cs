@@ -1025,8 +1025,6 @@ namespace XnaAnimationCreator {
 
                 foreach (MapElement elem in SomeElemsOrdered) {
                     if (elem.Visible) {
-                        Point PosCalc = new Point(0, 0);
-                        Point Pos = elem.Position;
                         DrawMapElementBitmap(spriteBatch, Scroll, elem, Zoom, ultParallax, ScreenCenter, mapCapa.ZoomBySpeed);
                     }
                 }
@@ -1801,7 +1799,6 @@ namespace XnaAnimationCreator {
                         // Neighbours carrying a different id are merged into that one.
                         map[x, y] = masChicoDeEsquinas(map, x, y, act);
                     }
-                    int count = map[x, y];
                     if (act == 88) {
                         act++;
                     }
@@ -1820,8 +1817,6 @@ namespace XnaAnimationCreator {
         /// </summary>
         private int masChicoDeEsquinas(int[,] map, int x, int y, int act) {
             int resultado = act;
-            int anchoZ = map.GetLength(0);//lenght X - 1;
-            int largoZ = map.GetLength(1);//lenght Y;
             if (x - 1 >= 0 && map[x - 1, y] != 88 && map[x - 1, y] != 0 && map[x - 1, y] < resultado) {
                 resultado = map[x - 1, y];
             }
