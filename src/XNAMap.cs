@@ -287,15 +287,15 @@ namespace XnaAnimationCreator {
         }
 
         public void SendMessageToMap(string map, string msg,double numParam,string strParam) {
-            XNAMap any = XnaGeneral.GetMap(map);
+            XNAMap targetMap = XnaGeneral.GetMap(map);
 
-            any.OnMessage(this, msg, new Double[] { numParam }, new String[] { strParam });
+            targetMap.OnMessage(this, msg, new Double[] { numParam }, new String[] { strParam });
 
         }
 
         public void SendMessageToMap(string map, string msg,Double[] numParams,String[] strParams) {
-            XNAMap any = XnaGeneral.GetMap(map);
-            any.OnMessage(this, msg, numParams,strParams);
+            XNAMap targetMap = XnaGeneral.GetMap(map);
+            targetMap.OnMessage(this, msg, numParams,strParams);
         }
         public void SendMessageToMap(string map,string msg) {
             XnaGeneral.GetMap(map);
@@ -1467,19 +1467,19 @@ namespace XnaAnimationCreator {
             ComboMonitor.Update(gameTime);
             _lastGameTime = gameTime;
 
-            double totTime = 0;
+            double fpsSum = 0;
             // Shifts a 100-sample history of instant frame rates and averages it. Until 100 frames
             // have passed, the zero-filled slots pull the average down. An elapsed time of 0 gives
             // an infinite sample.
             for (int i = 99; i >= 1; i--) {
                 _fpss[i] = _fpss[i - 1];
-                totTime += _fpss[i];
+                fpsSum += _fpss[i];
             }
             // The new sample is 1000 divided by the milliseconds elapsed. For example, 16.67 ms
             // gives about 60.
-            totTime += _fpss[0] = 1 / (gameTime.ElapsedGameTime.TotalMilliseconds / 1000);
+            fpsSum += _fpss[0] = 1 / (gameTime.ElapsedGameTime.TotalMilliseconds / 1000);
 
-            _fps = totTime / 100;
+            _fps = fpsSum / 100;
 
         }
 
@@ -1677,7 +1677,7 @@ namespace XnaAnimationCreator {
                         LimitesX2 = (double)seg.P1.X;
                     }
                     int oldZ = -1;
-                    int resto;
+                    int paso;
                     // Samples the line at every integer X. A steep segment can skip rows between
                     // samples, so the gap between oldZ and testY is filled in the same column.
                     while (LimitesX1 <= LimitesX2) {
@@ -1689,9 +1689,9 @@ namespace XnaAnimationCreator {
                             resultado[testX, testY] = OCCUPIED;
                             if (oldZ != -1) {
                                 if (Math.Abs(testY - oldZ) >= 1) {//en este caso tambien es requerido llenar.
-                                    resto = 1;
+                                    paso = 1;
                                     if (testY < oldZ) {
-                                        resto = -1;
+                                        paso = -1;
                                     }
 
 
@@ -1700,7 +1700,7 @@ namespace XnaAnimationCreator {
                                     int desde = oldZ;
                                     while (desde != testY) {
                                         resultado[testX, desde] = OCCUPIED;
-                                        desde += resto;
+                                        desde += paso;
                                     }
 
                                 }
