@@ -671,10 +671,10 @@ namespace XnaAnimationCreator
 
             // The upper bounds are exclusive loop limits, so clamping to the tile count, not the
             // count minus one, keeps every index in range.
-            iLeft = (int)MathHelper.Clamp(iLeft, 0, this.CantTilesX);
-            iRight = (int)MathHelper.Clamp(iRight, 0, this.CantTilesX);
-            iTop = (int)MathHelper.Clamp(iTop, 0, this.CantTilesY);
-            iBottom = (int)MathHelper.Clamp(iBottom, 0, this.CantTilesY);
+            iLeft = MathHelper.Clamp(iLeft, 0, this.CantTilesX);
+            iRight = MathHelper.Clamp(iRight, 0, this.CantTilesX);
+            iTop = MathHelper.Clamp(iTop, 0, this.CantTilesY);
+            iBottom = MathHelper.Clamp(iBottom, 0, this.CantTilesY);
 
             for (int y = iTop; y < iBottom; y++)
             {
