@@ -281,21 +281,21 @@ namespace XnaAnimationCreator
                     // case-insensitively, and string values such as sprite names come back
                     // upper-case too.
                     s = r.ReadLine().ToUpper();
-                    int a = 0;
-                    string b = "";
-                    if (GlobalFunctions.ReadIntAtribute(s, "POSITIONX", ref a))
-                        _position.X = a;
-                    else if (GlobalFunctions.ReadIntAtribute(s, "POSITIONY", ref a))
-                        _position.Y = a;
+                    int intValue = 0;
+                    string imageName = "";
+                    if (GlobalFunctions.ReadIntAtribute(s, "POSITIONX", ref intValue))
+                        _position.X = intValue;
+                    else if (GlobalFunctions.ReadIntAtribute(s, "POSITIONY", ref intValue))
+                        _position.Y = intValue;
                     else if (GlobalFunctions.ReadEnumDurezaAtribute(s, "DUREZA", ref _dureza))
                     {
                     }
                     else if (GlobalFunctions.ReadStringAtribute(s, "DUREZASPECIALCOMMAND", ref _durezaSpecialCommand))
                     { }
-                    else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDELAIMAGEN", ref b))
-                        this.NombreDeImagen = b;
-                    else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDEIMAGENLAYER2", ref b))
-                        this.NombreDeImagenLayer2 = b;
+                    else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDELAIMAGEN", ref imageName))
+                        this.NombreDeImagen = imageName;
+                    else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDEIMAGENLAYER2", ref imageName))
+                        this.NombreDeImagenLayer2 = imageName;
                 }
                 while (s != "</TILE>");
             }
@@ -587,23 +587,23 @@ namespace XnaAnimationCreator
             do
             {
                 s = r.ReadLine().ToUpper();
-                int a = 0;
+                int intValue = 0;
                 if (GlobalFunctions.ReadStringAtribute(s, "NAME", ref this._name))
                 { }
-                else if (GlobalFunctions.ReadIntAtribute(s, "ORIGINX", ref a))
-                    this._origin.X = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "ORIGINY", ref a))
-                    this._origin.Y = a;
+                else if (GlobalFunctions.ReadIntAtribute(s, "ORIGINX", ref intValue))
+                    this._origin.X = intValue;
+                else if (GlobalFunctions.ReadIntAtribute(s, "ORIGINY", ref intValue))
+                    this._origin.Y = intValue;
                 else if (GlobalFunctions.ReadDoubleAtribute(s, "OPACITY", ref this._opacity))
                 { }
-                else if (GlobalFunctions.ReadIntAtribute(s, "TILESIZEX", ref a))
-                    this.TileSizeX = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "TILESIZEY", ref a))
-                    this.TileSizeY = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "CANTTILESX", ref a))
-                    this._cantTiles.X = a;
-                else if (GlobalFunctions.ReadIntAtribute(s, "CANTTILESY", ref a))
-                    this._cantTiles.Y = a;
+                else if (GlobalFunctions.ReadIntAtribute(s, "TILESIZEX", ref intValue))
+                    this.TileSizeX = intValue;
+                else if (GlobalFunctions.ReadIntAtribute(s, "TILESIZEY", ref intValue))
+                    this.TileSizeY = intValue;
+                else if (GlobalFunctions.ReadIntAtribute(s, "CANTTILESX", ref intValue))
+                    this._cantTiles.X = intValue;
+                else if (GlobalFunctions.ReadIntAtribute(s, "CANTTILESY", ref intValue))
+                    this._cantTiles.Y = intValue;
                 else if (GlobalFunctions.ReadDoubleAtribute(s, "ZORDER", ref this._zOrder))
                 { }
                 else if (GlobalFunctions.ReadStringAtribute(s, "NOMBREDECAPA", ref this._nombreDeCapa))
@@ -710,24 +710,24 @@ namespace XnaAnimationCreator
             if (ZoomByParallax)
                 Zoom *= Parallax;
            
-            SpriteClass se=null;
+            SpriteClass sprite=null;
             // SelectedLayer picks which sprite is drawn; any value other than 1 or 2 draws
             // nothing.
             if (tile.SelectedLayer == 1)
             {
-                se = tile.Sprite;
+                sprite = tile.Sprite;
                
             }
             if (tile.SelectedLayer == 2)
             {
-                se = tile.SpriteLayer2;
+                sprite = tile.SpriteLayer2;
                
             }
 
-            if (se != null)
+            if (sprite != null)
             {
 
-                Textura tex = _map.PaletaSprites.Imagenes.GetTextura(se.NombreDeImagen);
+                Textura tex = _map.PaletaSprites.Imagenes.GetTextura(sprite.NombreDeImagen);
                 
                 if (tex != null)
                 {
@@ -741,7 +741,7 @@ namespace XnaAnimationCreator
                         realZoom *= (float)Parallax;
                     // The Color is built from a Vector4 in the 0 to 1 range, white with the grid's
                     // opacity as alpha.
-                    spriteBatch.Draw(tex.Textura2D, new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y), (int)Math.Ceiling(se.SourceRect.Width * realZoom), (int)Math.Ceiling(se.SourceRect.Height * realZoom)), se.SourceRect, new Color(new Vector4(1, 1, 1, (float)Opacity)));
+                    spriteBatch.Draw(tex.Textura2D, new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y), (int)Math.Ceiling(sprite.SourceRect.Width * realZoom), (int)Math.Ceiling(sprite.SourceRect.Height * realZoom)), sprite.SourceRect, new Color(new Vector4(1, 1, 1, (float)Opacity)));
                 }
             }
 
