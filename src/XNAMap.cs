@@ -129,13 +129,13 @@ namespace XnaAnimationCreator {
 
         public TileGridCollection TileGrids {
             get {
-                return _tileGrid;
+                return _tileGrids;
             }
             set {
-                _tileGrid = value;
+                _tileGrids = value;
             }
         }
-        private TileGridCollection _tileGrid=new TileGridCollection();
+        private TileGridCollection _tileGrids=new TileGridCollection();
 
         public Dictionary<string, Character> Characters { get; set; }
 
@@ -887,7 +887,7 @@ namespace XnaAnimationCreator {
             if (PathSearchStyle == PathSearchStyleEnum.byPisos) {
                 _mapGrid = this.GetMapMatrix(this.GetBoundingBoxOfPisos(), this._sizeXMapGrid, this._sizeYMapGrid);
             } else {
-                TileGrid tileGrid = _tileGrid[PathSearchTileGridName];
+                TileGrid tileGrid = _tileGrids[PathSearchTileGridName];
                 _sizeXMapGrid = tileGrid.CantTilesX;
                 _sizeYMapGrid = tileGrid.CantTilesY;
                 _mapGrid = GetMapMatrix(tileGrid);
@@ -1892,7 +1892,7 @@ namespace XnaAnimationCreator {
             if (PathSearchStyle == PathSearchStyleEnum.byPisos) {
                 return new BusquedaCamino(_mapGrid, GetBoundingBoxOfPisos());
             } else {
-                TileGrid tileGrid = _tileGrid[PathSearchTileGridName];
+                TileGrid tileGrid = _tileGrids[PathSearchTileGridName];
                 return new BusquedaCamino(_mapGrid, new Rectangle(tileGrid.X, tileGrid.Y, tileGrid.Width, tileGrid.Height));
             }
         }
