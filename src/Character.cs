@@ -4024,7 +4024,7 @@ namespace XnaAnimationCreator
             }
             #endregion
 
-            return Mapa.DipararRayo(this, hitpoint.Position, anguloRadians, distance, out chr, out hit, out pisoX, out pisoY);
+            return Mapa.DispararRayo(this, hitpoint.Position, anguloRadians, distance, out chr, out hit, out pisoX, out pisoY);
         }
     }
 }

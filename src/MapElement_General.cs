@@ -32,7 +32,7 @@ namespace XnaAnimationCreator
         /// <remarks>Si valor es false los elementos se dibujan con alpha, sino se dibujan con batch add.</remarks>
         bool _drawInAdditive = false;
         bool _interactLookingLeft = false;
-        Point _relPosToIteract=new Point(0,0);
+        Point _relPosToInteract=new Point(0,0);
 
         string _displayText = "";
         #endregion
@@ -249,7 +249,7 @@ namespace XnaAnimationCreator
         /// <summary>
         /// Degrees are the stored unit. Setting π/2 stores 90.
         /// </summary>
-        public double AngreRad
+        public double AngleRad
         {
             get { return AngleGrad * Math.PI / 180; }
             set { AngleGrad = value * 180 / Math.PI; }
@@ -792,7 +792,7 @@ namespace XnaAnimationCreator
                         this.ScaleY = double.Parse(ss[1]);
                         break;
                     case "ANGLEGRAD":
-                        this.AngleGrad = (double)double.Parse(ss[1]);
+                        this.AngleGrad = double.Parse(ss[1]);
                         break;
                     case "OPACITY":
                         this.Opacity = double.Parse(ss[1]);
@@ -859,10 +859,10 @@ namespace XnaAnimationCreator
 
         public Point RelPosToInteract
         {
-            get { return _relPosToIteract; }
+            get { return _relPosToInteract; }
             set
             {
-                _relPosToIteract = value;
+                _relPosToInteract = value;
             }
         }
 

@@ -281,21 +281,21 @@ namespace XnaAnimationCreator
                     // case-insensitively, and string values such as sprite names come back
                     // upper-case too.
                     s = r.ReadLine().ToUpper();
-                    int a = 0;
-                    string b = "";
-                    if (GlobalFunctions.ReadIntAttribute(s, "POSITIONX", ref a))
-                        _position.X = a;
-                    else if (GlobalFunctions.ReadIntAttribute(s, "POSITIONY", ref a))
-                        _position.Y = a;
+                    int intValue = 0;
+                    string imageName = "";
+                    if (GlobalFunctions.ReadIntAttribute(s, "POSITIONX", ref intValue))
+                        _position.X = intValue;
+                    else if (GlobalFunctions.ReadIntAttribute(s, "POSITIONY", ref intValue))
+                        _position.Y = intValue;
                     else if (GlobalFunctions.ReadEnumDurezaAttribute(s, "DUREZA", ref _dureza))
                     {
                     }
                     else if (GlobalFunctions.ReadStringAttribute(s, "DUREZASPECIALCOMMAND", ref _durezaSpecialCommand))
                     { }
-                    else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDELAIMAGEN", ref b))
-                        this.NombreDeImagen = b;
-                    else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDEIMAGENLAYER2", ref b))
-                        this.NombreDeImagenLayer2 = b;
+                    else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDELAIMAGEN", ref imageName))
+                        this.NombreDeImagen = imageName;
+                    else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDEIMAGENLAYER2", ref imageName))
+                        this.NombreDeImagenLayer2 = imageName;
                 }
                 while (s != "</TILE>");
             }
@@ -587,23 +587,23 @@ namespace XnaAnimationCreator
             do
             {
                 s = r.ReadLine().ToUpper();
-                int a = 0;
+                int intValue = 0;
                 if (GlobalFunctions.ReadStringAttribute(s, "NAME", ref this._name))
                 { }
-                else if (GlobalFunctions.ReadIntAttribute(s, "ORIGINX", ref a))
-                    this._origin.X = a;
-                else if (GlobalFunctions.ReadIntAttribute(s, "ORIGINY", ref a))
-                    this._origin.Y = a;
+                else if (GlobalFunctions.ReadIntAttribute(s, "ORIGINX", ref intValue))
+                    this._origin.X = intValue;
+                else if (GlobalFunctions.ReadIntAttribute(s, "ORIGINY", ref intValue))
+                    this._origin.Y = intValue;
                 else if (GlobalFunctions.ReadDoubleAttribute(s, "OPACITY", ref this._opacity))
                 { }
-                else if (GlobalFunctions.ReadIntAttribute(s, "TILESIZEX", ref a))
-                    this.TileSizeX = a;
-                else if (GlobalFunctions.ReadIntAttribute(s, "TILESIZEY", ref a))
-                    this.TileSizeY = a;
-                else if (GlobalFunctions.ReadIntAttribute(s, "CANTTILESX", ref a))
-                    this._cantTiles.X = a;
-                else if (GlobalFunctions.ReadIntAttribute(s, "CANTTILESY", ref a))
-                    this._cantTiles.Y = a;
+                else if (GlobalFunctions.ReadIntAttribute(s, "TILESIZEX", ref intValue))
+                    this.TileSizeX = intValue;
+                else if (GlobalFunctions.ReadIntAttribute(s, "TILESIZEY", ref intValue))
+                    this.TileSizeY = intValue;
+                else if (GlobalFunctions.ReadIntAttribute(s, "CANTTILESX", ref intValue))
+                    this._cantTiles.X = intValue;
+                else if (GlobalFunctions.ReadIntAttribute(s, "CANTTILESY", ref intValue))
+                    this._cantTiles.Y = intValue;
                 else if (GlobalFunctions.ReadDoubleAttribute(s, "ZORDER", ref this._zOrder))
                 { }
                 else if (GlobalFunctions.ReadStringAttribute(s, "NOMBREDECAPA", ref this._nombreDeCapa))
@@ -671,10 +671,10 @@ namespace XnaAnimationCreator
 
             // The upper bounds are exclusive loop limits, so clamping to the tile count, not the
             // count minus one, keeps every index in range.
-            iLeft = (int)MathHelper.Clamp(iLeft, 0, this.CantTilesX);
-            iRight = (int)MathHelper.Clamp(iRight, 0, this.CantTilesX);
-            iTop = (int)MathHelper.Clamp(iTop, 0, this.CantTilesY);
-            iBottom = (int)MathHelper.Clamp(iBottom, 0, this.CantTilesY);
+            iLeft = MathHelper.Clamp(iLeft, 0, this.CantTilesX);
+            iRight = MathHelper.Clamp(iRight, 0, this.CantTilesX);
+            iTop = MathHelper.Clamp(iTop, 0, this.CantTilesY);
+            iBottom = MathHelper.Clamp(iBottom, 0, this.CantTilesY);
 
             for (int y = iTop; y < iBottom; y++)
             {
@@ -710,24 +710,24 @@ namespace XnaAnimationCreator
             if (ZoomByParallax)
                 Zoom *= Parallax;
            
-            SpriteClass se=null;
+            SpriteClass sprite=null;
             // SelectedLayer picks which sprite is drawn; any value other than 1 or 2 draws
             // nothing.
             if (tile.SelectedLayer == 1)
             {
-                se = tile.Sprite;
+                sprite = tile.Sprite;
                
             }
             if (tile.SelectedLayer == 2)
             {
-                se = tile.SpriteLayer2;
+                sprite = tile.SpriteLayer2;
                
             }
 
-            if (se != null)
+            if (sprite != null)
             {
 
-                Textura tex = _map.PaletaSprites.Imagenes.GetTextura(se.NombreDeImagen);
+                Textura tex = _map.PaletaSprites.Imagenes.GetTextura(sprite.NombreDeImagen);
                 
                 if (tex != null)
                 {
@@ -741,7 +741,7 @@ namespace XnaAnimationCreator
                         realZoom *= (float)Parallax;
                     // The Color is built from a Vector4 in the 0 to 1 range, white with the grid's
                     // opacity as alpha.
-                    spriteBatch.Draw(tex.Textura2D, new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y), (int)Math.Ceiling(se.SourceRect.Width * realZoom), (int)Math.Ceiling(se.SourceRect.Height * realZoom)), se.SourceRect, new Color(new Vector4(1, 1, 1, (float)Opacity)));
+                    spriteBatch.Draw(tex.Textura2D, new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y), (int)Math.Ceiling(sprite.SourceRect.Width * realZoom), (int)Math.Ceiling(sprite.SourceRect.Height * realZoom)), sprite.SourceRect, new Color(new Vector4(1, 1, 1, (float)Opacity)));
                 }
             }
 

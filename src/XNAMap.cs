@@ -53,9 +53,9 @@ namespace XnaAnimationCreator {
 
         private string _backGroundImg="";
         private Point _backGroundImgOffset = new Point(0, 0);
-        private double _backGoundImgDX;
-        private double _backGoundImgDY;
-        private SpriteClass _backGoundSprite;
+        private double _backGroundImgDX;
+        private double _backGroundImgDY;
+        private SpriteClass _backGroundSprite;
         private bool _repeatX;
         private bool _repeatY;
         private GameTime _lastGameTime = new GameTime();
@@ -85,9 +85,9 @@ namespace XnaAnimationCreator {
         public void SetBackGroundImage(String backGroundImg,Point offsetImg,double Dx, double Dy, bool repeatX, bool repeatY) {
             _backGroundImg = backGroundImg;
             _backGroundImgOffset = offsetImg;
-            _backGoundImgDX = Dx;
-            _backGoundImgDY = Dy;
-            _backGoundSprite = m_PaletaSprites.BuscarSpritePorNombre(_backGroundImg);
+            _backGroundImgDX = Dx;
+            _backGroundImgDY = Dy;
+            _backGroundSprite = m_PaletaSprites.BuscarSpritePorNombre(_backGroundImg);
             _repeatX = repeatX;
             _repeatY = repeatY;
         }
@@ -129,13 +129,13 @@ namespace XnaAnimationCreator {
 
         public TileGridCollection TileGrids {
             get {
-                return _tileGrid;
+                return _tileGrids;
             }
             set {
-                _tileGrid = value;
+                _tileGrids = value;
             }
         }
-        private TileGridCollection _tileGrid=new TileGridCollection();
+        private TileGridCollection _tileGrids=new TileGridCollection();
 
         public Dictionary<string, Character> Characters { get; set; }
 
@@ -287,15 +287,15 @@ namespace XnaAnimationCreator {
         }
 
         public void SendMessageToMap(string map, string msg,double numParam,string strParam) {
-            XNAMap any = (XNAMap)XnaGeneral.GetMap(map);
+            XNAMap targetMap = XnaGeneral.GetMap(map);
 
-            any.OnMessage(this, msg, new Double[] { numParam }, new String[] { strParam });
+            targetMap.OnMessage(this, msg, new Double[] { numParam }, new String[] { strParam });
 
         }
 
         public void SendMessageToMap(string map, string msg,Double[] numParams,String[] strParams) {
-            XNAMap any = (XNAMap)XnaGeneral.GetMap(map);
-            any.OnMessage(this, msg, numParams,strParams);
+            XNAMap targetMap = XnaGeneral.GetMap(map);
+            targetMap.OnMessage(this, msg, numParams,strParams);
         }
         public void SendMessageToMap(string map,string msg) {
             XnaGeneral.GetMap(map);
@@ -602,7 +602,7 @@ namespace XnaAnimationCreator {
         public MapElement SelectElementForPosition(Point position, String NombreCapaSeleccionada) {
             MapElement selectedElement = null;
             foreach (MapElement element in this.MapElements) {
-                if (element.Capa == NombreCapaSeleccionada && (DetectionDistance >= (Convert.ToDouble(Linea.GetDistance(position, element.Position))))) {
+                if (element.Capa == NombreCapaSeleccionada && (DetectionDistance >= Linea.GetDistance(position, element.Position))) {
                     selectedElement = element;
                     break;
                 }
@@ -750,7 +750,7 @@ namespace XnaAnimationCreator {
                                     this.PathSearchStyle = PathSearchStyleEnum.byPisos;
                                 } else {
                                     this.PathSearchStyle = PathSearchStyleEnum.byTileGrid;
-                                };
+                                }
                                 break;
                             case "PATHSEARCHTILEGRIDNAME":
                                 PathSearchTileGridName = items[1].Trim();
@@ -887,7 +887,7 @@ namespace XnaAnimationCreator {
             if (PathSearchStyle == PathSearchStyleEnum.byPisos) {
                 _mapGrid = this.GetMapMatrix(this.GetBoundingBoxOfPisos(), this._sizeXMapGrid, this._sizeYMapGrid);
             } else {
-                TileGrid tileGrid = _tileGrid[PathSearchTileGridName];
+                TileGrid tileGrid = _tileGrids[PathSearchTileGridName];
                 _sizeXMapGrid = tileGrid.CantTilesX;
                 _sizeYMapGrid = tileGrid.CantTilesY;
                 _mapGrid = GetMapMatrix(tileGrid);
@@ -958,25 +958,25 @@ namespace XnaAnimationCreator {
         }
 
         public void DrawBackGround(SpriteBatch spriteBatch) {
-            if (_backGoundSprite != null) {
-                Textura texturaDelSprite = this.m_PaletaSprites.Imagenes.GetTextura(_backGoundSprite.NombreDeImagen);
+            if (_backGroundSprite != null) {
+                Textura texturaDelSprite = this.m_PaletaSprites.Imagenes.GetTextura(_backGroundSprite.NombreDeImagen);
                 if (texturaDelSprite != null) {
                     // Background offset scales with the scroll by Dx and Dy. For repeat X, it is
                     // wrapped to the sprite width and drawn up to three times to cover the edges.
                     // A negative scroll gives a negative remainder.
-                    double x = (m_scroll.X-_backGroundImgOffset.X)* _backGoundImgDX ;
-                    double y = (m_scroll.Y-_backGroundImgOffset.Y)* _backGoundImgDY;
+                    double x = (m_scroll.X-_backGroundImgOffset.X)* _backGroundImgDX ;
+                    double y = (m_scroll.Y-_backGroundImgOffset.Y)* _backGroundImgDY;
                     
                     if (_repeatX) {
-                        x  %=_backGoundSprite.SourceRect.Width;
+                        x  %=_backGroundSprite.SourceRect.Width;
                     }
                     
-                    spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x, (float)y), _backGoundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
+                    spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x, (float)y), _backGroundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
                     if (_repeatX && x>0) {
-                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x - _backGoundSprite.SourceRect.Width, (float)y), _backGoundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
+                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x - _backGroundSprite.SourceRect.Width, (float)y), _backGroundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
                     }
-                    if ((_repeatX && x+ _backGoundSprite.SourceRect.Width<XnaDisplay.ScreenWidth)) {
-                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x + _backGoundSprite.SourceRect.Width, (float)y), _backGoundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
+                    if ((_repeatX && x+ _backGroundSprite.SourceRect.Width<XnaDisplay.ScreenWidth)) {
+                        spriteBatch.Draw(texturaDelSprite.Textura2D, new Vector2((float)x + _backGroundSprite.SourceRect.Width, (float)y), _backGroundSprite.SourceRect, new Color(new Vector3(255, 255, 255)));
                     }
                 }
             }
@@ -1025,8 +1025,6 @@ namespace XnaAnimationCreator {
 
                 foreach (MapElement elem in SomeElemsOrdered) {
                     if (elem.Visible) {
-                        Point PosCalc = new Point(0, 0);
-                        Point Pos = elem.Position;
                         DrawMapElementBitmap(spriteBatch, Scroll, elem, Zoom, ultParallax, ScreenCenter, mapCapa.ZoomBySpeed);
                     }
                 }
@@ -1376,7 +1374,7 @@ namespace XnaAnimationCreator {
             m_PaletaSprites.Clear();
         }
 
-        protected virtual void Initilize() {
+        protected virtual void Initialize() {
 
         }
 
@@ -1469,19 +1467,19 @@ namespace XnaAnimationCreator {
             ComboMonitor.Update(gameTime);
             _lastGameTime = gameTime;
 
-            double totTime = 0;
+            double fpsSum = 0;
             // Shifts a 100-sample history of instant frame rates and averages it. Until 100 frames
             // have passed, the zero-filled slots pull the average down. An elapsed time of 0 gives
             // an infinite sample.
             for (int i = 99; i >= 1; i--) {
                 _fpss[i] = _fpss[i - 1];
-                totTime += _fpss[i];
+                fpsSum += _fpss[i];
             }
             // The new sample is 1000 divided by the milliseconds elapsed. For example, 16.67 ms
             // gives about 60.
-            totTime += _fpss[0] = 1 / (gameTime.ElapsedGameTime.TotalMilliseconds / 1000);
+            fpsSum += _fpss[0] = 1 / (gameTime.ElapsedGameTime.TotalMilliseconds / 1000);
 
-            _fps = totTime / 100;
+            _fps = fpsSum / 100;
 
         }
 
@@ -1490,15 +1488,15 @@ namespace XnaAnimationCreator {
             this.OnCharacterDie(Chr);
         }
 
-        public bool PisosQueColisionanConBoundBox(Rectangle _boundBox, List<Piso.Segmento> _listaDeSegementos) {
-            _listaDeSegementos.Clear();
+        public bool PisosQueColisionanConBoundBox(Rectangle boundBox, List<Piso.Segmento> listaDeSegmentos) {
+            listaDeSegmentos.Clear();
 
             foreach (Piso.Segmento seg in this.Pisos.Segmentos) {
-                if (_boundBox.Intersects(seg.BoundBox)) {
-                    _listaDeSegementos.Add(seg);
+                if (boundBox.Intersects(seg.BoundBox)) {
+                    listaDeSegmentos.Add(seg);
                 }
             }
-            if (_listaDeSegementos.Count > 0) {
+            if (listaDeSegmentos.Count > 0) {
                 return true;
             }
             return false;
@@ -1626,7 +1624,7 @@ namespace XnaAnimationCreator {
             int testX = 0;
             int testY = 0;
 
-            const int OCCUPATED = 88;
+            const int OCCUPIED = 88;
 
 
             foreach (Piso.Segmento seg in this.Pisos.Segmentos) {
@@ -1657,7 +1655,7 @@ namespace XnaAnimationCreator {
                     while (LimitesY1 < LimitesY2) {
                         testY = (int)((LimitesY1 - Box.Y) / (HeightTile));
                         if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                            resultado[testX, testY] = OCCUPATED;
+                            resultado[testX, testY] = OCCUPIED;
                         }
                         LimitesY1 += HeightTile;
                     }
@@ -1679,7 +1677,7 @@ namespace XnaAnimationCreator {
                         LimitesX2 = (double)seg.P1.X;
                     }
                     int oldZ = -1;
-                    int resto;
+                    int paso;
                     // Samples the line at every integer X. A steep segment can skip rows between
                     // samples, so the gap between oldZ and testY is filled in the same column.
                     while (LimitesX1 <= LimitesX2) {
@@ -1688,12 +1686,12 @@ namespace XnaAnimationCreator {
                         testX = (int)((LimitesX1 - Box.X) / (WidthTile));
                         testY = (int)((val - Box.Y) / (HeightTile));
                         if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                            resultado[testX, testY] = OCCUPATED;
+                            resultado[testX, testY] = OCCUPIED;
                             if (oldZ != -1) {
                                 if (Math.Abs(testY - oldZ) >= 1) {//en este caso tambien es requerido llenar.
-                                    resto = 1;
+                                    paso = 1;
                                     if (testY < oldZ) {
-                                        resto = -1;
+                                        paso = -1;
                                     }
 
 
@@ -1701,8 +1699,8 @@ namespace XnaAnimationCreator {
                                     // current row, which was already marked.
                                     int desde = oldZ;
                                     while (desde != testY) {
-                                        resultado[testX, desde] = OCCUPATED;
-                                        desde += resto;
+                                        resultado[testX, desde] = OCCUPIED;
+                                        desde += paso;
                                     }
 
                                 }
@@ -1724,13 +1722,13 @@ namespace XnaAnimationCreator {
                     testX = (int)Math.Round((seg.P1.X - Box.X) / (WidthTile));
                     testY = (int)Math.Round((seg.P1.Y - Box.Y) / (HeightTile));
                     if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                        resultado[testX, testY] = OCCUPATED;
+                        resultado[testX, testY] = OCCUPIED;
                     }
 
                     testX = (int)Math.Round((seg.P2.X - Box.X) / (WidthTile));
                     testY = (int)Math.Round((seg.P2.Y - Box.Y) / (HeightTile));
                     if (testX >= 0 && testX < TotX && testY >= 0 && testY < TotY) {
-                        resultado[testX, testY] = OCCUPATED;
+                        resultado[testX, testY] = OCCUPIED;
                     }
 
 
@@ -1760,7 +1758,7 @@ namespace XnaAnimationCreator {
         /// </summary>
         public int[,] GetMapMatrix(TileGrid tileGrid) {
 
-            const int OCCUPATED = 88;
+            const int OCCUPIED = 88;
 
 
             int[,] resultado = new int[tileGrid.CantTilesX, tileGrid.CantTilesY];
@@ -1770,7 +1768,7 @@ namespace XnaAnimationCreator {
                         resultado[y, x] = 0;
                     }
                     else {
-                        resultado[y, x] = OCCUPATED;
+                        resultado[y, x] = OCCUPIED;
                     }
                 }
             }
@@ -1801,7 +1799,6 @@ namespace XnaAnimationCreator {
                         // Neighbours carrying a different id are merged into that one.
                         map[x, y] = masChicoDeEsquinas(map, x, y, act);
                     }
-                    int count = map[x, y];
                     if (act == 88) {
                         act++;
                     }
@@ -1820,8 +1817,6 @@ namespace XnaAnimationCreator {
         /// </summary>
         private int masChicoDeEsquinas(int[,] map, int x, int y, int act) {
             int resultado = act;
-            int anchoZ = map.GetLength(0);//lenght X - 1;
-            int largoZ = map.GetLength(1);//lenght Y;
             if (x - 1 >= 0 && map[x - 1, y] != 88 && map[x - 1, y] != 0 && map[x - 1, y] < resultado) {
                 resultado = map[x - 1, y];
             }
@@ -1897,7 +1892,7 @@ namespace XnaAnimationCreator {
             if (PathSearchStyle == PathSearchStyleEnum.byPisos) {
                 return new BusquedaCamino(_mapGrid, GetBoundingBoxOfPisos());
             } else {
-                TileGrid tileGrid = _tileGrid[PathSearchTileGridName];
+                TileGrid tileGrid = _tileGrids[PathSearchTileGridName];
                 return new BusquedaCamino(_mapGrid, new Rectangle(tileGrid.X, tileGrid.Y, tileGrid.Width, tileGrid.Height));
             }
         }
@@ -1953,7 +1948,7 @@ namespace XnaAnimationCreator {
         /// characters outside the shooter's team and against the map floor segments. The nearest
         /// hit of each kind is found by squared distance from p1. chrDispara must not be null.
         /// </summary>
-        public EnumGolpeoRayo DipararRayo(Character chrDispara, Point p1,double angle,double distance,out Character chr,out HitPoint hitpoint,out double X,out double Y) {
+        public EnumGolpeoRayo DispararRayo(Character chrDispara, Point p1,double angle,double distance,out Character chr,out HitPoint hitpoint,out double X,out double Y) {
             X = 0;
             Y = 0;
             chr = null;
@@ -1979,7 +1974,7 @@ namespace XnaAnimationCreator {
                             // The distance stored is from the ray start to the circle centre, not
                             // to the entry point on the circle.
                             charsGolpeados.Add(new CharacterGolpeado(item, hit, Linea.CuadraticDistance(V1,Vertice)));
-                        };
+                        }
                     }
                 }
             }
@@ -2006,7 +2001,7 @@ namespace XnaAnimationCreator {
                     // X and Y are overwritten by each segment tested; the nearest one's point is
                     // taken again below.
                     pisosGolpeados.Add(new PisoGolpeado(pi, Linea.CuadraticDistance(V1, new Vector2((float)X, (float)Y))));
-                };
+                }
             }
 
             PisoGolpeado elmejorPiso = default(PisoGolpeado);
