@@ -141,9 +141,10 @@ namespace XnaAnimationCreator
         public void CargarPaletaDeSprites(String FileName, String spriteFolder )
         {
             Boolean FileExist = false;
-            if (System.IO.File.Exists((@"PALETAS\" + System.IO.Path.GetFileName(FileName)).Replace('\\', Path.DirectorySeparatorChar)))
+            string rutaEnPaletas = (@"PALETAS\" + System.IO.Path.GetFileName(FileName)).Replace('\\', Path.DirectorySeparatorChar);
+            if (System.IO.File.Exists(rutaEnPaletas))
             {
-                PaletaFileName = (@"PALETAS\" + System.IO.Path.GetFileName(FileName)).Replace('\\', Path.DirectorySeparatorChar);
+                PaletaFileName = rutaEnPaletas;
                 FileName = PaletaFileName;
                 FileExist = true;
             }
